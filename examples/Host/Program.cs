@@ -1,0 +1,54 @@
+// The start: does Grasshopper's part and no more. It starts the Eto platform stand-in, loads the
+// built plugin, runs its priority load, lists its components, and solves one short definition.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+
+static class Program
+{
+    static Dictionary<string, GH_Component> byNick;
+
+    static int Main()
+    {
+        Rhino.UI.StandInPlatform.Start();
+        var plugin = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Swordfish.dll"));
+        var components = new List<GH_Component>();
+        var info = Grasshopper.Instances.ComponentServer.LoadAssembly(plugin, components);
+        Console.WriteLine($"{info.Name} {info.Version}: {info.Description}");
+        foreach (var c in components.OrderBy(c => c.SubCategory).ThenBy(c => c.Name))
+            Console.WriteLine($"  {c.Name} ({c.NickName}) in {c.Category} > {c.SubCategory}");
+        byNick = components.ToDictionary(c => c.NickName);
+
+        Console.WriteLine();
+        Show(Run("SF_UnitsSettings", "mm", null, null, "rad"));
+        Show(Run("SF_SetLoad", new Point3d(-5000, 0, 200), 9000.0));
+        return 0;
+    }
+
+    /// <summary>Puts the values on the component's inputs (null leaves one empty) and solves it.</summary>
+    static GH_Component Run(string nickName, params object[] inputs)
+    {
+        var c = byNick[nickName];
+        for (int i = 0; i < inputs.Length; i++)
+            c.Inputs[i].SetValues(inputs[i] == null ? new object[0] : inputs[i] is object[] list ? list : new[] { inputs[i] });
+        c.Solve();
+        return c;
+    }
+
+    static void Show(GH_Component c)
+    {
+        Console.WriteLine($"{c.NickName}: {c.Message?.Replace("\n", " ")}");
+        for (int i = 0; i < c.Outputs.ParamCount; i++)
+            Console.WriteLine($"  {c.Outputs[i].NickName} = {string.Join("; ", c.Outputs[i].Values.Select(Describe))}");
+        foreach (GH_RuntimeMessageLevel level in Enum.GetValues(typeof(GH_RuntimeMessageLevel)))
+            foreach (var m in c.RuntimeMessages(level)) Console.WriteLine($"  {level}: {m}");
+    }
+
+    /// <summary>A plugin object is shown by its fields, as a panel would list them.</summary>
+    static string Describe(object v) => v == null || v.GetType().Namespace != "Swordfish" ? $"{v}"
+        : v.GetType().Name + " { " + string.Join(", ", v.GetType().GetFields().Select(f => $"{f.Name} = {f.GetValue(v)}")) + " }";
+}

@@ -1,0 +1,37 @@
+// Stand-in for the host (Rhino): one document in millimetres, and the application's console.
+using System;
+
+namespace Rhino
+{
+    public enum UnitSystem { None = 0, Millimeters = 2, Meters = 4 }
+
+    public partial class RhinoDoc
+    {
+        public static RhinoDoc ActiveDoc { get; } = new RhinoDoc();
+
+        public UnitSystem ModelUnitSystem => UnitSystem.Millimeters;
+        public double ModelAbsoluteTolerance => 0.01;
+        public double ModelAngleToleranceRadians => RhinoMath.ToRadians(ModelAngleToleranceDegrees);
+        public double ModelAngleToleranceDegrees => 1.0;
+        public Display.ViewTable Views { get; } = new Display.ViewTable();
+    }
+
+    public static class RhinoApp
+    {
+        public static void WriteLine(string message) => Console.WriteLine(message);
+        public static void WriteLine(string format, params object[] args) => Console.WriteLine(format, args);
+        public static void Write(string message) => Console.Write(message);
+        /// <summary>Lets the host handle its pending events: nothing waits here.</summary>
+        public static void Wait() { }
+    }
+}
+
+namespace Rhino.Display
+{
+    public class ViewTable
+    {
+        /// <summary>No viewport draws here: a redraw is only counted.</summary>
+        public int RedrawCount { get; private set; }
+        public void Redraw() => RedrawCount++;
+    }
+}
