@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-using Rhino.UI.Forms;
 
 // ReSharper disable once CheckNamespace
 // ReSharper disable IdentifierTypo

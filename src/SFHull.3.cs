@@ -5,7 +5,6 @@ using System.Linq;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Rhino;
-using Rhino.Commands;
 
 namespace Swordfish
 {

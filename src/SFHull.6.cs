@@ -9,23 +9,8 @@ using Rhino.DocObjects;
 namespace Swordfish
 {
     // class that handles hull geo, boundingbox, cloning, transformation
-    public class SFHull
+    public partial class SFHull
     {
-        public int Source { get; set; } // origin: 0=from brep half, 1=from brep full, 2=from mesh, 3=from sections, 4=user defined pts
-        public Brep HalfHull;
-        public Brep Hull;
-        public Mesh HullMesh;
-        public string Name;
-        public List<Curve> DWL; // dwl
-        public Point3d CB;
-        public Point3d CG;
-        public Plane FoR;
-        public List<Curve> HydroSections;
-
-        public List<Curve> Sections; // set at hydro section eval, sections with own spacing, can be unwanted spacing when using evalSectionPan and non-user-defined sec spacing
-        public List<Curve> Buttocks; // butt
-        public List<Curve> Waterlines; // wl
-
         public void CreateLinesplan(List<Color?> bakeColors, string name)
         {
             var edges_color = bakeColors[4];

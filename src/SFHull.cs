@@ -1,7 +1,6 @@
 using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino;
-using Rhino.Collections;
 using Rhino.Geometry;
 using Rhino.UI;
 using System.Collections.Generic;

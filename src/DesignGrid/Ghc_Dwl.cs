@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Swordfish.Data;
 
 namespace Swordfish.DesignGrid
 {

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Rhino.Geometry;
-using Swordfish.Calculation;
 using Rhino;
 using Rhino.DocObjects;
 using System.Linq;
-using Swordfish.Data;
 using Grasshopper;
 
 namespace Swordfish.DesignGrid

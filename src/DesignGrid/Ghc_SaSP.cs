@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
-using Swordfish.Data;
 
 namespace Swordfish.DesignGrid
 {

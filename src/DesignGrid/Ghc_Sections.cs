@@ -4,14 +4,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using Grasshopper;
-using Grasshopper.GUI.Canvas;
-using Grasshopper.GUI;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Types;
-using Grasshopper.Kernel.Special;
-using Grasshopper.Kernel.Parameters;
-using Grasshopper.Special;
 using Rhino;
 using Rhino.Geometry;
 
@@ -85,7 +79,7 @@ namespace Swordfish.DesignGrid
       // If the hull input is empty, the empty Brep created above is passed to SFHull unchanged.
       DA.GetData(0, ref HalfBrep);
 
-      SFHull Hull = new SFHull(HalfBrep:HalfBrep);
+      SFHull Hull = new SFHull(null, HalfBrep);
       Hull.Source = 0;
 
       int Type = 0;

@@ -42,7 +42,7 @@ namespace Swordfish.Hydrostatic
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             /////////LICENCE CHECK
-            Swordfish.Hydrostatic.SFLicence licence = new();
+            SFLicence licence = new();
             licence.GetExpDate();
 
             string errorMessage = licence.GetErrorMessage();

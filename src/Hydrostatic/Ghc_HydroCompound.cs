@@ -1,6 +1,5 @@
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Rhino.Input.Custom;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace Swordfish.Hydrostatic
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             /////////LICENCE CHECK
-            Swordfish.Hydrostatic.SFLicence licence = new();
+            SFLicence licence = new();
             licence.GetExpDate();
 
             string errorMessage = licence.GetErrorMessage();

@@ -1,6 +1,5 @@
 using System;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 
 namespace Swordfish.Util

@@ -24,6 +24,7 @@ namespace Rhino.Geometry
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Point3d(Vector3d v) : this(v.X, v.Y, v.Z) { }
         public Point3d(Point3f p) : this(p.X, p.Y, p.Z) { }
+        public Point3d(Point3d p) : this(p.X, p.Y, p.Z) { }
         public static Point3d Origin => new Point3d(0, 0, 0);
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
@@ -80,6 +81,7 @@ namespace Rhino.Geometry
         public double X, Y, Z;
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Vector3d(Point3d p) : this(p.X, p.Y, p.Z) { }
+        public Vector3d(Vector3d v) : this(v.X, v.Y, v.Z) { }
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
@@ -198,6 +200,9 @@ namespace Rhino.Geometry
         public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
         public Vector3d Normal => ZAxis;
+        public double OriginX { get => Origin.X; set => Origin.X = value; }
+        public double OriginY { get => Origin.Y; set => Origin.Y = value; }
+        public double OriginZ { get => Origin.Z; set => Origin.Z = value; }
         public bool IsValid => Origin.IsValid && ZAxis.IsValid && !ZAxis.IsZero;
         public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
         public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
