@@ -52,3 +52,11 @@ namespace Rhino.UI
         }
     }
 }
+
+namespace Rhino.UI
+{
+    public static class EtoExtensions
+    {
+        public static Eto.Drawing.Color ToEto(this System.Drawing.Color color) => Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
+    }
+}
