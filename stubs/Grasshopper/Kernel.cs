@@ -216,6 +216,15 @@ namespace Grasshopper.Kernel
             if (value == null) return false;
             if (value is T t) { result = t; return true; }
             var target = typeof(T);
+            // A surface where a Brep is asked, and a Brep meshed where a mesh is asked.
+            if (target == typeof(Rhino.Geometry.Brep) && value is Rhino.Geometry.Surface srf) value = srf.ToBrep();
+            if (target == typeof(Rhino.Geometry.Mesh) && value is Rhino.Geometry.Brep brep)
+            {
+                var mesh = new Rhino.Geometry.Mesh();
+                foreach (var face in Rhino.Geometry.Mesh.CreateFromBrep(brep, Rhino.Geometry.MeshingParameters.QualityRenderMesh)) mesh.Append(face);
+                value = mesh;
+            }
+            if (value is T converted) { result = converted; return true; }
             try
             {
                 if (target == typeof(double) || target == typeof(int) || target == typeof(bool) || target == typeof(string))
