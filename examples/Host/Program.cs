@@ -26,6 +26,18 @@ static class Program
         Console.WriteLine();
         Show(Run("SF_UnitsSettings", "mm", null, null, "rad"));
         Show(Run("SF_SetLoad", new Point3d(-5000, 0, 200), 9000.0));
+
+        // A box hull 10 m x 2 m x 1 m, bow at x = 0, aft along -X, half of it under the water (Z = 0),
+        // as a user would reference one from Rhino; then its hydro sections every 250 mm and its hydrostatics.
+        var box = new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep();
+        var hull = Run("SF_NewSFHull", box, "Box hull");
+        var sections = Run("SF_AddHydroSecs", hull.Outputs[0].Values.FirstOrDefault(), 250.0);
+        var hydro = Run("SF_Hydrostatic", sections.Outputs[0].Values.FirstOrDefault(), 1025.0, null, 2);
+        foreach (var c in new[] { hull, sections, hydro })
+            Console.WriteLine($"{c.NickName}: {string.Join("; ", c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))}");
+        Console.WriteLine($"  {sections.Outputs[1].Values.Count} hydro sections");
+        foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
+            Console.WriteLine("  " + line);
         return 0;
     }
 

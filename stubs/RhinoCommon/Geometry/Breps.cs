@@ -132,8 +132,12 @@ namespace Rhino.Geometry
             return (vol, vol == 0 ? Point3d.Origin : (Point3d)(c / vol));
         }
 
-        /// <summary>Chains segments into paths of vertices. A path goes on through a vertex where just two segments meet, of the same group; a closed path repeats its first vertex.</summary>
-        internal static List<(List<int> Vertices, string Group)> Chain(List<(int A, int B, string Group)> segs)
+        /// <summary>
+        /// Chains segments into paths of vertices. A path goes on through a vertex where just two segments
+        /// meet, of the same group, and where it turns by less than 30 degrees if the points are given; a
+        /// closed path repeats its first vertex.
+        /// </summary>
+        internal static List<(List<int> Vertices, string Group)> Chain(List<(int A, int B, string Group)> segs, IList<Point3d> kinksOf = null)
         {
             var at = new Dictionary<int, List<int>>();
             for (int s = 0; s < segs.Count; s++)
@@ -156,9 +160,11 @@ namespace Rhino.Geometry
                     {
                         int v = chain[chain.Count - 1];
                         int n = at[v][0] == last ? at[v][1] : at[v][0];
+                        int w = segs[n].A == v ? segs[n].B : segs[n].A;
                         if (used[n] || segs[n].Group != segs[s].Group) break;
+                        if (kinksOf != null && Vector3d.VectorAngle(kinksOf[v] - kinksOf[chain[chain.Count - 2]], kinksOf[w] - kinksOf[v]) > Math.PI / 6) break;
                         used[n] = true;
-                        chain.Add(segs[n].A == v ? segs[n].B : segs[n].A);
+                        chain.Add(w);
                         last = n;
                     }
                     chain.Reverse();
@@ -189,12 +195,12 @@ namespace Rhino.Geometry
             return faces.Select(kv => (kv.Key.Item1, kv.Key.Item2, kv.Value)).ToList();
         }
 
-        /// <summary>Edges chained into polylines (naked: those on one face only); a chain keeps to one set of faces and ends where three or more edges meet.</summary>
+        /// <summary>Edges chained into polylines (naked: those on one face only); a chain keeps to one set of faces and ends at a corner.</summary>
         internal List<List<Point3d>> EdgeChains(bool nakedOnly)
         {
             var segs = FaceBoundaries().Where(s => !nakedOnly || s.Faces.Count == 1)
                 .Select(s => (s.A, s.B, string.Join(",", s.Faces.OrderBy(f => f)))).ToList();
-            return Chain(segs).Select(c => c.Vertices.Select(v => V[v]).ToList()).ToList();
+            return Chain(segs, V).Select(c => c.Vertices.Select(v => V[v]).ToList()).ToList();
         }
 
         /// <summary>Closed loops of the naked edges: the holes.</summary>
