@@ -34,8 +34,9 @@ static class Program
         var sections = Run("SF_AddHydroSecs", hull.Outputs[0].Values.FirstOrDefault(), 250.0);
         var hydro = Run("SF_Hydrostatic", sections.Outputs[0].Values.FirstOrDefault(), 1025.0, null, 2);
         foreach (var c in new[] { hull, sections, hydro })
-            Console.WriteLine($"{c.NickName}: {string.Join("; ", c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))}");
-        Console.WriteLine($"  {sections.Outputs[1].Values.Count} hydro sections");
+            foreach (var m in c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))
+                Console.WriteLine($"{c.NickName}: {m}");
+        Console.WriteLine($"{hull.NickName} -> {sections.NickName} ({sections.Outputs[1].Values.Count} sections) -> {hydro.NickName}, mode 2:");
         foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
             Console.WriteLine("  " + line);
         return 0;
