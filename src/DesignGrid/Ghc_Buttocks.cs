@@ -81,14 +81,14 @@ namespace Swordfish.DesignGrid
                     Side = "Full";
                     break;
                 case 1:
-                    Side = "Right";
+                    Side = "Starboard";
                     break;
                 case 2:
-                    Side = "Left";
+                    Side = "Port";
                     break;
                 // Any value other than 0, 1 or 2 falls back to "Right" without a warning.
                 default:
-                    Side = "Right";
+                    Side = "Starboard";
                     break;
             }
             // Both Number and Distance must be positive, whatever the Type, so the unused one
@@ -103,10 +103,10 @@ namespace Swordfish.DesignGrid
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, " The \"Distance\" parameter must be greater than zero.");
                 return;
             }
-            if(Side != "Full" && Side != "Right" && Side != "Left")
+            if(Side != "Full" && Side != "Starboard" && Side != "Port")
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Side input not accepted. It will be set as 'Right' by default.");
-                Side = "Right";
+                Side = "Starboard";
             }
 
             List<Curve> Buttocks = new List<Curve>();

@@ -56,13 +56,13 @@ namespace Swordfish.DesignGrid
                     display = "Full";
                     break;
                 case 1:
-                    display = "Right";
+                    display = "Starboard";
                     break;
                 case 2:
-                    display = "Left";
+                    display = "Port";
                     break;
                 default:
-                    display = "Right";
+                    display = "Starboard";
                     break;
             }
             // GetDesignDWL takes the display mode as a string, so the integer input is mapped to

@@ -101,11 +101,11 @@ namespace Swordfish.DesignGrid
       switch (disp)
       {
         case 0: RightSelect = "Full"; break;
-        case 1: RightSelect = "Right"; break;
-        case 2: RightSelect = "Left"; break;
-        case 3: RightSelect = "Splitted"; break;
-        case 4: RightSelect = "Splitted inverse"; break;
-        default: RightSelect = "Right"; break;
+        case 1: RightSelect = "Starboard"; break;
+        case 2: RightSelect = "Port"; break;
+        case 3: RightSelect = "Split at Midship"; break;
+        case 4: RightSelect = "Split Inverse"; break;
+        default: RightSelect = "Starboard"; break;
       }
 
       // Number and Distance are both checked whatever Type is. The unused one must therefore still

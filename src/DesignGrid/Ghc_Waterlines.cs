@@ -96,9 +96,9 @@ namespace Swordfish.DesignGrid
       switch (disp)
       {
         case 0: RightSelect = "Full"; break;
-        case 1: RightSelect = "Right"; break;
-        case 2: RightSelect = "Left"; break;
-        default: RightSelect = "Right"; break;
+        case 1: RightSelect = "Starboard"; break;
+        case 2: RightSelect = "Port"; break;
+        default: RightSelect = "Starboard"; break;
       }
 
       // Both Number and Distance must be positive even though Type uses only one of them. The

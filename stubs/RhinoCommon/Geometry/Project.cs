@@ -1,6 +1,6 @@
 // Stand-in for the host (RhinoCommon): a curve projected onto a Brep or a mesh along a direction.
-// Each segment of the curve's polyline swept along the direction is a planar strip; the strip cuts
-// the triangles, and the pieces are chained into polylines.
+// Each segment of the curve's polyline swept along the direction is a planar strip: the plane of the
+// strip cuts the triangles, the cut is kept within the strip, and the pieces are joined.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,83 +10,45 @@ namespace Rhino.Geometry
     public partial class Curve
     {
         public static Curve[] ProjectToBrep(Curve curve, Brep brep, Vector3d direction, double tolerance) =>
-            curve == null || brep == null ? new Curve[0] : Project(curve, brep.FaceMeshes, direction, tolerance);
+            brep == null ? new Curve[0] : Project(curve, brep.FaceMeshes, direction, tolerance);
 
         public static Curve[] ProjectToMesh(Curve curve, Mesh mesh, Vector3d direction, double tolerance) =>
-            curve == null || mesh == null ? new Curve[0] : Project(curve, new[] { mesh }, direction, tolerance);
+            mesh == null ? new Curve[0] : Project(curve, new[] { mesh }, direction, tolerance);
 
-        static Curve[] Project(Curve curve, IEnumerable<Mesh> meshes, Vector3d direction, double tolerance)
+        static Curve[] Project(Curve curve, IEnumerable<Mesh> faces, Vector3d direction, double tolerance)
         {
-            var pieces = new List<Point3d[]>();
-            if (!direction.Unitize()) return new Curve[0];
+            var pieces = new List<Curve>();
+            if (curve == null || !direction.Unitize()) return new Curve[0];
             for (int i = 0; i + 1 < curve.Shape.Count; i++)
             {
                 Point3d a = curve.Shape[i], b = curve.Shape[i + 1];
+                // The segment's reach across the direction: a point of the strip is at u = 0 to 1 along it.
                 var across = (b - a) - direction * ((b - a) * direction);
                 if (across.SquareLength < 1e-18) continue;
-                var normal = Vector3d.CrossProduct(across, direction);
-                normal.Unitize();
-                foreach (var mesh in meshes)
-                    foreach (var f in mesh.Faces)
-                    {
-                        var piece = CutTriangle(new Point3d[] { mesh.Vertices[f.A], mesh.Vertices[f.B], mesh.Vertices[f.C] }, a, normal, across);
-                        if (piece != null) pieces.Add(piece);
-                    }
+                var plane = new Plane(a, Vector3d.CrossProduct(across, direction));
+                foreach (var cut in Section.Cut(faces, plane))
+                    pieces.AddRange(Within(cut, p => (p - a) * across / across.SquareLength).Select(c => new PolylineCurve(c)));
             }
-            return Chain(pieces, Math.Max(tolerance, 1e-9)).Select(c => (Curve)new PolylineCurve(c)).ToArray();
+            return JoinCurves(pieces, tolerance);
         }
 
-        /// <summary>The segment where the triangle crosses the plane (origin, normal), kept within the strip 0 &lt;= u &lt;= 1 along across.</summary>
-        static Point3d[] CutTriangle(Point3d[] t, Point3d origin, Vector3d normal, Vector3d across)
+        /// <summary>The runs of the polyline where 0 &lt;= u &lt;= 1.</summary>
+        static List<List<Point3d>> Within(List<Point3d> points, Func<Point3d, double> u)
         {
-            var d = t.Select(p => (p - origin) * normal).ToArray();
-            var hits = new List<Point3d>();
-            for (int k = 0; k < 3; k++)
+            var runs = new List<List<Point3d>>();
+            List<Point3d> run = null;
+            for (int k = 0; k + 1 < points.Count; k++)
             {
-                double d0 = d[k], d1 = d[(k + 1) % 3];
-                if (d0 == 0) hits.Add(t[k]);
-                if (d0 * d1 < 0) hits.Add(t[k] + (t[(k + 1) % 3] - t[k]) * (d0 / (d0 - d1)));
+                Point3d p = points[k], q = points[k + 1];
+                double up = u(p), uq = u(q);
+                double lo = Math.Max(0, Math.Min(up, uq)), hi = Math.Min(1, Math.Max(up, uq));
+                if (lo > hi || (lo == hi && up != uq)) { run = null; continue; }
+                Point3d At(double w) => up == uq ? p : p + (q - p) * ((w - up) / (uq - up));
+                Point3d s = At(up < uq ? lo : hi), e = up == uq ? q : At(up < uq ? hi : lo);
+                if (run == null || run[run.Count - 1].DistanceTo(s) > 1e-9) runs.Add(run = new List<Point3d> { s });
+                run.Add(e);
             }
-            if (hits.Count != 2 || hits[0].DistanceTo(hits[1]) < 1e-12) return null;
-            double s = across.SquareLength;
-            double u0 = (hits[0] - origin) * across / s, u1 = (hits[1] - origin) * across / s;
-            double lo = Math.Max(0, Math.Min(u0, u1)), hi = Math.Min(1, Math.Max(u0, u1));
-            if (hi - lo <= 1e-12) return null;
-            Point3d At(double u) => hits[0] + (hits[1] - hits[0]) * ((u - u0) / (u1 - u0));
-            return new[] { At(lo), At(hi) };
-        }
-
-        /// <summary>Joins segments that meet within tolerance into polylines.</summary>
-        internal static List<List<Point3d>> Chain(List<Point3d[]> segments, double tolerance)
-        {
-            var open = new List<Point3d[]>();
-            foreach (var s in segments)
-                if (!open.Any(o => o[0].DistanceTo(s[0]) <= tolerance && o[1].DistanceTo(s[1]) <= tolerance || o[0].DistanceTo(s[1]) <= tolerance && o[1].DistanceTo(s[0]) <= tolerance))
-                    open.Add(s);
-            var chains = new List<List<Point3d>>();
-            while (open.Count > 0)
-            {
-                var chain = new List<Point3d>(open[0]);
-                open.RemoveAt(0);
-                for (bool grown = true; grown;)
-                {
-                    grown = false;
-                    for (int k = 0; k < open.Count; k++)
-                    {
-                        var s = open[k];
-                        if (chain[chain.Count - 1].DistanceTo(s[0]) <= tolerance) chain.Add(s[1]);
-                        else if (chain[chain.Count - 1].DistanceTo(s[1]) <= tolerance) chain.Add(s[0]);
-                        else if (chain[0].DistanceTo(s[1]) <= tolerance) chain.Insert(0, s[0]);
-                        else if (chain[0].DistanceTo(s[0]) <= tolerance) chain.Insert(0, s[1]);
-                        else continue;
-                        open.RemoveAt(k);
-                        grown = true;
-                        break;
-                    }
-                }
-                chains.Add(chain);
-            }
-            return chains;
+            return runs;
         }
     }
 }
