@@ -39,6 +39,12 @@ static class Program
         Console.WriteLine($"{hull.NickName} -> {sections.NickName} ({sections.Outputs[1].Values.Count} sections) -> {hydro.NickName}, mode 2:");
         foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
             Console.WriteLine("  " + line);
+
+        // The design grid: sections of the starboard half every 2500 mm from the bow, laid out in the linesplan's sheets.
+        var grid = Run("SF_Sections", new BoundingBox(-10000, -1000, -500, 0, 0, 500).ToBrep(), 1, null, 2500.0);
+        var plan = Run("SF_Linesplan", hull.Outputs[0].Values.FirstOrDefault(), grid.Outputs[0].Values.ToArray(), null, null, null, 0, false);
+        Console.WriteLine($"{grid.NickName}: sections at x = {string.Join(", ", grid.Outputs[0].Values.Cast<Curve>().Select(c => c.PointAtStart.X))}");
+        Console.WriteLine($"{plan.NickName}: sheets {string.Join(", ", plan.Outputs[0].Values.Cast<Curve>().Select(c => c.GetBoundingBox(true)).Select(b => $"{b.Diagonal.X:0} x {b.Diagonal.Y:0} at {b.Min.X:0},{b.Min.Y:0}"))}");
         return 0;
     }
 

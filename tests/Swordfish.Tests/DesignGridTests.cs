@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
@@ -95,6 +96,78 @@ namespace Swordfish.Tests
             Assert.Equal(8, Curves(HostSteps.Solve(new Ghc_Buttocks(), HalfHull(), 0, 4, null, 0)).Length);
             var port = Curves(HostSteps.Solve(new Ghc_Buttocks(), HalfHull(), 0, 4, null, 2));
             Assert.Equal(new[] { 250.0, 500, 750, 1000 }, Levels(port, 1));
+        }
+
+        static Point3d[] Mirrored(Point3d[] face) => face.Select(p => new Point3d(p.X, -p.Y, p.Z)).ToArray();
+
+        /// <summary>Both halves of the hull, for the linesplan: 4000 x 2000 x 1000, so its sheet border is 4000 / 6.</summary>
+        static SFHull WholeHull()
+        {
+            var faces = new[] { new[] { S0, K0, T0, C0 }, new[] { S0, S1, K1, K0 }, new[] { K0, T0, T1, K1 }, new[] { C0, T0, T1, C1 } };
+            return new SFHull(Faces(faces.Concat(faces.Select(Mirrored)).ToArray()), HalfHull());
+        }
+
+        static BoundingBox Box(System.Collections.Generic.IEnumerable<Curve> curves) =>
+            curves.Select(c => c.GetBoundingBox(true)).Aggregate((a, b) => BoundingBox.Union(a, b));
+
+        static void Sheet(BoundingBox box, double x0, double y0, double x1, double y1) =>
+            Assert.Equal(new[] { x0, y0, x1, y1 }.Select(v => Math.Round(v, 6)), new[] { box.Min.X, box.Min.Y, box.Max.X, box.Max.Y }.Select(v => Math.Round(v, 6)));
+
+        static void Within(BoundingBox box, double x0, double y0, double x1, double y1)
+        {
+            Assert.True(box.Min.X >= x0 - 1e-6 && box.Min.Y >= y0 - 1e-6 && box.Max.X <= x1 + 1e-6 && box.Max.Y <= y1 + 1e-6 && Math.Abs(box.Max.Z) < 1e-6 && Math.Abs(box.Min.Z) < 1e-6, $"{box}");
+        }
+
+        [Fact]
+        public void LinesplanLaysOutTheThreeViewsAndBakesThemOnLayers()
+        {
+            var half = HalfHull();
+            var sections = Curves(HostSteps.Solve(new Ghc_Sections(), half, 0, 4));
+            var buttocks = Curves(HostSteps.Solve(new Ghc_Buttocks(), half, 0, 4));
+            var waterlines = Curves(HostSteps.Solve(new Ghc_Waterlines(), half, 0, 4));
+            var dwl = Curves(HostSteps.Solve(new Ghc_Dwl(), new SFHull(null, half), 1));
+            var c = HostSteps.Solve(new Ghc_Linesplan(), WholeHull(), sections, buttocks, waterlines, dwl, 0, true);
+
+            // Side sheet 4000 + 2 borders by 1000 + 2 borders; the stern sheet to its right, the top sheet above it.
+            double b = 4000 / 6.0;
+            var sheets = Curves(c).Select(s => s.GetBoundingBox(true)).ToArray();
+            Sheet(sheets[0], 0, 0, 4000 + 2 * b, 1000 + 2 * b);
+            Sheet(sheets[1], 4000 + 2 * b, 0, 4000 + 2 * b + 2000 + 2 * b, 1000 + 2 * b);
+            Sheet(sheets[2], 0, 1000 + 2 * b, 4000 + 2 * b, 1000 + 2 * b + 2000 + 2 * b);
+
+            var stern = (DataTree<Curve>)c.Outputs[1].Tree;
+            var side = (DataTree<Curve>)c.Outputs[2].Tree;
+            var top = (DataTree<Curve>)c.Outputs[3].Tree;
+            // Each view sits one border inside its sheet: the hull's edges and silhouette, and the lines.
+            Within(Box(side.Branches.Take(6).SelectMany(x => x)), b, b, b + 4000, b + 1000);
+            Within(Box(stern.Branches.Take(6).SelectMany(x => x)), 4000 + 3 * b, b, 4000 + 3 * b + 2000, b + 1000);
+            Within(Box(top.Branches.Take(6).SelectMany(x => x)), b, 1000 + 3 * b, b + 4000, 1000 + 3 * b + 2000);
+            Assert.Equal(new[] { 4, 4, 4, 1 }, new[] { 1, 2, 3, 4 }.Select(i => side.Branch(i).Count));
+            // The stern view shows the buttocks and waterlines on both sides.
+            Assert.Equal(new[] { 4, 8, 8, 1 }, new[] { 1, 2, 3, 4 }.Select(i => stern.Branch(i).Count));
+            Assert.All(new[] { stern, side, top }, v => Assert.NotEmpty(v.Branch(0)));
+            Assert.All(new[] { stern, side, top }, v => Assert.NotEmpty(v.Branch(5)));
+
+            var doc = RhinoDoc.ActiveDoc;
+            var parent = doc.Layers.Last(l => l.FullPath.StartsWith("My Hull Name_") && l.ParentLayerId == Guid.Empty);
+            int On(string layer) => doc.Objects.Count(o => o.Attributes.LayerIndex == doc.Layers.FindByFullPath(parent.FullPath + layer, -1));
+            Assert.Equal(new[] { 3, 12, 16, 16, 3 }, new[] { "", "::Sections", "::Buttocks", "::Waterlines", "::DWL" }.Select(On));
+            Assert.Equal(new[] { "Edges", "Sections", "Buttocks", "Waterlines", "DWL", "Silhouettes", "Support lines" },
+                doc.Layers.Where(l => l.ParentLayerId == parent.Id).Select(l => l.Name));
+        }
+
+        [Fact]
+        public void LinesplanPutsTheSectionsOnTheSidesAsked()
+        {
+            // In the stern view a starboard curve (y < 0) lies right of the sheet's middle, x = 4000 + 3 border + 1000.
+            double middle = 4000 + 3 * 4000 / 6.0 + 1000;
+            foreach (var (display, port) in new[] { (0, "----"), (1, "---P"), (2, "PPP-"), (3, "PPPP") })
+            {
+                var sections = Curves(HostSteps.Solve(new Ghc_Sections(), HalfHull(), 0, 4));
+                var c = HostSteps.Solve(new Ghc_Linesplan(), WholeHull(), sections, null, null, null, display);
+                var stern = ((DataTree<Curve>)c.Outputs[1].Tree).Branch(1);
+                Assert.Equal(port, string.Concat(stern.Select(s => s.GetBoundingBox(true).Max.X <= middle + 1e-6 ? 'P' : '-')));
+            }
         }
 
         [Theory]
