@@ -148,7 +148,7 @@ namespace Rhino.Geometry.Collections
 {
     public partial class MeshVertexList : List<Point3f>
     {
-        public int Add(double x, double y, double z) { Add(new Point3f((float)x, (float)y, (float)z)); return Count - 1; }
+        public int Add(double x, double y, double z) { base.Add(new Point3f((float)x, (float)y, (float)z)); return Count - 1; }
         public int Add(Point3d p) => Add(p.X, p.Y, p.Z);
     }
 
