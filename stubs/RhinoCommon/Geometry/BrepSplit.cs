@@ -1,7 +1,7 @@
-// Stand-in for the host (RhinoCommon): a Brep split by a cutter Brep. The cutter's side of a point is its
-// distance to the cutter's nearest triangle, signed by that triangle's normal, so a plane-like cutter or
-// an extrusion of a curve cuts as if extended past its edges. Triangles are clipped along that side's
-// zero; the pieces are left open.
+// Stand-in for the host (RhinoCommon): a Brep split by a cutter Brep. A closed convex cutter (a box) cuts
+// by its face planes; any other cutter (a plane-like Brep, an extrusion of a curve) by a signed side: the
+// distance to the plane of its nearest triangle, so that it cuts as if extended past its edges. Triangles
+// are clipped where the side changes sign; the pieces are left open.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,79 +10,83 @@ namespace Rhino.Geometry
 {
     public partial class Brep
     {
-        /// <summary>The two sides of the cut, or none when the cutter leaves the whole Brep on one side.</summary>
+        /// <summary>The parts outside and inside the cutter, or none when the cutter leaves the whole Brep on one side.</summary>
         public Brep[] Split(Brep cutter, double intersectionTolerance, out bool toleranceWasRaised)
         {
             toleranceWasRaised = false;
-            var tris = new List<Point3d[]>();
-            foreach (var m in cutter.FaceMeshes)
-                foreach (var f in m.Faces)
-                {
-                    tris.Add(new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] });
-                    if (f.IsQuad) tris.Add(new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] });
-                }
-            double Side(Point3d p)
-            {
-                double best = double.MaxValue, side = 0;
-                foreach (var t in tris)
-                {
-                    if (!Triangles.ClosestPoint(p, t[0], t[1], t[2], out Point3d q, out _, out _)) continue;
-                    double d = q.DistanceTo(p);
-                    if (d >= best) continue;
-                    best = d;
-                    side = (p - q) * Vector3d.CrossProduct(t[1] - t[0], t[2] - t[0]) >= 0 ? d : -d;
-                }
-                return side;
-            }
+            var soup = cutter.Welded();
+            var sides = ConvexPlanes(soup, intersectionTolerance)?.Select(p => (Func<Point3d, double>)p.DistanceTo).ToList()
+                ?? new List<Func<Point3d, double>> { p => NearestSide(soup, p) };
             var pieces = new[] { new Brep(), new Brep() };
-            foreach (var mesh in FaceMeshes)
+            foreach (var face in FaceMeshes)
             {
-                var halves = Clip(mesh, Side);
+                var halves = new[] { new Mesh(), new Mesh() };
+                foreach (var t in Soup.Triangles(face))
+                {
+                    // What lies outside one side is kept; what is inside goes on to the next.
+                    var rest = t.ToList();
+                    foreach (var side in sides)
+                    {
+                        var f = rest.Select(side).ToList();
+                        var outside = new List<Point3d>();
+                        var inside = new List<Point3d>();
+                        for (int k = 0; k < rest.Count; k++)
+                        {
+                            int n = (k + 1) % rest.Count;
+                            (f[k] > 0 ? outside : inside).Add(rest[k]);
+                            if (f[k] > 0 == f[n] > 0) continue;
+                            var x = Crossing(rest[k], f[k], rest[n], f[n], side);
+                            outside.Add(x);
+                            inside.Add(x);
+                        }
+                        Fan(halves[0], outside);
+                        rest = inside;
+                    }
+                    Fan(halves[1], rest);
+                }
                 for (int k = 0; k < 2; k++)
                     if (halves[k].Faces.Count > 0) pieces[k].FaceMeshes.Add(halves[k]);
             }
             return pieces.All(p => p.FaceMeshes.Count > 0) ? pieces : new Brep[0];
         }
 
-        /// <summary>The mesh's parts where side(p) is at least 0 and where it is below 0.</summary>
-        static Mesh[] Clip(Mesh mesh, Func<Point3d, double> side)
+        /// <summary>The signed distance from the plane of the cutter's triangle nearest to p.</summary>
+        static double NearestSide(Soup cutter, Point3d p)
         {
-            var f = mesh.Vertices.Select(v => side(v)).ToArray();
-            var halves = new[] { new Mesh(), new Mesh() };
-            var index = new[] { new Dictionary<(int, int), int>(), new Dictionary<(int, int), int>() };
-            int Vertex(int k, int i, int j)
+            double best = double.MaxValue, side = 0;
+            for (int i = 0; i < cutter.T.Count; i++)
             {
-                // (i, i) is an input vertex; (i, j) with i < j the crossing on that edge, found once per side.
-                if (index[k].TryGetValue((i, j), out int n)) return n;
-                var p = i == j ? (Point3d)mesh.Vertices[i] : Crossing(mesh.Vertices[i], f[i], mesh.Vertices[j], f[j], side);
-                return index[k][(i, j)] = halves[k].Vertices.Add(p);
+                var t = cutter.Points(i);
+                if (!Triangles.ClosestPoint(p, t[0], t[1], t[2], out Point3d q, out _, out _)) continue;
+                double d = q.DistanceTo(p);
+                if (d >= best) continue;
+                var n = Vector3d.CrossProduct(t[1] - t[0], t[2] - t[0]);
+                n.Unitize();
+                best = d;
+                side = (p - q) * n;
             }
-            foreach (var face in mesh.Faces)
-                foreach (var tri in face.IsQuad ? new[] { new[] { face.A, face.B, face.C }, new[] { face.A, face.C, face.D } } : new[] { new[] { face.A, face.B, face.C } })
-                    for (int k = 0; k < 2; k++)
-                    {
-                        var poly = new List<int>();
-                        for (int e = 0; e < 3; e++)
-                        {
-                            int i = tri[e], j = tri[(e + 1) % 3];
-                            bool inI = (f[i] >= 0) == (k == 0), inJ = (f[j] >= 0) == (k == 0);
-                            if (inI) poly.Add(Vertex(k, i, i));
-                            if (inI != inJ) poly.Add(Vertex(k, Math.Min(i, j), Math.Max(i, j)));
-                        }
-                        for (int e = 1; e + 1 < poly.Count; e++) halves[k].Faces.AddFace(poly[0], poly[e], poly[e + 1]);
-                    }
-            return halves;
+            return side;
         }
 
-        /// <summary>Where the side changes sign between a and b (false position, a few steps).</summary>
+        /// <summary>A convex polygon as a fan of triangles.</summary>
+        static void Fan(Mesh mesh, List<Point3d> polygon)
+        {
+            if (polygon.Count < 3) return;
+            int first = mesh.Vertices.Count;
+            foreach (var p in polygon) mesh.Vertices.Add(p);
+            for (int k = 1; k + 1 < polygon.Count; k++) mesh.Faces.AddFace(first, first + k, first + k + 1);
+        }
+
+        /// <summary>Where the side changes sign between a and b (false position, a few steps), the same either way round.</summary>
         static Point3d Crossing(Point3d a, double fa, Point3d b, double fb, Func<Point3d, double> side)
         {
+            if (a.X > b.X || a.X == b.X && (a.Y > b.Y || a.Y == b.Y && a.Z > b.Z)) return Crossing(b, fb, a, fa, side);
             for (int step = 0; step < 8; step++)
             {
                 var m = a + (b - a) * (fa / (fa - fb));
                 double fm = side(m);
                 if (Math.Abs(fm) < 1e-6) return m;
-                if (fm >= 0 == fa >= 0) { a = m; fa = fm; }
+                if (fm > 0 == fa > 0) { a = m; fa = fm; }
                 else { b = m; fb = fm; }
             }
             return a + (b - a) * (fa / (fa - fb));

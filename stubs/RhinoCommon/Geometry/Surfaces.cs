@@ -207,6 +207,25 @@ namespace Rhino.Geometry
         }
     }
 
+    public partial class AreaMassProperties
+    {
+        /// <summary>The area and centroid of the surface's sampled triangles.</summary>
+        public static AreaMassProperties Compute(Surface surface)
+        {
+            double area = 0;
+            var first = new Vector3d();
+            foreach (var m in surface.ToBrep().FaceMeshes)
+                foreach (var f in m.Faces)
+                {
+                    Point3d a = m.Vertices[f.A], b = m.Vertices[f.B], c = m.Vertices[f.C];
+                    double t = Vector3d.CrossProduct(b - a, c - a).Length / 2;
+                    area += t;
+                    first += ((Vector3d)a + (Vector3d)b + (Vector3d)c) * (t / 3);
+                }
+            return area <= RhinoMath.ZeroTolerance ? null : new AreaMassProperties { Area = area, Centroid = (Point3d)(first / area) };
+        }
+    }
+
     /// <summary>Clamped uniform B-spline bases and the small linear solve that interpolation needs.</summary>
     internal static class BSpline
     {
