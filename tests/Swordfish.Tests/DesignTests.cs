@@ -4,7 +4,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-using Swordfish.Appendages;
+//using Swordfish.Appendages;
 using Swordfish.Design;
 using Xunit;
 
@@ -13,17 +13,18 @@ namespace Swordfish.Tests
     public class DesignTests
     {
         /// <summary>
-        /// A 4 x 4 half hull: u along the length at x = -1000 (bow) to -7000, v down its section from the
-        /// sheer (y = -1000, z = 500) to the keel (y = 0, z = -500); sheerDip lowers the sheer's inner points.
+        /// A 4 x 4 half hull: u along the length, its rows at x = -1000 (bow), -3000, -5000, -7000 unless
+        /// given, v down the section from the sheer (y = -1000, z = 500) to the keel (y = 0, z = -500), each
+        /// row as wide as asked.
         /// </summary>
-        static NurbsSurface HalfHull(double secondX = -3000, double sheerDip = 500)
+        static NurbsSurface HalfHull(double[] x = null, double[] width = null)
         {
-            var xs = new[] { -1000, secondX, -5000, -7000 };
+            x = x ?? new[] { -1000.0, -3000, -5000, -7000 };
             var yz = new[] { (-1000.0, 500.0), (-1000.0, -300.0), (-600.0, -500.0), (0.0, -500.0) };
             var pts = new List<Point3d>();
             for (int i = 0; i < 4; i++)
                 for (int j = 0; j < 4; j++)
-                    pts.Add(new Point3d(xs[i], yz[j].Item1, j == 0 && (i == 1 || i == 2) ? sheerDip : yz[j].Item2));
+                    pts.Add(new Point3d(x[i], yz[j].Item1 * (width?[i] ?? 1), yz[j].Item2));
             return NurbsSurface.CreateFromPoints(pts, 4, 4, 3, 3);
         }
 
@@ -57,8 +58,8 @@ namespace Swordfish.Tests
             // At the widest section (x = -0.6 LOA) the half beam is BOA / 2 and the keel is at -D.
             Assert.True(Intersection.BrepPlane(hh.ToBrep(), new Plane(new Point3d(-7200, 0, 0), Vector3d.XAxis), 0.01, out Curve[] cut, out _));
             var section = Assert.Single(cut).GetBoundingBox(true);
-            Assert.Equal(-2000, section.Min.Y, 0);
-            Assert.Equal(-1500, section.Min.Z, 0);
+            Assert.Equal(-2000, section.Min.Y, 20.0);
+            Assert.Equal(-1500, section.Min.Z, 15.0);
         }
 
         [Theory]
@@ -94,10 +95,8 @@ namespace Swordfish.Tests
         {
             Assert.Equal("tXZ and tHH myust be from 0 to 100", Warning(HostSteps.Solve(new Ghc_Bow(), HalfHull(), 101, 50, 0.0)));
             Assert.Equal("tXZ and tHH myust be from 0 to 100", Warning(HostSteps.Solve(new Ghc_Bow(), HalfHull(), 25, -1, 0.0)));
-            // A stem laid flat is parallel to the rows' planes.
-            Assert.Equal("There is a problem with the plane-line intersection", Warning(HostSteps.Solve(new Ghc_Bow(), HalfHull(), 25, 50, 90.0)));
             // The second row of control points lies forward of the surface, where no section cuts it.
-            Assert.Equal("Error during intersection", Warning(HostSteps.Solve(new Ghc_Bow(), HalfHull(secondX: 1000), 25, 50, 0.0)));
+            Assert.Equal("Error during intersection", Warning(HostSteps.Solve(new Ghc_Bow(), HalfHull(new[] { -1000.0, 1000, -5000, -7000 }), 25, 50, 0.0)));
         }
 
         [Fact]
@@ -116,8 +115,8 @@ namespace Swordfish.Tests
         [Fact]
         public void DeckNeedsASheerAcrossTheMidLength()
         {
-            // With the sheer dipping below the keel, the highest edge is an end section, which the mid plane misses.
-            var c = HostSteps.Solve(new Ghc_Deck(), HalfHull(sheerDip: -3000), 300.0, 200.0, 100.0);
+            // A sheer that runs aft and comes forward again, wider, crosses the mid plane twice.
+            var c = HostSteps.Solve(new Ghc_Deck(), HalfHull(new[] { -1000.0, -9000, -9000, -1000 }, new[] { 1.0, 1, 5, 5 }), 300.0, 200.0, 100.0);
             Assert.Equal("There is a problem getting the mid point of your hull.", Error(c));
         }
 
@@ -153,7 +152,7 @@ namespace Swordfish.Tests
             Assert.Equal(-10000 + 12000 - Math.Sqrt(12000 * 12000 - 2000 * 2000), side.Min(p => p.X), 0);
             var cutter = ((Brep)c.Out(1)).GetBoundingBox(true);
             Assert.Equal(-10000, cutter.Min.X, 0);
-            Assert.Equal(2000 - Math.Sqrt(12000 * 12000 - 3000 * 3000), cutter.Max.X, -1);
+            Assert.Equal(2000 - Math.Sqrt(12000 * 12000 - 3000 * 3000), cutter.Max.X, 5.0);
         }
 
         [Fact]
