@@ -4,7 +4,9 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-//using Swordfish.Appendages;
+#if LOFT
+using Swordfish.Appendages;
+#endif
 using Swordfish.Design;
 using Xunit;
 
@@ -163,5 +165,62 @@ namespace Swordfish.Tests
             Assert.Equal("Your radius seems too small, try to work with a radius greater than 2100", Warning(c));
             Assert.NotNull(c.Out(0));
         }
+
+#if LOFT
+        // Bulbs on a sphere of radius 500 about the origin, nose at x = 500: 4/3 pi 500³ mm³.
+        static readonly double Sphere = 4.0 / 3 * Math.PI * 500 * 500 * 500;
+
+        /// <summary>Half of a circle of radius r about (x, 0, 0), from its +a side through its +b side.</summary>
+        static Curve Half(double x, double r, Vector3d a, Vector3d b, double angle = Math.PI) =>
+            new Arc(new Plane(new Point3d(x, 0, 0), a, b), r, angle).ToNurbsCurve();
+
+        static Curve Top => Half(0, 500, Vector3d.XAxis, Vector3d.ZAxis);
+        static Curve Side => Half(0, 500, Vector3d.XAxis, Vector3d.YAxis);
+        static Curve Bottom => Half(0, 500, Vector3d.XAxis, -Vector3d.ZAxis);
+
+        /// <summary>Half sections from the top through +Y to the bottom, at the given stations.</summary>
+        static object[] Sections(params double[] xs) => xs.Select(x => (object)Half(x, Math.Sqrt(500 * 500 - x * x), Vector3d.ZAxis, Vector3d.YAxis)).ToArray();
+
+        [Fact]
+        public void BulbFromOneProfileIsItsRevolution()
+        {
+            var c = HostSteps.Solve(new Ghc_Bulb(), Top, null, null, null, 10.0);
+            Assert.True(((Brep)c.Out(1)).IsSolid);
+            // kg: mm³ / 10⁶ = dm³, times 10 kg/dm³.
+            Assert.Equal(Sphere / 1e6 * 10, (double)c.Out(2), Sphere / 1e6 * 10 * 0.01);
+            Assert.Equal(2, c.Outputs[0].Values.Count);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void BulbThroughProfilesAndSectionsIsClosed(bool lower)
+        {
+            // The surface runs between the end sections, capped flat: the sphere's zone |x| <= 400
+            // (without the lower profile the bottom is interpolated between the sides, a little inside).
+            var c = HostSteps.Solve(new Ghc_Bulb(), Top, Side, lower ? Bottom : null, Sections(400, 0, -400), null);
+            Assert.True(((Brep)c.Out(1)).IsSolid);
+            double zone = Math.PI * (2 * 400 * 500 * 500 - 2 * Math.Pow(400, 3) / 3);
+            Assert.Equal(zone / 1e6 * 11.34, (double)c.Out(2), zone / 1e6 * 11.34 * 0.03);
+        }
+
+        [Fact]
+        public void BulbChecksItsProfilesAndSections()
+        {
+            var c = HostSteps.Solve(new Ghc_Bulb(), 1.0, null, null, null, null);
+            Assert.StartsWith("P1 curve is missing", Warning(c));
+            Assert.Equal(new[] { "Case not found. You can build bulbs using P1, P1+P2, P1+P2+P3, P1+P2+sections or P1+P2+P3+sections", "Brep result is open." },
+                c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.StartsWith("Case not found", HostSteps.Solve(new Ghc_Bulb(), Top, null, Bottom, null, null).RuntimeMessages(GH_RuntimeMessageLevel.Error)[0]);
+            // A quarter section ends off the ZX plane, so it and its mirror do not close.
+            var quarter = Half(0, 500, Vector3d.ZAxis, Vector3d.YAxis, Math.PI / 2);
+            Assert.Equal("One of the sections cannot be closed. Be sure to make them start and end on the ZX plane", Error(HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, quarter, null)));
+            Assert.Equal("Sections number must be 2 or greater", Error(HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, Sections(0), null)));
+            Assert.Equal("Sections must be ordered in the correct sequence", Error(HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, Sections(250, -250, 0), null)));
+            // Sections smaller than the profiles do not meet them: no network surface.
+            var small = new[] { 250.0, -250 }.Select(x => (object)Half(x, 100, Vector3d.ZAxis, Vector3d.YAxis)).ToArray();
+            Assert.Equal(new[] { "2 - Error creating NurbsSurface", "Brep result is open." }, HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, small, null).RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+#endif
     }
 }

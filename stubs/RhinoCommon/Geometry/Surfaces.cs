@@ -178,8 +178,8 @@ namespace Rhino.Geometry
         /// <summary>The curve's polyline (along u) turned a full turn about the axis (along v).</summary>
         public static RevSurface Create(Curve revoluteCurve, Line axisOfRevolution)
         {
-            var pts = revoluteCurve.Shape;
-            if (pts.Count < 2 || !axisOfRevolution.IsValid) return null;
+            if (revoluteCurve.Shape.Count < 2 || !axisOfRevolution.IsValid) return null;
+            var pts = new Network.Poly(revoluteCurve.Shape).Thinned(64).P;
             var s = new RevSurface { Samples = new Point3d[pts.Count, Steps + 1] };
             for (int j = 0; j <= Steps; j++)
             {
@@ -314,7 +314,7 @@ namespace Rhino.Geometry
         const int Grid = 41;
 
         /// <summary>A polyline with its length fractions: the curve's parameter as the stand-in sets it.</summary>
-        class Poly
+        internal class Poly
         {
             internal List<Point3d> P;
             internal double[] F;
@@ -336,6 +336,8 @@ namespace Rhino.Geometry
                 return P[i] + (P[i + 1] - P[i]) * f;
             }
             internal Poly Reversed() => new Poly(Enumerable.Reverse(P));
+            /// <summary>At most n + 1 points, evenly by length: finely sampled curves are thinned for speed.</summary>
+            internal Poly Thinned(int n) => P.Count <= n + 1 ? this : new Poly(Enumerable.Range(0, n + 1).Select(k => At((double)k / n)));
             /// <summary>A closed polyline started at parameter t.</summary>
             internal Poly Seam(double t)
             {
@@ -442,20 +444,22 @@ namespace Rhino.Geometry
         /// <summary>Piecewise linear map of the surface parameter to the curve's own, through the crossings.</summary>
         static double Map(List<double> knots, List<double> own, double x)
         {
-            var ks = new List<double> { 0 }.Concat(knots).Concat(new[] { 1.0 }).ToList();
-            var os = new List<double> { 0 }.Concat(own).Concat(new[] { 1.0 }).ToList();
-            for (int i = 0; i + 1 < ks.Count; i++)
-                if (x <= ks[i + 1] || i + 2 == ks.Count)
-                    return ks[i + 1] - ks[i] > 0 ? os[i] + (os[i + 1] - os[i]) * (x - ks[i]) / (ks[i + 1] - ks[i]) : os[i + 1];
-            return x;
+            int i = 0;
+            while (i + 2 < knots.Count && x > knots[i + 1]) i++;
+            double h = knots[i + 1] - knots[i];
+            return h > 0 ? own[i] + (own[i + 1] - own[i]) * (x - knots[i]) / h : own[i];
         }
 
+        /// <summary>
+        /// The surface spans the curves between the outermost curves of the other set (a curve's ends past
+        /// them are left out); across closed curves it goes all round.
+        /// </summary>
         internal static Point3d[,] Gordon(List<List<Point3d>> uCurves, List<List<Point3d>> vCurves, double tolerance, out int error)
         {
             error = 1;
-            var a = uCurves.Where(c => c.Count > 1).Select(c => new Poly(c)).ToList();
-            var b = vCurves.Where(c => c.Count > 1).Select(c => new Poly(c)).ToList();
-            if (a.Count == 0 || b.Count == 0 || a.Count + b.Count < 3) return null;
+            var a = uCurves.Where(c => c.Count > 1).Select(c => new Poly(c).Thinned(128)).ToList();
+            var b = vCurves.Where(c => c.Count > 1).Select(c => new Poly(c).Thinned(128)).ToList();
+            if (a.Count < 2 || b.Count < 2) return null;
             error = 2;
             double gap = Math.Max(tolerance, 1e-3 * new BoundingBox(a.Concat(b).SelectMany(c => c.P)).Diagonal.Length);
             var pa = a.Select(c => new List<double>()).ToList();
@@ -475,34 +479,22 @@ namespace Rhino.Geometry
             pa = aOrder.Select(i => bOrder.Select(j => pa[i][j]).ToList()).ToList();
             pb = bOrder.Select(j => aOrder.Select(i => pb[j][i]).ToList()).ToList();
             var P = a.Select((ai, i) => b.Select((bj, j) => (ai.At(pa[i][j]) + bj.At(pb[j][i])) / 2).ToList()).ToList();
-            var U = Enumerable.Range(0, b.Count).Select(j => pa.Average(r => r[j])).ToList();
-            var V = Enumerable.Range(0, a.Count).Select(i => pb.Average(r => r[i])).ToList();
             if (vPeriodic)
             {
-                a.Add(a[0]); P.Add(P[0].ToList()); pa.Add(pa[0].ToList()); V.Add(1);
+                a.Add(a[0]); P.Add(P[0].ToList()); pa.Add(pa[0].ToList());
                 foreach (var r in pb) r.Add(1);
             }
             if (uPeriodic)
             {
-                b.Add(b[0]); U.Add(1); pb.Add(pb[0].ToList());
+                b.Add(b[0]); pb.Add(pb[0].ToList());
                 foreach (var r in pa) r.Add(1);
                 foreach (var r in P) r.Add(r[0]);
             }
-            else
-            {
-                // Where the u curves all start (or end) at one point, that point closes the surface as a curve of the other set.
-                foreach (int end in new[] { 0, 1 })
-                {
-                    var tip = a[0].At(end);
-                    if (a.Any(c => c.At(end).DistanceTo(tip) > gap) || Math.Abs(U[end == 0 ? 0 : U.Count - 1] - end) < 1e-9) continue;
-                    int at = end == 0 ? 0 : b.Count;
-                    b.Insert(at, new Poly(new[] { tip }));
-                    U.Insert(at, end);
-                    pb.Insert(at, V.ToList());
-                    foreach (var r in pa) r.Insert(at, end);
-                    foreach (var r in P) r.Insert(at, tip);
-                }
-            }
+            var U = Enumerable.Range(0, b.Count).Select(j => pa.Average(r => r[j])).ToList();
+            var V = Enumerable.Range(0, a.Count).Select(i => pb.Average(r => r[i])).ToList();
+            if (U[U.Count - 1] <= U[0] || V[V.Count - 1] <= V[0]) return null;
+            U = U.Select(u => (u - U[0]) / (U[U.Count - 1] - U[0])).ToList();
+            V = V.Select(v => (v - V[0]) / (V[V.Count - 1] - V[0])).ToList();
             var grid = new Point3d[Grid, Grid];
             var au = a.Select((c, i) => Enumerable.Range(0, Grid).Select(k => c.At(Map(U, pa[i], (double)k / (Grid - 1)))).ToArray()).ToArray();
             var bv = b.Select((c, j) => Enumerable.Range(0, Grid).Select(k => c.At(Map(V, pb[j], (double)k / (Grid - 1)))).ToArray()).ToArray();
