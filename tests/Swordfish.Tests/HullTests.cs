@@ -128,9 +128,9 @@ namespace Swordfish.Tests
             var brepHull = (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), NewHull(HullBox())).Out(0);
             AssertBoxHydrostatics((SFHull)Hydrostatic(brepHull, 2).Out(0));
 
-            var mesh = new Mesh();
-            foreach (var face in Mesh.CreateFromBrep(HullBox(), MeshingParameters.QualityRenderMesh)) mesh.Append(face);
-            var meshHull = (SFHull)HostSteps.Solve(new Ghc_NewHullMesh(), mesh).Out(0);
+            // The Brep is meshed where the mesh is asked, as Grasshopper does.
+            var meshHull = (SFHull)HostSteps.Solve(new Ghc_NewHullMesh(), HullBox()).Out(0);
+            Assert.True(meshHull.HullMesh.IsSolid);
             meshHull = (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), meshHull).Out(0);
             AssertBoxHydrostatics((SFHull)Hydrostatic(meshHull, 2).Out(0));
         }

@@ -11,8 +11,11 @@ namespace Rhino.Geometry
     {
         internal static List<List<Point3d>> Cut(IEnumerable<Mesh> faces, Plane plane)
         {
-            var s = new Soup(faces);
-            // A vertex on the plane counts as below it, so that each crossing is found once.
+            // Only the triangles that the plane crosses; a vertex on the plane counts as below it, so that
+            // each crossing is found once.
+            var s = new Soup();
+            foreach (var t in faces.SelectMany(Soup.Triangles))
+                if (t.Any(p => plane.DistanceTo(p) > 0) && t.Any(p => plane.DistanceTo(p) <= 0)) s.Add(t, 0);
             var d = s.V.Select(plane.DistanceTo).ToList();
             var ids = new Dictionary<(int, int), int>();
             var pts = new List<Point3d>();

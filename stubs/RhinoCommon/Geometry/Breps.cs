@@ -50,6 +50,9 @@ namespace Rhino.Geometry
         int Index(Point3d p)
         {
             long x = (long)Math.Floor(p.X / tol), y = (long)Math.Floor(p.Y / tol), z = (long)Math.Floor(p.Z / tol);
+            if (cells.TryGetValue((x, y, z), out var own))
+                foreach (int i in own)
+                    if (V[i].DistanceTo(p) <= tol) return i;
             for (long dx = -1; dx <= 1; dx++)
                 for (long dy = -1; dy <= 1; dy++)
                     for (long dz = -1; dz <= 1; dz++)
@@ -277,12 +280,8 @@ namespace Rhino.Geometry
 
         public double GetArea() => Welded().Area;
 
-        /// <summary>The enclosed volume; 0 for an open Brep.</summary>
-        public double GetVolume()
-        {
-            var w = Welded();
-            return w.IsSolid ? w.Orient().Moments().Volume : 0;
-        }
+        /// <summary>The enclosed volume (meant for a closed Brep, as in Rhino).</summary>
+        public double GetVolume() => Welded().Orient().Moments().Volume;
 
         /// <summary>Caps each closed loop of naked edges that is planar within the tolerance; null when none is.</summary>
         public Brep CapPlanarHoles(double tolerance)

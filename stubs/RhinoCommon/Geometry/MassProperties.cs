@@ -61,11 +61,11 @@ namespace Rhino.Geometry
         public double Volume { get; private set; }
         public Point3d Centroid { get; private set; }
 
-        /// <summary>The solid a closed Brep bounds; null when it is open.</summary>
+        /// <summary>The solid a closed Brep bounds (an open one gives what its triangles give); null when it has none.</summary>
         public static VolumeMassProperties Compute(Brep brep)
         {
             var w = brep.Welded();
-            if (!w.IsSolid) return null;
+            if (w.T.Count == 0) return null;
             var (volume, centroid) = w.Orient().Moments();
             return new VolumeMassProperties { Volume = volume, Centroid = centroid };
         }
