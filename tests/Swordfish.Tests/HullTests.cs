@@ -86,6 +86,11 @@ namespace Swordfish.Tests
             c = HostSteps.Solve(new Ghc_NewHullMesh(), mesh);
             Assert.NotNull(c.Out(0));
             Assert.Equal("The mesh is open. This may create issues.", c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+
+            mesh.Translate(20000, 0, 0);
+            c = HostSteps.Solve(new Ghc_NewHullMesh(), mesh);
+            Assert.Null(c.Out(0));
+            Assert.StartsWith("Your hull seems not to be correctly positioned.", c.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
         }
 
         [Fact]
@@ -190,7 +195,7 @@ namespace Swordfish.Tests
         }
 
         [Fact]
-        public void NewAppCutsAnAppendageThroughTheWaterline()
+        public void NewAppCutsAnAppendageThroughTheWaterlineAndLeavesOneOutOfIt()
         {
             var app = NewApp(Rudder());
             Assert.Equal(1, app.IsImmersed);
@@ -199,6 +204,10 @@ namespace Swordfish.Tests
             Assert.Equal(-10350, app.CoB.X, 6);
             Assert.Equal(-500, app.CoB.Z, 6);
             Assert.Equal(300 * 50, app.WPA, 6);
+
+            var c = HostSteps.Solve(new Ghc_NewApp(), Box(-6000, -50, 0, -5000, 50, 1000));
+            Assert.Equal(0, ((SFApp)c.Out(0)).Vol);
+            Assert.Equal("IsSubmerged = Fully out of water", c.Outputs[1].Values[1]);
         }
 
         [Fact]
