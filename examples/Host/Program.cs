@@ -26,6 +26,10 @@ static class Program
         Console.WriteLine();
         Show(Run("SF_UnitsSettings", "mm", null, null, "rad"));
         Show(Run("SF_SetLoad", new Point3d(-5000, 0, 200), 9000.0));
+        // A NACA 0010 profile from the library, then dimensioned to a 1000 mm chord with a 3 mm trailing gap.
+        var naca = Run("SF_NacaLib", 0);
+        Show(naca);
+        Show(Run("SF_NACADim", naca.Outputs[0].Values.FirstOrDefault(), 1000.0, 3.0));
         return 0;
     }
 
@@ -48,7 +52,8 @@ static class Program
             foreach (var m in c.RuntimeMessages(level)) Console.WriteLine($"  {level}: {m}");
     }
 
-    /// <summary>A plugin object is shown by its fields, as a panel would list them.</summary>
-    static string Describe(object v) => v == null || v.GetType().Namespace != "Swordfish" ? $"{v}"
-        : v.GetType().Name + " { " + string.Join(", ", v.GetType().GetFields().Select(f => $"{f.Name} = {f.GetValue(v)}")) + " }";
+    /// <summary>A plugin object is shown by its fields, as a panel would list them; a curve by its length and box.</summary>
+    static string Describe(object v) => v is Curve crv ? $"{(crv.IsClosed ? "closed" : "open")} curve {crv.GetLength():0.###} long in {crv.GetBoundingBox(true)}"
+        : v == null || v.GetType().Namespace != "Swordfish" ? $"{v}"
+        : v.GetType().Name + " { " + string.Join(", ", v.GetType().GetFields().Select(f => $"{f.Name} = {Describe(f.GetValue(v))}")) + " }";
 }
