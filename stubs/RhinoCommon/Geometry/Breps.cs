@@ -220,11 +220,9 @@ namespace Rhino.Geometry
             foreach (var g in Enumerable.Range(0, T.Count).GroupBy(i => Face[i]).OrderBy(g => g.Key))
             {
                 var m = new Mesh();
-                foreach (int i in g)
-                {
-                    foreach (var p in Points(i)) m.Vertices.Add(p);
-                    m.Faces.AddFace(m.Vertices.Count - 3, m.Vertices.Count - 2, m.Vertices.Count - 1);
-                }
+                var local = new Dictionary<int, int>();
+                int At(int v) => local.TryGetValue(v, out int i) ? i : local[v] = m.Vertices.Add(V[v]);
+                foreach (int i in g) m.Faces.AddFace(At(T[i][0]), At(T[i][1]), At(T[i][2]));
                 brep.FaceMeshes.Add(m);
             }
             if (extraFaces != null) brep.FaceMeshes.AddRange(extraFaces.Where(m => m.Faces.Count > 0));
