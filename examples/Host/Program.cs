@@ -30,6 +30,19 @@ static class Program
         var naca = Run("SF_NacaLib", 0);
         Show(naca);
         Show(Run("SF_NACADim", naca.Outputs[0].Values.FirstOrDefault(), 1000.0, 3.0));
+
+        // A box hull 10 m x 2 m x 1 m, bow at x = 0, aft along -X, half of it under the water (Z = 0),
+        // as a user would reference one from Rhino; then its hydro sections every 250 mm and its hydrostatics.
+        var box = new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep();
+        var hull = Run("SF_NewSFHull", box, "Box hull");
+        var sections = Run("SF_AddHydroSecs", hull.Outputs[0].Values.FirstOrDefault(), 250.0);
+        var hydro = Run("SF_Hydrostatic", sections.Outputs[0].Values.FirstOrDefault(), 1025.0, null, 2);
+        foreach (var c in new[] { hull, sections, hydro })
+            foreach (var m in c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))
+                Console.WriteLine($"{c.NickName}: {m}");
+        Console.WriteLine($"{hull.NickName} -> {sections.NickName} ({sections.Outputs[1].Values.Count} sections) -> {hydro.NickName}, mode 2:");
+        foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
+            Console.WriteLine("  " + line);
         return 0;
     }
 

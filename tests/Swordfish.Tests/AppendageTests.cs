@@ -138,5 +138,97 @@ namespace Swordfish.Tests
             Assert.Equal(250, profile.GetBoundingBox(true).Max.X, 6);
             Assert.True(Distance(profile, new Point3d(250, 0.5, 0)) < 1e-9);
         }
+
+        // A keel 1000 deep: the leading edge, drawn upwards, swept back 100; the trailing edge forward 100, so the
+        // chord is 400 at the top, 300 halfway down and 200 at the bottom.
+        static Curve Le() => new Line(new Point3d(100, 0, -1000), new Point3d(0, 0, 0)).ToNurbsCurve();
+        static Curve Te() => new Line(new Point3d(400, 0, 0), new Point3d(300, 0, -1000)).ToNurbsCurve();
+
+        /// <summary>Each profile runs from its leading edge point to its trailing edge point, opened by the gap there.</summary>
+        static void AssertProfiles(GH_Component c, double gap, params Point3d[] leTe)
+        {
+            Assert.Empty(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            var profiles = c.Outputs[1].Values.Cast<Curve>().ToList();
+            Assert.Equal(leTe.Length / 2, profiles.Count);
+            for (int i = 0; i < profiles.Count; i++)
+            {
+                Point3d le = leTe[2 * i], te = leTe[2 * i + 1];
+                Assert.True(profiles[i].IsClosed);
+                Assert.True(Distance(profiles[i], le) < 1e-6);
+                Assert.True(Distance(profiles[i], te + new Vector3d(0, gap / 2, 0)) < 1e-6);
+                Assert.True(Distance(profiles[i], te - new Vector3d(0, gap / 2, 0)) < 1e-6);
+                // The thickest point of the 0010 table, 5% of the chord, stays within its first 70%.
+                Assert.Equal(0.1, profiles[i].GetBoundingBox(true).Diagonal.Y / le.DistanceTo(te), 2);
+            }
+        }
+
+        [Fact]
+        public void FoilBasicSpansItsEdgesWithTheProfileScaledToTheChords()
+        {
+            var c = HostSteps.Solve(new Ghc_FoilCreatorBasic(), Naca0010(), Le(), Te());
+            // Top, middle and bottom sections, each at the leading edge and across to the trailing edge; gap 1.
+            AssertProfiles(c, 1, new Point3d(0, 0, 0), new Point3d(400, 0, 0), new Point3d(50, 0, -500), new Point3d(350, 0, -500),
+                new Point3d(100, 0, -1000), new Point3d(300, 0, -1000));
+            var edges = c.Outputs[0].Values.Cast<Curve>().ToList();
+            Assert.Equal(new Point3d(0, 0, 0), edges[0].PointAtStart);
+            Assert.Equal(new Point3d(100, 0, -1000), edges[0].PointAtEnd);
+            Assert.Equal(0, edges[1].PointAtEnd.DistanceTo(new Point3d(300, 0, -1000)), 9);
+            var box = ((Brep)c.Out(2)).GetBoundingBox(true);
+            Assert.Equal(new[] { 0.0, -1000, 400, 0 }, new[] { box.Min.X, box.Min.Z, box.Max.X, box.Max.Z }.Select(x => System.Math.Round(x, 3)));
+            Assert.Equal(-box.Min.Y, box.Max.Y, 6);
+        }
+
+        [Fact]
+        public void FoilBasicProjectsEdgesOffTheXZPlane()
+        {
+            var le = Le();
+            var te = Te();
+            le.Translate(0, 30, 0);
+            te.Translate(0, 30, 0);
+            var c = HostSteps.Solve(new Ghc_FoilCreatorBasic(), Naca0010(), le, te);
+            Assert.Equal(new[] { "Leading edge curve is not planar. It will be projected onto the XZ plane", "Trailing edge curve is not planar. It will be projected onto the XZ plane" },
+                c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            Assert.Equal(0, ((Curve)c.Out(0)).PointAtEnd.DistanceTo(new Point3d(100, 0, -1000)), 9);
+            var box = ((Brep)c.Out(2)).GetBoundingBox(true);
+            Assert.Equal(-box.Min.Y, box.Max.Y, 6);
+        }
+
+        [Fact]
+        public void FoilAdvPlacesEachProfileAtItsPositionAlongTheEdges()
+        {
+            var n = Naca0010();
+            var c = HostSteps.Solve(new Ghc_FoilCreatorAdv(), new object[] { n, n }, new object[] { 0.25, 1.0 }, null, Le(), Te());
+            // Positions go along the straight edges from their top ends; the default gap is 2.5.
+            AssertProfiles(c, 2.5, new Point3d(25, 0, -250), new Point3d(375, 0, -250), new Point3d(100, 0, -1000), new Point3d(300, 0, -1000));
+            var box = ((Brep)c.Out(2)).GetBoundingBox(true);
+            Assert.Equal(new[] { 25.0, -1000, 375, -250 }, new[] { box.Min.X, box.Min.Z, box.Max.X, box.Max.Z }.Select(x => System.Math.Round(x, 3)));
+        }
+
+        [Fact]
+        public void FoilFreeCutsItsProfilesSquareToTheLeadingEdge()
+        {
+            var n = Naca0010();
+            var c = HostSteps.Solve(new Ghc_FoilCreatorFree(), new object[] { n, n }, new object[] { 0.0, 1.0 }, 2.0, Le(), Te());
+            // The plane square to the leading edge (-100, 0, 1000) at its start meets the trailing edge at
+            // s = 9700 / 9900 along it; at its end, the trailing edge extended above its top, at s = -400 / 9900.
+            Point3d TeAt(double s) => new Point3d(400 - 100 * s, 0, -1000 * s);
+            AssertProfiles(c, 2, new Point3d(100, 0, -1000), TeAt(9700.0 / 9900), Point3d.Origin, TeAt(-400.0 / 9900));
+            var edges = c.Outputs[0].Values.Cast<Curve>().ToList();
+            Assert.Equal(0, edges[1].PointAtStart.DistanceTo(TeAt(-400.0 / 9900)), 6);
+            Assert.Equal(0, edges[1].PointAtEnd.DistanceTo(TeAt(9700.0 / 9900)), 6);
+            Assert.Equal(-1000, ((Brep)c.Out(2)).GetBoundingBox(true).Min.Z, 6);
+        }
+
+        [Fact]
+        public void FoilAdvAndFreeRefuseProfilesAndPositionsOfOtherNumbers()
+        {
+            var n = Naca0010();
+            foreach (var c in new GH_Component[] { new Ghc_FoilCreatorAdv(), new Ghc_FoilCreatorFree() })
+            {
+                HostSteps.Solve(c, new object[] { n, n }, new object[] { 0.0, 0.5, 1.0 }, 1.0, Le(), Te());
+                Assert.Equal(new[] { "Naca profiles and positions must be equal number" }, c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+                Assert.Null(c.Out(2));
+            }
+        }
     }
 }
