@@ -4,9 +4,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-#if LOFT
 using Swordfish.Appendages;
-#endif
 using Swordfish.Design;
 using Xunit;
 
@@ -166,7 +164,6 @@ namespace Swordfish.Tests
             Assert.NotNull(c.Out(0));
         }
 
-#if LOFT
         // Bulbs on a sphere of radius 500 about the origin, nose at x = 500: 4/3 pi 500³ mm³.
         static readonly double Sphere = 4.0 / 3 * Math.PI * 500 * 500 * 500;
 
@@ -221,6 +218,5 @@ namespace Swordfish.Tests
             var small = new[] { 250.0, -250 }.Select(x => (object)Half(x, 100, Vector3d.ZAxis, Vector3d.YAxis)).ToArray();
             Assert.Equal(new[] { "2 - Error creating NurbsSurface", "Brep result is open." }, HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, small, null).RuntimeMessages(GH_RuntimeMessageLevel.Error));
         }
-#endif
     }
 }
