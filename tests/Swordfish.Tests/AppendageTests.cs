@@ -173,9 +173,14 @@ namespace Swordfish.Tests
             Assert.Equal(new Point3d(0, 0, 0), edges[0].PointAtStart);
             Assert.Equal(new Point3d(100, 0, -1000), edges[0].PointAtEnd);
             Assert.Equal(0, edges[1].PointAtEnd.DistanceTo(new Point3d(300, 0, -1000)), 9);
-            var box = ((Brep)c.Out(2)).GetBoundingBox(true);
+            var foil = (Brep)c.Out(2);
+            var box = foil.GetBoundingBox(true);
             Assert.Equal(new[] { 0.0, -1000, 400, 0 }, new[] { box.Min.X, box.Min.Z, box.Max.X, box.Max.Z }.Select(x => System.Math.Round(x, 3)));
             Assert.Equal(-box.Min.Y, box.Max.Y, 6);
+            // Sections alike, their chord going linearly from 400 to 200 over 1000: the volume is the top section's
+            // area times 1000 (400^2 + 400 x 200 + 200^2) / 3 / 400^2.
+            var top = AreaMassProperties.Compute((Curve)c.Outputs[1].Values[0]).Area;
+            Assert.InRange(foil.GetVolume() / (top * 1000 * 280000 / 3 / 160000), 0.995, 1.005);
         }
 
         [Fact]
