@@ -10,12 +10,9 @@ namespace Rhino.Geometry.Intersect
     public partial class IntersectionEvent
     {
         public Point3d PointA { get; internal set; }
-        public Point3d PointA2 { get; internal set; }
-        public Point3d PointB { get; internal set; }
-        public Point3d PointB2 { get; internal set; }
         public double ParameterA { get; internal set; }
         public double ParameterB { get; internal set; }
-        public bool IsOverlap { get; internal set; }
+        internal bool IsOverlap;
         public bool IsPoint => !IsOverlap;
     }
 
@@ -49,14 +46,14 @@ namespace Rhino.Geometry.Intersect
                 {
                     int j = i;
                     while (j + 1 < pts.Count && Math.Abs(d[j + 1]) <= on) j++;
-                    events.Add(new IntersectionEvent { PointA = pts[i], PointA2 = pts[j], PointB = pts[i], PointB2 = pts[j], ParameterA = T(c[i]), IsOverlap = c[j] - c[i] > tolerance });
+                    events.Add(new IntersectionEvent { PointA = pts[i], ParameterA = T(c[i]), IsOverlap = c[j] - c[i] > tolerance });
                     i = j;
                 }
                 else if (i + 1 < pts.Count && Math.Abs(d[i + 1]) > on && (d[i] > 0) != (d[i + 1] > 0))
                 {
                     double f = d[i] / (d[i] - d[i + 1]);
                     var p = pts[i] + (pts[i + 1] - pts[i]) * f;
-                    events.Add(new IntersectionEvent { PointA = p, PointA2 = p, PointB = p, PointB2 = p, ParameterA = T(c[i] + f * (c[i + 1] - c[i])) });
+                    events.Add(new IntersectionEvent { PointA = p, ParameterA = T(c[i] + f * (c[i + 1] - c[i])) });
                 }
             }
             // On a closed curve a run through the seam is found at both ends: keep it once.
@@ -80,7 +77,7 @@ namespace Rhino.Geometry.Intersect
                     double sa = ca[i] + pa.DistanceTo(a[i]), sb = cb[j] + pb.DistanceTo(b[j]);
                     events.Add(new IntersectionEvent
                     {
-                        PointA = pa, PointA2 = pa, PointB = pb, PointB2 = pb,
+                        PointA = pa,
                         ParameterA = ca[ca.Length - 1] > 0 ? sa / ca[ca.Length - 1] : 0,
                         ParameterB = cb[cb.Length - 1] > 0 ? sb / cb[cb.Length - 1] : 0,
                     });

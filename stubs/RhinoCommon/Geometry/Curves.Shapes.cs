@@ -41,11 +41,8 @@ namespace Rhino.Geometry
             if (Angle <= 0) Angle += 2 * Math.PI;
         }
 
-        public bool IsValid => Radius > 0 && Angle > 0 && Plane.IsValid;
-        public Point3d Center => Plane.Origin;
-        public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
-        public Point3d StartPoint => PointAt(0);
-        public Point3d EndPoint => PointAt(Angle);
+        bool IsValid => Radius > 0 && Angle > 0 && Plane.IsValid;
+        Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
 
         /// <summary>The arc sampled every quarter degree (at least 8 segments), as a degree-1 NurbsCurve.</summary>
         public NurbsCurve ToNurbsCurve()
@@ -72,7 +69,7 @@ namespace Rhino.Geometry
             Y = new Interval(y0, y1);
         }
 
-        public Point3d Corner(int index) => Plane.PointAt(index == 0 || index == 3 ? X.T0 : X.T1, index < 2 ? Y.T0 : Y.T1);
+        Point3d Corner(int index) => Plane.PointAt(index == 0 || index == 3 ? X.T0 : X.T1, index < 2 ? Y.T0 : Y.T1);
 
         public bool Transform(Transform xform)
         {

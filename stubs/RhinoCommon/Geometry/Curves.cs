@@ -351,6 +351,6 @@ namespace Rhino.Geometry
 
     public partial class LineCurve
     {
-        public LineCurve(Point3d from, Point3d to) { Shape.Add(from); Shape.Add(to); }
+        internal LineCurve(Point3d from, Point3d to) { Shape.Add(from); Shape.Add(to); }
     }
 }
