@@ -191,6 +191,21 @@ namespace Swordfish.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
+        public void BulbLoftedThroughProfilesIsClosed(bool lower)
+        {
+            // Top, side, bottom (given, or the top mirrored) and the side mirrored, lofted round: a body inside
+            // the sphere through its four meridians, weighing its volume times the density.
+            var c = HostSteps.Solve(new Ghc_Bulb(), Top, Side, lower ? Bottom : null, null, 7.85);
+            var bulb = (Brep)c.Out(1);
+            Assert.True(bulb.IsSolid);
+            Assert.InRange(bulb.GetVolume(), 0.8 * Sphere, Sphere);
+            Assert.Equal(bulb.GetVolume() / 1e6 * 7.85, (double)c.Out(2), 1e-9);
+            Assert.Equal(2, c.Outputs[0].Values.Count);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
         public void BulbThroughProfilesAndSectionsIsClosed(bool lower)
         {
             // The surface runs between the end sections, capped flat: the sphere's zone |x| <= 400
