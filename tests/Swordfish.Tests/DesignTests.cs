@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Swordfish.Appendages;
 using Swordfish.Design;
+using Swordfish.Hydrostatic;
 using Xunit;
 
 namespace Swordfish.Tests
@@ -60,6 +61,14 @@ namespace Swordfish.Tests
             var section = Assert.Single(cut).GetBoundingBox(true);
             Assert.Equal(-2000, section.Min.Y, 20.0);
             Assert.Equal(-1500, section.Min.Z, 15.0);
+            // Closed on its mirror, its body under Z = 0 fills a canoe body's share of its waterline box,
+            // which lies within the hull's length, beam and (interpolated keel) draft.
+            var hull = (SFHull)HostSteps.Solve(new Ghc_CloseHull(), hh).Out(1);
+            var h = (SFHull)HostSteps.Solve(new Ghc_Hydrostatic(), hull, 1025.0, null, 0).Out(0);
+            Assert.InRange(h.Vol / (h.LWL * h.BWL * h.T), 0.3, 0.5);
+            Assert.InRange(h.LWL, 0.9 * 11880, 11880);
+            Assert.InRange(h.BWL, 0.9 * 4000, 4000);
+            Assert.InRange(h.T, 1500, 1650);
         }
 
         [Theory]
