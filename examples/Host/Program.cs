@@ -31,11 +31,14 @@ static class Program
         Show(naca);
         Show(Run("SF_NACADim", naca.Outputs[0].Values.FirstOrDefault(), 1000.0, 3.0));
 
-        // A box hull 10 m x 2 m x 1 m, bow at x = 0, aft along -X, half of it under the water (Z = 0),
-        // as a user would reference one from Rhino; then its hydro sections every 250 mm and its hydrostatics.
-        var box = new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep();
-        var hull = Run("SF_NewSFHull", box, "Box hull");
-        var sections = Run("SF_AddHydroSecs", hull.Outputs[0].Values.FirstOrDefault(), 250.0);
+        // A sailing yacht's half hull designed by the plugin (12 m long, 4 m beam, 1.5 m draft, 1.2 m
+        // freeboard, bow raked 15 degrees), closed on its mirror into a hull; then its hydro sections every
+        // 250 mm and its hydrostatics.
+        var half = Run("SF_SailingHull", 12000.0, 4000.0, 0.6, 1500.0, 0.8, -200.0, 300.0, 0.3, 1200.0, 15.0);
+        Show(half);
+        Console.WriteLine($"  its box: {((Surface)half.Outputs[0].Values[0]).GetBoundingBox(true)}");
+        var hull = Run("SF_CloseHull", half.Outputs[0].Values.FirstOrDefault(), "Yacht");
+        var sections = Run("SF_AddHydroSecs", hull.Outputs[1].Values.FirstOrDefault(), 250.0);
         var hydro = Run("SF_Hydrostatic", sections.Outputs[0].Values.FirstOrDefault(), 1025.0, null, 2);
         foreach (var c in new[] { hull, sections, hydro })
             foreach (var m in c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))
