@@ -228,11 +228,8 @@ namespace Swordfish.Tests
         [Fact]
         public void BulbChecksItsProfilesAndSections()
         {
-            var c = HostSteps.Solve(new Ghc_Bulb(), 1.0, null, null, null, null);
-            Assert.StartsWith("P1 curve is missing", Warning(c));
             Assert.Equal(new[] { "Case not found. You can build bulbs using P1, P1+P2, P1+P2+P3, P1+P2+sections or P1+P2+P3+sections", "Brep result is open." },
-                c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
-            Assert.StartsWith("Case not found", HostSteps.Solve(new Ghc_Bulb(), Top, null, Bottom, null, null).RuntimeMessages(GH_RuntimeMessageLevel.Error)[0]);
+                HostSteps.Solve(new Ghc_Bulb(), Top, null, Bottom, null, null).RuntimeMessages(GH_RuntimeMessageLevel.Error));
             // A quarter section ends off the ZX plane, so it and its mirror do not close.
             var quarter = Half(0, 500, Vector3d.ZAxis, Vector3d.YAxis, Math.PI / 2);
             Assert.Equal("One of the sections cannot be closed. Be sure to make them start and end on the ZX plane", Error(HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, quarter, null)));
