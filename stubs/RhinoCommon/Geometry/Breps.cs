@@ -50,6 +50,9 @@ namespace Rhino.Geometry
         int Index(Point3d p)
         {
             long x = (long)Math.Floor(p.X / tol), y = (long)Math.Floor(p.Y / tol), z = (long)Math.Floor(p.Z / tol);
+            if (cells.TryGetValue((x, y, z), out var own))
+                foreach (int i in own)
+                    if (V[i].DistanceTo(p) <= tol) return i;
             for (long dx = -1; dx <= 1; dx++)
                 for (long dy = -1; dy <= 1; dy++)
                     for (long dz = -1; dz <= 1; dz++)
@@ -217,11 +220,9 @@ namespace Rhino.Geometry
             foreach (var g in Enumerable.Range(0, T.Count).GroupBy(i => Face[i]).OrderBy(g => g.Key))
             {
                 var m = new Mesh();
-                foreach (int i in g)
-                {
-                    foreach (var p in Points(i)) m.Vertices.Add(p);
-                    m.Faces.AddFace(m.Vertices.Count - 3, m.Vertices.Count - 2, m.Vertices.Count - 1);
-                }
+                var local = new Dictionary<int, int>();
+                int At(int v) => local.TryGetValue(v, out int i) ? i : local[v] = m.Vertices.Add(V[v]);
+                foreach (int i in g) m.Faces.AddFace(At(T[i][0]), At(T[i][1]), At(T[i][2]));
                 brep.FaceMeshes.Add(m);
             }
             if (extraFaces != null) brep.FaceMeshes.AddRange(extraFaces.Where(m => m.Faces.Count > 0));
@@ -277,12 +278,8 @@ namespace Rhino.Geometry
 
         public double GetArea() => Welded().Area;
 
-        /// <summary>The enclosed volume; 0 for an open Brep.</summary>
-        public double GetVolume()
-        {
-            var w = Welded();
-            return w.IsSolid ? w.Orient().Moments().Volume : 0;
-        }
+        /// <summary>The enclosed volume (meant for a closed Brep, as in Rhino).</summary>
+        public double GetVolume() => Welded().Orient().Moments().Volume;
 
         /// <summary>Caps each closed loop of naked edges that is planar within the tolerance; null when none is.</summary>
         public Brep CapPlanarHoles(double tolerance)
