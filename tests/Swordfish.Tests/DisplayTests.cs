@@ -60,12 +60,12 @@ namespace Swordfish.Tests
         [Fact]
         public void AnglesAtASectionCurve()
         {
-            var c = HostSteps.Solve(new Ghc_AnglesCrv(), VHull(), new LineCurve(new Point3d(-2000, 0, -400), new Point3d(-2000, -750, 600)));
+            var c = HostSteps.Solve(new Ghc_AnglesCrv(), VHull(), new Line(new Point3d(-2000, 0, -400), new Point3d(-2000, -750, 600)).ToNurbsCurve());
             AssertHullAngles(c);
             // The waterline and the section are drawn too; the section crosses the waterline at y = -300.
             var drawn = Shown(c).OfType<Curve>().ToArray();
             Assert.Equal(2, drawn.Length);
-            Assert.Equal(new Point3d(-2000, -300, 0).DistanceTo(Shown(c).OfType<Line>().First().From), 0, 6);
+            Near(new[] { new Point3d(-2000, -300, 0) }, new[] { Shown(c).OfType<Line>().First().From });
         }
 
         [Fact]
@@ -75,7 +75,7 @@ namespace Swordfish.Tests
             var c = HostSteps.Solve(new Ghc_AnglesPos(), VHull(), 0.25);
             AssertHullAngles(c);
             Assert.Empty(Shown(c).OfType<Curve>());
-            Assert.Equal(new Point3d(-1000, -225, 0).DistanceTo(Shown(c).OfType<Line>().First().From), 0, 6);
+            Near(new[] { new Point3d(-1000, -225, 0) }, new[] { Shown(c).OfType<Line>().First().From });
         }
 
         [Fact]
@@ -95,13 +95,13 @@ namespace Swordfish.Tests
         [Fact]
         public void AnglesNeedOneWaterlineOneSectionAndOneCrossing()
         {
-            var section = new LineCurve(new Point3d(-3000, 0, 0), new Point3d(-3000, -500, 600));
+            var section = new Line(new Point3d(-3000, 0, 0), new Point3d(-3000, -500, 600)).ToNurbsCurve();
             // Above the water there is no waterline; ahead of the bow no section; where the keel
             // (rising to Z = 200 aft) is out of the water the section does not reach the waterline.
             var cases = new (GH_Component Crv, GH_Component Pos, string Message)[]
             {
                 (HostSteps.Solve(new Ghc_AnglesCrv(), VHull(lift: 1000), section), HostSteps.Solve(new Ghc_AnglesPos(), VHull(lift: 1000), 0.5), "This component can run with a single dwl curve."),
-                (HostSteps.Solve(new Ghc_AnglesCrv(), VHull(), new LineCurve(new Point3d(1000, 0, 0), new Point3d(1000, -500, 0))), HostSteps.Solve(new Ghc_AnglesPos(), VHull(), 3.0), "This component can run with a single section curve."),
+                (HostSteps.Solve(new Ghc_AnglesCrv(), VHull(), new Line(new Point3d(1000, 0, 0), new Point3d(1000, -500, 0)).ToNurbsCurve()), HostSteps.Solve(new Ghc_AnglesPos(), VHull(), 3.0), "This component can run with a single section curve."),
                 (HostSteps.Solve(new Ghc_AnglesCrv(), VHull(keelZ: 200), section), HostSteps.Solve(new Ghc_AnglesPos(), VHull(keelZ: 200), 1.5), "This component can run with a single intersection section-curve."),
             };
             foreach (var (crv, pos, message) in cases)
