@@ -1,0 +1,183 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+using Swordfish.Design;
+using Swordfish.Hydrostatic;
+using Swordfish.Util;
+using Xunit;
+
+namespace Swordfish.Tests
+{
+    /// <summary>
+    /// Balance and stability of a box hull 10000 x 2000 x 1000 mm, bow at x = 0, aft along -X, keel at
+    /// Z = -500. A load of 8200 kg (8e9 mm3 at 1025) floats it at T = 400: KB = 200, BM = B^2 / (12 T) =
+    /// 833.33; with the CG 300 above the keel GM = 733.33, and a box heeled by phi while its deck edge and
+    /// bilge stay out of and under the water has GZ = sin(phi) (GM + BM / 2 tan^2(phi)) exactly.
+    /// </summary>
+    public class StabilityTests
+    {
+        const double KG = 300, T = 400, BM = 2000.0 * 2000 / (12 * T), GM = T / 2 + BM - KG;
+
+        static double HandGZ(int degrees)
+        {
+            double phi = degrees * Math.PI / 180;
+            return Math.Sin(phi) * (GM + BM / 2 * Math.Tan(phi) * Math.Tan(phi));
+        }
+
+        static SFHull NewHull() => (SFHull)HostSteps.Solve(new Ghc_NewHull(), new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep()).Out(0);
+
+        static SFHull WithSections() => (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), NewHull(), 500.0).Out(0);
+
+        static SFLoadCase Load(double x, double kg) => (SFLoadCase)HostSteps.Solve(new Ghc_SetLoadCase(), new Point3d(x, 0, KG - 500), kg).Out(0);
+
+        /// <summary>SF_Stability with the defaults for density and tolerances.</summary>
+        static Stability Stability(SFHull hull, SFLoadCase load, int start, int target, string iMax, int mode, bool run) =>
+            HostSteps.Solve(new Stability(), hull, load, null, null, null, start, target, iMax, mode, run);
+
+        [Fact]
+        public void BalanceSinksAndTrimsTheHullUntilItFloatsWithTheLoad()
+        {
+            // 12300 kg is 1.2e10 mm3: a mean draft of 600 where the hull starts at 500. With the CG 200
+            // forward of the mid-length the bow goes down until CB is under CG: the trapezoid's centroid
+            // moves by L^2 tan(theta) / (12 T), less (KB' - KG) tan(theta) since CB and CG are at other
+            // heights, KB' = T/2 (1 + L^2 tan^2(theta) / (12 T^2)).
+            var c = HostSteps.Solve(new Ghc_Balance(), NewHull(), Load(-4800, 12300), null, null, null, null, 0, true);
+            var h = (SFHull)c.Out(1);
+            double tan = 0.0144;
+            for (int k = 0; k < 5; k++)
+                tan = 200 / (1e8 / 7200 - KG + 300 * (1 + 1e8 * tan * tan / (12 * 600 * 600)));
+            double theta = Math.Atan(tan);
+            Assert.Equal(1.2e10, h.Vol, 1.2e10 * 1e-4);
+            Assert.Equal(-theta * 180 / Math.PI, h.Trim, 0.005);
+            // The draft at the bow: 600 + 5000 tan(theta) across the hull, measured upright.
+            Assert.Equal(600 * Math.Cos(theta) + 5000 * Math.Sin(theta), h.T, 0.5);
+            Assert.True(h.IsInBalance);
+            var cg = (Point3d)c.Out(3);
+            var cb = (Point3d)c.Out(4);
+            Assert.InRange(new Line(cb, Vector3d.ZAxis).DistanceTo(cg, false), 0, 1e-4 * 10000);
+            Assert.Equal(((Plane)c.Out(2)).XAxis, h.FoR.XAxis);
+            var report = c.Outputs[0].Values.Cast<string>().ToList();
+            Assert.Contains("Target volume = 12000000000 mm3 = 12300 kg", report);
+            Assert.Contains("Result: Success", report);
+        }
+
+        [Fact]
+        public void BalanceRefusesWhatTheRoutineCannotRun()
+        {
+            var off = HostSteps.Solve(new Ghc_Balance(), NewHull(), Load(-5000, 8200), null, null, null, null, 0, false);
+            Assert.Equal("\"Set 'run' toggle to True", off.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            Assert.Empty(off.Outputs[0].Values);
+
+            var noIt = HostSteps.Solve(new Ghc_Balance(), NewHull(), Load(-5000, 8200), null, null, null, "none", 0, true);
+            Assert.Equal("iMax must be greater than 0", noIt.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+
+            foreach (var (mode, text) in new[] { (1, "*** ERROR *** : Mode = 1 is under development."), (2, "*** ERROR *** : You can not run this component with mode = 2") })
+            {
+                var c = HostSteps.Solve(new Ghc_Balance(), NewHull(), Load(-5000, 8200), null, null, null, null, mode, true);
+                Assert.StartsWith(text, c.Outputs[0].Values.Cast<string>().Single());
+                Assert.Null(c.Out(1));
+                Assert.Equal("Somethig went wrong during the balancing routine.", c.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            }
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(2)]
+        public void StabilityGivesTheRightingArmAtEachDegree(int mode)
+        {
+            var c = Stability(WithSections(), Load(-5000, 8200), 0, 10, null, mode, true);
+            var gz = c.Outputs[5].Values.Cast<double>().ToList();
+            // One value for each of the 181 slots of the hull: the degrees run and NaN for the others.
+            Assert.Equal(181, gz.Count);
+            Assert.Equal(0, gz[0], 1e-6);
+            for (int d = 1; d <= 10; d++)
+                Assert.Equal(HandGZ(d), gz[d], 0.01);
+            Assert.All(gz.Skip(11), v => Assert.True(double.IsNaN(v)));
+            Assert.All(c.Outputs[2].Values.Skip(11), p => Assert.Equal(Plane.Unset, p));
+            Assert.All(c.Outputs[3].Values.Skip(11), p => Assert.Equal(Point3d.Unset, p));
+
+            var hull = (SFHull)c.Out(1);
+            Assert.Equal(Enumerable.Range(0, 11), Enumerable.Range(0, 181).Where(d => hull.Stability[d] != null));
+            Assert.Equal(10, hull.Stability[10].Heel, 1e-6);
+            Assert.Equal(8e9, hull.Stability[10].Vol, 8e9 * 1e-4);
+            // The CG came along with the hull: 300 above the keel on the centre plane, where the heeled
+            // waterline still crosses it 400 above the keel.
+            var cg = (Point3d)c.Outputs[3].Values[10];
+            Assert.Equal(-(T - KG) * Math.Cos(Math.PI / 18), cg.Z, 0.05);
+
+            var report = c.Outputs[0].Values.Cast<string>().ToList();
+            Assert.Equal(Enumerable.Range(0, 11).Select(d => "Starting rotation degrees: " + d), report.Where(l => l.StartsWith("Starting rotation")));
+            Assert.Equal(11, report.Count(l => l == "Result: Success"));
+            Assert.StartsWith("Total iterations: ", report.Last());
+        }
+
+        [Fact]
+        public void StabilityRefusesWhatTheRoutineCannotRun()
+        {
+            var hull = NewHull();
+            var load = Load(-5000, 8200);
+            Assert.Equal("iMax must be greater than 0", Stability(hull, load, 0, 10, "0", 0, true).RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            Assert.Equal("The targetAngle must be greater than the startAngle.", Stability(hull, load, 5, 5, null, 0, true).RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            var off = Stability(hull, load, 0, 10, null, 0, false);
+            Assert.Equal("Set 'run' toggle to True", off.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            Assert.Empty(off.Outputs[5].Values);
+
+            foreach (var (mode, text) in new[] { (1, "Mode = 1 is under development."), (2, "You can not run this component with mode = 2") })
+            {
+                var c = Stability(hull, load, 0, 10, null, mode, true);
+                Assert.StartsWith(text, c.Outputs[0].Values.Cast<string>().Single());
+                Assert.Null(c.Out(1));
+                Assert.Empty(c.Outputs[5].Values);
+            }
+        }
+
+        [Fact]
+        public void StabResultGivesTheDegreesInTheUnitsSet()
+        {
+            var stab = Stability(WithSections(), Load(-5000, 8200), 0, 2, null, 2, true);
+            var units = HostSteps.Solve(new Ghc_Units(), "cm", null, null, "rad", "ton*m", null).Out(0);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
+                var props = new object[] { "GZ", "Vol", "Heel", "RM", "Nope" };
+                var c = HostSteps.Solve(new Ghc_PrintStabilityResult(), stab.Out(1), props, null, units, 2, true);
+                var hulls = c.Outputs[0].Values;
+                Assert.Equal(181, hulls.Count);
+                Assert.Same(((SFHull)stab.Out(1)).Stability[2], hulls[2]);
+                Assert.Null(hulls[3]);
+
+                var tree = (DataTree<object>)c.Outputs[1].Tree;
+                Assert.Equal(5, tree.BranchCount);
+                Assert.All(tree.Branches, b => Assert.Equal(181, b.Count));
+                Assert.Equal(HandGZ(2), (double)tree.Branch(0)[2], 0.01);
+                Assert.True(double.IsNaN((double)tree.Branch(0)[3]));
+                Assert.Null(tree.Branch(4)[0]);
+
+                // GZ in cm, the volume in m3, the heel in radians, RM = GZ x displacement in tonne metres.
+                var csv = c.Outputs[2].Values.Cast<string>().ToList();
+                Assert.Equal(";" + string.Concat(Enumerable.Range(0, 181).Select(d => d + ";")), csv[0]);
+                string empty = new string(';', 178);
+                Assert.Equal("GZ;0;1,28;2,56" + empty, csv[1]);
+                Assert.Equal("Vol;8;8;8" + empty, csv[2]);
+                Assert.Equal("Heel;0;0,02;0,03" + empty, csv[3]);
+                Assert.Equal("RM;0;0,1;0,21" + empty, csv[4]);
+                Assert.Equal("Nope;;;" + empty, csv[5]);
+
+                c = HostSteps.Solve(new Ghc_PrintStabilityResult(), stab.Out(1), null, null, null, 3, false);
+                csv = c.Outputs[2].Values.Cast<string>().ToList();
+                // The default properties, in metres and kg*m, with the dot.
+                Assert.Equal(new[] { "GZ", "LWL", "BWL", "WSA", "LCB", "BM_t", "RM", "Trim" }, csv.Skip(1).Select(l => l.Split(';')[0]));
+                Assert.StartsWith("GZ;0;0.013;0.026;;", csv[1]);
+                Assert.StartsWith("LWL;10;10;10;;", csv[2]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+    }
+}
