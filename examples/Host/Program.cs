@@ -31,11 +31,14 @@ static class Program
         Show(naca);
         Show(Run("SF_NACADim", naca.Outputs[0].Values.FirstOrDefault(), 1000.0, 3.0));
 
-        // A box hull 10 m x 2 m x 1 m, bow at x = 0, aft along -X, half of it under the water (Z = 0),
-        // as a user would reference one from Rhino; then its hydro sections every 250 mm and its hydrostatics.
-        var box = new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep();
-        var hull = Run("SF_NewSFHull", box, "Box hull");
-        var sections = Run("SF_AddHydroSecs", hull.Outputs[0].Values.FirstOrDefault(), 250.0);
+        // A sailing yacht's half hull designed by the plugin (12 m long, 4 m beam, 1.5 m draft, 1.2 m
+        // freeboard, bow raked 15 degrees), closed on its mirror into a hull; then its hydro sections every
+        // 250 mm and its hydrostatics.
+        var half = Run("SF_SailingHull", 12000.0, 4000.0, 0.6, 1500.0, 0.8, -200.0, 300.0, 0.3, 1200.0, 15.0);
+        Show(half);
+        Console.WriteLine($"  its box: {((Surface)half.Outputs[0].Values[0]).GetBoundingBox(true)}");
+        var hull = Run("SF_CloseHull", half.Outputs[0].Values.FirstOrDefault(), "Yacht");
+        var sections = Run("SF_AddHydroSecs", hull.Outputs[1].Values.FirstOrDefault(), 250.0);
         var hydro = Run("SF_Hydrostatic", sections.Outputs[0].Values.FirstOrDefault(), 1025.0, null, 2);
         foreach (var c in new[] { hull, sections, hydro })
             foreach (var m in c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Error)))
@@ -44,12 +47,14 @@ static class Program
         foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
             Console.WriteLine("  " + line);
 
-        // The load case then floats the hull: balance, stability from 0 to 10 degrees, and its report in the units set.
-        object units = byNick["SF_UnitsSettings"].Outputs[0].Values.FirstOrDefault(), load = byNick["SF_SetLoad"].Outputs[0].Values.FirstOrDefault();
+        // A load case of 20 t with a low CG over the LCB floats the hull: balance, stability from 0 to 10
+        // degrees, and its report in the units set.
+        object units = byNick["SF_UnitsSettings"].Outputs[0].Values.FirstOrDefault();
+        var load = Run("SF_SetLoad", new Point3d(-6278, 0, -700), 20000.0).Outputs[0].Values.FirstOrDefault();
         var balance = Run("SF_Balance", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, null, 2, true);
         var balanced = balance.Outputs[1].Values.FirstOrDefault();
         double Field(string name) => (double)balanced.GetType().GetField(name).GetValue(balanced);
-        Console.WriteLine($"SF_Balance: {balance.Outputs[0].Values.Cast<string>().FirstOrDefault(l => l.StartsWith("Result"))}, T = {Field("T"):0.#} mm, trim = {Field("Trim"):0.###} deg");
+        Console.WriteLine($"SF_Balance: {balance.Outputs[0].Values.Cast<string>().FirstOrDefault(l => l.StartsWith("Result"))}, displacement = {Field("Displ"):0.#} kg, trim = {Field("Trim"):0.###} deg");
         var stability = Run("SF_Stability", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, 0, 10, null, 2, true);
         Console.WriteLine($"SF_Stability: GZ = {string.Join("; ", stability.Outputs[5].Values.Take(11).Select(v => $"{v:0.#}"))} mm");
         var print = Run("SF_StabResult", stability.Outputs[1].Values.FirstOrDefault(), new object[] { "GZ", "Heel", "RM" }, 1025.0, units, 3, false);
