@@ -83,6 +83,24 @@ namespace Swordfish.Tests
             }
         }
 
+        [Fact]
+        public void WithoutALoadCaseTheHullFloatsWhereItIsWithItsCGAtTheCB()
+        {
+            var c = HostSteps.Solve(new Ghc_Balance(), NewHull(), null, null, null, null, null, 0, true);
+            Assert.Equal(new[] { "CG not set. It will be set in the same position of CB", "Weight not set.It will be set as Volume* Waterdensity / 10 ^ 9" },
+                c.RuntimeMessages(GH_RuntimeMessageLevel.Blank));
+            var h = (SFHull)c.Out(1);
+            Assert.Equal(1e10, h.Vol, 1);
+            Assert.Equal(500, h.T, 1e-6);
+            Assert.InRange(new Point3d(-5000, 0, -250).DistanceTo((Point3d)c.Out(3)), 0, 1e-6);
+
+            // Upright at T = 500 with KG = KB = 250: GM = BM = 2000^2 / (12 x 500).
+            var s = Stability(NewHull(), null, 0, 1, null, 0, true);
+            Assert.Equal(2, s.RuntimeMessages(GH_RuntimeMessageLevel.Remark).Count);
+            double bm = 2000.0 * 2000 / 6000, phi = Math.PI / 180;
+            Assert.Equal(Math.Sin(phi) * (bm + bm / 2 * Math.Tan(phi) * Math.Tan(phi)), (double)s.Outputs[5].Values[1], 0.01);
+        }
+
         [Theory]
         [InlineData(0)]
         [InlineData(2)]
