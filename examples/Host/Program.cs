@@ -47,10 +47,26 @@ static class Program
         foreach (var line in hydro.Outputs[2].Values.Cast<string>().Where(l => new[] { "Vol ", "Displacement ", "LCB ", "WPA ", "T " }.Any(l.StartsWith)))
             Console.WriteLine("  " + line);
 
-        // The design grid: sections of the starboard half every 2500 mm from the bow, laid out in the linesplan's sheets.
-        var grid = Run("SF_Sections", new BoundingBox(-10000, -1000, -500, 0, 0, 500).ToBrep(), 1, null, 2500.0);
-        var plan = Run("SF_Linesplan", hull.Outputs[0].Values.FirstOrDefault(), grid.Outputs[0].Values.ToArray(), null, null, null, 0, false);
-        Console.WriteLine($"{grid.NickName}: sections at x = {string.Join(", ", grid.Outputs[0].Values.Cast<Curve>().Select(c => c.PointAtStart.X))}");
+        // A load case of 20 t with a low CG over the LCB floats the hull: balance, stability from 0 to 10
+        // degrees, and its report in the units set.
+        object units = byNick["SF_UnitsSettings"].Outputs[0].Values.FirstOrDefault();
+        var load = Run("SF_SetLoad", new Point3d(-6278, 0, -700), 20000.0).Outputs[0].Values.FirstOrDefault();
+        var balance = Run("SF_Balance", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, null, 2, true);
+        var balanced = balance.Outputs[1].Values.FirstOrDefault();
+        double Field(string name) => (double)balanced.GetType().GetField(name).GetValue(balanced);
+        Console.WriteLine($"SF_Balance: {balance.Outputs[0].Values.Cast<string>().FirstOrDefault(l => l.StartsWith("Result"))}, displacement = {Field("Displ"):0.#} kg, trim = {Field("Trim"):0.###} deg");
+        var stability = Run("SF_Stability", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, 0, 10, null, 2, true);
+        Console.WriteLine($"SF_Stability: GZ = {string.Join("; ", stability.Outputs[5].Values.Take(11).Select(v => $"{v:0.#}"))} mm");
+        var print = Run("SF_StabResult", stability.Outputs[1].Values.FirstOrDefault(), new object[] { "GZ", "Heel", "RM" }, 1025.0, units, 3, false);
+        foreach (string line in print.Outputs[2].Values.Skip(1))
+            Console.WriteLine("  " + line.TrimEnd(';'));
+
+        // The design grid: the yacht's sections every 2000 mm from the bow, its design waterline, laid out in the linesplan's sheets.
+        var grid = Run("SF_Sections", half.Outputs[0].Values.FirstOrDefault(), 1, null, 2000.0);
+        var dwl = Run("SF_DWL", hull.Outputs[1].Values.FirstOrDefault(), 1);
+        var plan = Run("SF_Linesplan", hull.Outputs[1].Values.FirstOrDefault(), grid.Outputs[0].Values.ToArray(), null, null, dwl.Outputs[0].Values.ToArray(), 0, false);
+        Console.WriteLine($"{grid.NickName}: sections at x = {string.Join(", ", grid.Outputs[0].Values.Cast<Curve>().Select(c => $"{c.PointAtStart.X:0}"))}");
+        Console.WriteLine($"{dwl.NickName}: {string.Join(", ", dwl.Outputs[0].Values.Cast<Curve>().Select(c => $"{c.GetLength():0} mm long"))}");
         Console.WriteLine($"{plan.NickName}: sheets {string.Join(", ", plan.Outputs[0].Values.Cast<Curve>().Select(c => c.GetBoundingBox(true)).Select(b => $"{b.Diagonal.X:0} x {b.Diagonal.Y:0} at {b.Min.X:0},{b.Min.Y:0}"))}");
         return 0;
     }
