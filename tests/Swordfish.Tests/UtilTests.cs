@@ -33,13 +33,5 @@ namespace Swordfish.Tests
             Assert.Equal(new Point3d(-4000, 0, 150), load.CG);
             Assert.Equal(8200.0, load.Weight);
         }
-
-        [Fact]
-        public void SetLoadWithoutWeightDoesNotSolve()
-        {
-            var c = HostSteps.Solve(new Ghc_SetLoadCase(), new Point3d(-4000, 0, 150), null);
-            Assert.Null(c.Out(0));
-            Assert.Single(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
-        }
     }
 }

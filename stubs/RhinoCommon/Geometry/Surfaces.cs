@@ -171,7 +171,7 @@ namespace Rhino.Geometry
         }
     }
 
-    public partial class RevSurface
+    public partial class RevSurface : Surface
     {
         const int Steps = 48;
 
