@@ -197,5 +197,21 @@ namespace Swordfish.Tests
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void ProgressWindowBarFollowsTheStepsWithinItsRange()
+        {
+            Rhino.UI.StandInPlatform.Start();
+            var window = new ProgressWindow(0, 10, "Stability progress bar", "Computing heel angle: ", "Swordfish.Resources.progress.png");
+            var bar = window.Children.OfType<Eto.Forms.ProgressBar>().Single();
+            var label = window.Children.OfType<Eto.Forms.Label>().First();
+            window.Increment(3);
+            Assert.Equal(3, bar.Value);
+            Assert.Equal("Computing heel angle: 3 / 10", label.Text);
+            window.Increment(20);
+            Assert.Equal(10, bar.Value);
+            window.Increment(-30);
+            Assert.Equal(0, bar.Value);
+        }
     }
 }
