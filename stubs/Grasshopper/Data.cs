@@ -45,7 +45,6 @@ namespace Grasshopper
         public IList<GH_Path> Paths => paths;
         public List<List<T>> Branches => branches;
         public int BranchCount => branches.Count;
-        public int DataCount => branches.Sum(b => b.Count);
 
         public List<T> EnsurePath(GH_Path path)
         {

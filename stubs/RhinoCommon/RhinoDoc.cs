@@ -3,13 +3,10 @@ using System;
 
 namespace Rhino
 {
-    public enum UnitSystem { None = 0, Millimeters = 2, Meters = 4 }
-
     public partial class RhinoDoc
     {
         public static RhinoDoc ActiveDoc { get; } = new RhinoDoc();
 
-        public UnitSystem ModelUnitSystem => UnitSystem.Millimeters;
         public double ModelAbsoluteTolerance => 0.01;
         public double ModelAngleToleranceRadians => RhinoMath.ToRadians(ModelAngleToleranceDegrees);
         public double ModelAngleToleranceDegrees => 1.0;
@@ -34,8 +31,7 @@ namespace Rhino.Display
 {
     public class ViewTable
     {
-        /// <summary>No viewport draws here: a redraw is only counted.</summary>
-        public int RedrawCount { get; private set; }
-        public void Redraw() => RedrawCount++;
+        /// <summary>No viewport draws here.</summary>
+        public void Redraw() { }
     }
 }

@@ -17,8 +17,6 @@ namespace Rhino.Geometry
         public bool Translate(double x, double y, double z) => Transform(Geometry.Transform.Translation(x, y, z));
         public bool Rotate(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter) => Transform(Geometry.Transform.Rotation(angleRadians, rotationAxis, rotationCenter));
         public bool Scale(double scaleFactor) => Transform(Geometry.Transform.Scale(Point3d.Origin, scaleFactor));
-        public BoundingBox GetBoundingBox(Transform xform) { var d = Duplicate(); d.Transform(xform); return d.GetBoundingBox(true); }
-        public BoundingBox GetBoundingBox(Plane plane) => GetBoundingBox(Geometry.Transform.ChangeBasis(Plane.WorldXY, plane));
         public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
         public void Dispose() { }
     }
@@ -88,7 +86,6 @@ namespace Rhino.Geometry
         public int A, B, C, D;
         public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
         public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
-        public bool IsTriangle => C == D;
         public bool IsQuad => C != D;
     }
 

@@ -9,9 +9,7 @@ namespace Rhino
     {
         public const double UnsetValue = -1.23432101234321e+308;
         public const double ZeroTolerance = 1.0e-12;
-        public const double SqrtEpsilon = 1.490116119385e-8;
         public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
-        public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
     }
 }
@@ -32,7 +30,6 @@ namespace Rhino.Geometry
         public double DistanceTo(Point3d p) => (this - p).Length;
         public double DistanceToSquared(Point3d p) => (this - p).SquareLength;
         public void Transform(Transform xf) { this = xf * this; }
-        public bool EpsilonEquals(Point3d o, double eps) => Math.Abs(X - o.X) <= eps && Math.Abs(Y - o.Y) <= eps && Math.Abs(Z - o.Z) <= eps;
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator +(Point3d p, Point3d q) => new Point3d(p.X + q.X, p.Y + q.Y, p.Z + q.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -158,14 +155,8 @@ namespace Rhino.Geometry
         public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
         public double Min => Math.Min(T0, T1);
         public double Max => Math.Max(T0, T1);
-        public double Mid => (T0 + T1) / 2;
         public double Length => T1 - T0;
         public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
-        public bool IsIncreasing => T0 < T1;
-        public double ParameterAt(double normalized) => T0 + normalized * (T1 - T0);
-        public double NormalizedParameterAt(double t) => T1 == T0 ? 0 : (t - T0) / (T1 - T0);
-        public bool IncludesParameter(double t) => t >= Min && t <= Max;
-        public void Swap() { var t = T0; T0 = T1; T1 = t; }
         public double this[int i] { get => i == 0 ? T0 : T1; set { if (i == 0) T0 = value; else T1 = value; } }
         public override string ToString() => $"{T0},{T1}";
     }
@@ -208,7 +199,6 @@ namespace Rhino.Geometry
         public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
         /// <summary>Signed distance of the point above the plane.</summary>
         public double DistanceTo(Point3d p) => (p - Origin) * ZAxis;
-        public double ValueAt(Point3d p) => DistanceTo(p);
         public Point3d ClosestPoint(Point3d p) => p - ZAxis * DistanceTo(p);
         public bool ClosestParameter(Point3d p, out double s, out double t)
         {
@@ -216,13 +206,6 @@ namespace Rhino.Geometry
             s = v * XAxis; t = v * YAxis;
             return true;
         }
-        public bool RemapToPlaneSpace(Point3d p, out Point3d mapped)
-        {
-            var v = p - Origin;
-            mapped = new Point3d(v * XAxis, v * YAxis, v * ZAxis);
-            return true;
-        }
-        public double[] GetPlaneEquation() => new[] { ZAxis.X, ZAxis.Y, ZAxis.Z, -(ZAxis * (Vector3d)Origin) };
         public void Flip() { var x = XAxis; XAxis = YAxis; YAxis = x; ZAxis = -ZAxis; }
         public bool Transform(Transform xf)
         {
@@ -248,7 +231,6 @@ namespace Rhino.Geometry
         }
 
         public static Transform Identity => new Transform(1);
-        public static Transform ZeroTransformation => new Transform(0);
 
         public double this[int r, int c]
         {
@@ -348,8 +330,6 @@ namespace Rhino.Geometry
             return Translation((Vector3d)plane1.Origin) * to * from.Transpose() * Translation(-(Vector3d)plane0.Origin);
         }
 
-        public static Transform ChangeBasis(Plane plane0, Plane plane1) => PlaneToPlane(plane1, plane0);
-
         public static Transform Mirror(Plane mirrorPlane) => Mirror(mirrorPlane.Origin, mirrorPlane.ZAxis);
 
         public static Transform Mirror(Point3d pointOnMirrorPlane, Vector3d normalToMirrorPlane)
@@ -407,33 +387,6 @@ namespace Rhino.Geometry
 
         public static Vector3d operator *(Transform t, Vector3d v) =>
             new Vector3d(t.M00 * v.X + t.M01 * v.Y + t.M02 * v.Z, t.M10 * v.X + t.M11 * v.Y + t.M12 * v.Z, t.M20 * v.X + t.M21 * v.Y + t.M22 * v.Z);
-
-        public bool TryGetInverse(out Transform inverse)
-        {
-            // Gauss-Jordan on the 4x4 matrix.
-            var a = this;
-            inverse = Identity;
-            for (int c = 0; c < 4; c++)
-            {
-                int p = c;
-                for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                if (Math.Abs(a[p, c]) < 1e-15) return false;
-                for (int k = 0; k < 4; k++)
-                {
-                    var x = a[c, k]; a[c, k] = a[p, k]; a[p, k] = x;
-                    var y = inverse[c, k]; inverse[c, k] = inverse[p, k]; inverse[p, k] = y;
-                }
-                double d = a[c, c];
-                for (int k = 0; k < 4; k++) { a[c, k] /= d; inverse[c, k] /= d; }
-                for (int r = 0; r < 4; r++)
-                {
-                    if (r == c) continue;
-                    double f = a[r, c];
-                    for (int k = 0; k < 4; k++) { a[r, k] -= f * a[c, k]; inverse[r, k] -= f * inverse[c, k]; }
-                }
-            }
-            return true;
-        }
     }
 
     public partial struct BoundingBox

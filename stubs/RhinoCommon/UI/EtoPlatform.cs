@@ -23,16 +23,19 @@ namespace Rhino.UI
         /// <summary>Starts the platform and the Eto application, as Rhino does before any component runs.</summary>
         public static void Start()
         {
-            if (Eto.Forms.Application.Instance != null) return;
-            var platform = new StandInPlatform();
-            var create = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create));
-            foreach (var handler in typeof(Eto.Forms.Application).Assembly.GetTypes().Where(t => t.IsInterface && t.IsNestedPublic && t.Name == "IHandler" && !t.ContainsGenericParameters))
+            lock (typeof(StandInPlatform))
             {
-                var make = create.MakeGenericMethod(handler, typeof(HandlerProxy));
-                platform.Add(handler, () => make.Invoke(null, null));
+                if (Eto.Forms.Application.Instance != null) return;
+                var platform = new StandInPlatform();
+                var create = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create));
+                foreach (var handler in typeof(Eto.Forms.Application).Assembly.GetTypes().Where(t => t.IsInterface && t.IsNestedPublic && t.Name == "IHandler" && !t.ContainsGenericParameters))
+                {
+                    var make = create.MakeGenericMethod(handler, typeof(HandlerProxy));
+                    platform.Add(handler, () => make.Invoke(null, null));
+                }
+                Eto.Platform.Initialize(platform);
+                new Eto.Forms.Application(platform);
             }
-            Eto.Platform.Initialize(platform);
-            new Eto.Forms.Application(platform);
         }
     }
 
