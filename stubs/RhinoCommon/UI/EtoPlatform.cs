@@ -18,7 +18,6 @@ namespace Rhino.UI
     public class StandInPlatform : Eto.Platform
     {
         public override string ID => "StandIn";
-        public override bool IsDesktop => true;
 
         /// <summary>Starts the platform and the Eto application, as Rhino does before any component runs.</summary>
         public static void Start()
