@@ -24,16 +24,8 @@ namespace Rhino.Geometry
         {
             this.degree = degree;
             Points = points.ToList();
-            this.knots = knots ?? ClampedUniform(Points.Count, degree);
+            this.knots = knots ?? BSpline.Knots(Points.Count, degree);
             Sample();
-        }
-
-        static double[] ClampedUniform(int count, int degree)
-        {
-            int spans = count - degree;
-            var k = new double[count + degree + 1];
-            for (int i = 0; i < k.Length; i++) k[i] = Math.Max(0, Math.Min(spans, i - degree)) / (double)spans;
-            return k;
         }
 
         /// <summary>Fills the polyline: the control points for degree 1, else the B-spline at even steps of its parameter.</summary>
@@ -135,45 +127,18 @@ namespace Rhino.Geometry
             for (int j = 1; j <= n - p; j++) knots[j + p] = t.Skip(j).Take(p).Average();
             var curve = new NurbsCurve(p, q, knots);
             // Rows: the basis functions at each parameter; the unknowns: the control points.
-            var a = new double[n + 1, n + 1];
+            var a = new double[n + 1][];
             for (int k = 0; k <= n; k++)
             {
+                a[k] = new double[n + 1];
                 int span = curve.Span(t[k]);
                 var b = curve.Basis(span, t[k]);
-                for (int j = 0; j <= p; j++) a[k, span - p + j] = b[j];
+                for (int j = 0; j <= p; j++) a[k][span - p + j] = b[j];
             }
-            curve.Points = Solve(a, q);
+            curve.Points = BSpline.Solve(a, q.ToArray()).ToList();
             curve.through = t;
             curve.Sample();
             return curve;
-        }
-
-        /// <summary>Gaussian elimination with partial pivoting, for the three coordinates at once.</summary>
-        static List<Point3d> Solve(double[,] a, List<Point3d> rhs)
-        {
-            int n = rhs.Count;
-            var x = rhs.ToArray();
-            for (int c = 0; c < n; c++)
-            {
-                int piv = c;
-                for (int r = c + 1; r < n; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[piv, c])) piv = r;
-                for (int k = 0; k < n; k++) { var tmp = a[c, k]; a[c, k] = a[piv, k]; a[piv, k] = tmp; }
-                var tp = x[c]; x[c] = x[piv]; x[piv] = tp;
-                for (int r = c + 1; r < n; r++)
-                {
-                    double f = a[r, c] / a[c, c];
-                    if (f == 0) continue;
-                    for (int k = c; k < n; k++) a[r, k] -= f * a[c, k];
-                    x[r] += (Vector3d)(x[c] * -f);
-                }
-            }
-            for (int r = n - 1; r >= 0; r--)
-            {
-                var s = x[r];
-                for (int k = r + 1; k < n; k++) s += (Vector3d)(x[k] * -a[r, k]);
-                x[r] = s / a[r, r];
-            }
-            return x.ToList();
         }
     }
 }

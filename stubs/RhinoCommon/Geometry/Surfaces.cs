@@ -226,10 +226,11 @@ namespace Rhino.Geometry
         }
     }
 
-    /// <summary>Clamped uniform B-spline bases and the small linear solve that interpolation needs.</summary>
+    /// <summary>Clamped uniform B-spline knots and bases, and the small linear solve that interpolation needs.</summary>
     internal static class BSpline
     {
-        static double[] Knots(int n, int p)
+        /// <summary>The clamped uniform knots of n control points of degree p, from 0 to 1.</summary>
+        internal static double[] Knots(int n, int p)
         {
             var k = new double[n + p + 1];
             for (int i = 0; i < k.Length; i++) k[i] = Math.Min(1, Math.Max(0, (double)(i - p) / (n - p)));
