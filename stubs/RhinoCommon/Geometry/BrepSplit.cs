@@ -22,28 +22,7 @@ namespace Rhino.Geometry
             {
                 var halves = new[] { new Mesh(), new Mesh() };
                 foreach (var t in Soup.Triangles(face))
-                {
-                    // What lies outside one side is kept; what is inside goes on to the next.
-                    var rest = t.ToList();
-                    foreach (var side in sides)
-                    {
-                        var f = rest.Select(side).ToList();
-                        var outside = new List<Point3d>();
-                        var inside = new List<Point3d>();
-                        for (int k = 0; k < rest.Count; k++)
-                        {
-                            int n = (k + 1) % rest.Count;
-                            (f[k] > 0 ? outside : inside).Add(rest[k]);
-                            if (f[k] > 0 == f[n] > 0) continue;
-                            var x = Crossing(rest[k], f[k], rest[n], f[n], side);
-                            outside.Add(x);
-                            inside.Add(x);
-                        }
-                        Fan(halves[0], outside);
-                        rest = inside;
-                    }
-                    Fan(halves[1], rest);
-                }
+                    Fan(halves[1], ClipBySides(t.ToList(), sides, outside => Fan(halves[0], outside)));
                 for (int k = 0; k < 2; k++)
                     if (halves[k].Faces.Count > 0) pieces[k].FaceMeshes.Add(halves[k]);
             }
@@ -66,6 +45,34 @@ namespace Rhino.Geometry
                 side = (p - q) * n;
             }
             return side;
+        }
+
+        /// <summary>
+        /// Clips a polygon by each side in turn: what lies outside a side (where it is positive) is handed to
+        /// outside, what is inside goes on to the next side; returns what is inside them all.
+        /// </summary>
+        static List<Point3d> ClipBySides(List<Point3d> polygon, List<Func<Point3d, double>> sides, Action<List<Point3d>> outside)
+        {
+            var rest = polygon;
+            foreach (var side in sides)
+            {
+                var f = rest.Select(side).ToList();
+                var outer = new List<Point3d>();
+                var inner = new List<Point3d>();
+                for (int k = 0; k < rest.Count; k++)
+                {
+                    int n = (k + 1) % rest.Count;
+                    (f[k] > 0 ? outer : inner).Add(rest[k]);
+                    if (f[k] > 0 == f[n] > 0) continue;
+                    var x = Crossing(rest[k], f[k], rest[n], f[n], side);
+                    outer.Add(x);
+                    inner.Add(x);
+                }
+                if (outer.Count >= 3) outside(outer);
+                rest = inner;
+                if (rest.Count < 3) break;
+            }
+            return rest;
         }
 
         /// <summary>A convex polygon as a fan of triangles.</summary>

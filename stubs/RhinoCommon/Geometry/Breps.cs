@@ -310,30 +310,11 @@ namespace Rhino.Geometry
             var planes = ConvexPlanes(secondBrep.Welded(), tolerance);
             if (!solid.IsSolid || planes == null) return null;
             var kept = new Soup();
+            var sides = planes.Select(p => (Func<Point3d, double>)p.DistanceTo).ToList();
             for (int i = 0; i < solid.T.Count; i++)
             {
-                // What lies outside one plane is kept; what is inside it goes on to the next plane.
-                var rest = solid.Points(i).ToList();
-                foreach (var plane in planes)
-                {
-                    var outside = new List<Point3d>();
-                    var inside = new List<Point3d>();
-                    for (int k = 0; k < rest.Count; k++)
-                    {
-                        Point3d p = rest[k], q = rest[(k + 1) % rest.Count];
-                        double dp = plane.DistanceTo(p), dq = plane.DistanceTo(q);
-                        (dp > 0 ? outside : inside).Add(p);
-                        if ((dp > 0) != (dq > 0))
-                        {
-                            var x = p + (q - p) * (dp / (dp - dq));
-                            outside.Add(x);
-                            inside.Add(x);
-                        }
-                    }
-                    if (outside.Count >= 3) foreach (var t in Soup.Triangles(Tessellate.Loop(outside))) kept.Add(t, solid.Face[i]);
-                    rest = inside;
-                    if (rest.Count < 3) break;
-                }
+                int face = solid.Face[i];
+                ClipBySides(solid.Points(i).ToList(), sides, outside => { foreach (var t in Soup.Triangles(Tessellate.Loop(outside))) kept.Add(t, face); });
             }
             if (kept.T.Count == 0) return new Brep[0];
             return new[] { kept.ToBrep(kept.Holes().Select(Tessellate.Loop)) };
