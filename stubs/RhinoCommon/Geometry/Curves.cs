@@ -82,25 +82,26 @@ namespace Rhino.Geometry
         /// <summary>The closest points of segments p0p1 and q0q1.</summary>
         internal static void SegmentClosest(Point3d p0, Point3d p1, Point3d q0, Point3d q1, out Point3d a, out Point3d b)
         {
+            SegmentParameters(p0, p1, q0, q1, out double s, out double t);
+            a = p0 + (p1 - p0) * s;
+            b = q0 + (q1 - q0) * t;
+        }
+
+        /// <summary>Where the closest points of segments p0p1 and q0q1 lie on them, as fractions of each.</summary>
+        internal static void SegmentParameters(Point3d p0, Point3d p1, Point3d q0, Point3d q1, out double s, out double t)
+        {
             Vector3d d1 = p1 - p0, d2 = q1 - q0, r = p0 - q0;
-            double aa = d1 * d1, ee = d2 * d2, f = d2 * r, s, t;
-            if (aa <= 1e-24 && ee <= 1e-24) { a = p0; b = q0; return; }
-            if (aa <= 1e-24) { s = 0; t = Clamp(f / ee); }
-            else
-            {
-                double c = d1 * r;
-                if (ee <= 1e-24) { t = 0; s = Clamp(-c / aa); }
-                else
-                {
-                    double bb = d1 * d2, denom = aa * ee - bb * bb;
-                    s = denom > 1e-24 * aa * ee ? Clamp((bb * f - c * ee) / denom) : 0;
-                    t = (bb * s + f) / ee;
-                    if (t < 0) { t = 0; s = Clamp(-c / aa); }
-                    else if (t > 1) { t = 1; s = Clamp((bb - c) / aa); }
-                }
-            }
-            a = p0 + d1 * s;
-            b = q0 + d2 * t;
+            double aa = d1 * d1, ee = d2 * d2, f = d2 * r;
+            s = t = 0;
+            if (aa <= 1e-24 && ee <= 1e-24) return;
+            if (aa <= 1e-24) { t = Clamp(f / ee); return; }
+            double c = d1 * r;
+            if (ee <= 1e-24) { s = Clamp(-c / aa); return; }
+            double bb = d1 * d2, denom = aa * ee - bb * bb;
+            s = denom > 1e-24 * aa * ee ? Clamp((bb * f - c * ee) / denom) : 0;
+            t = (bb * s + f) / ee;
+            if (t < 0) { t = 0; s = Clamp(-c / aa); }
+            else if (t > 1) { t = 1; s = Clamp((bb - c) / aa); }
         }
 
         static double Clamp(double x) => Math.Max(0, Math.Min(1, x));

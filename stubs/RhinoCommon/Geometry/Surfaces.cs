@@ -357,33 +357,14 @@ namespace Rhino.Geometry
             for (int i = 0; i + 1 < a.P.Count; i++)
                 for (int j = 0; j + 1 < b.P.Count; j++)
                 {
-                    double d = Segments(a.P[i], a.P[i + 1], b.P[j], b.P[j + 1], out double x, out double y);
+                    Curve.SegmentParameters(a.P[i], a.P[i + 1], b.P[j], b.P[j + 1], out double x, out double y);
+                    double d = (a.P[i] + (a.P[i + 1] - a.P[i]) * x).DistanceTo(b.P[j] + (b.P[j + 1] - b.P[j]) * y);
                     if (d >= best) continue;
                     best = d;
                     s = a.F[i] + (a.F[i + 1] - a.F[i]) * x;
                     t = b.F[j] + (b.F[j + 1] - b.F[j]) * y;
                 }
             return best;
-        }
-
-        static double Clamp(double x) => Math.Max(0, Math.Min(1, x));
-
-        static double Segments(Point3d p1, Point3d q1, Point3d p2, Point3d q2, out double s, out double t)
-        {
-            Vector3d d1 = q1 - p1, d2 = q2 - p2, r = p1 - p2;
-            double a = d1 * d1, e = d2 * d2, f = d2 * r, c = d1 * r, b = d1 * d2, eps = 1e-20;
-            s = t = 0;
-            if (a <= eps && e > eps) t = Clamp(f / e);
-            else if (a > eps && e <= eps) s = Clamp(-c / a);
-            else if (a > eps)
-            {
-                double den = a * e - b * b;
-                s = den > eps * a * e ? Clamp((b * f - c * e) / den) : 0;
-                t = (b * s + f) / e;
-                if (t < 0) { t = 0; s = Clamp(-c / a); }
-                else if (t > 1) { t = 1; s = Clamp((b - c) / a); }
-            }
-            return (p1 + d1 * s).DistanceTo(p2 + d2 * t);
         }
 
         /// <summary>
