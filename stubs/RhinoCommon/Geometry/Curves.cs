@@ -32,9 +32,11 @@ namespace Rhino.Geometry
 
         public double GetLength() => Cumulative().LastOrDefault();
 
-        public Point3d PointAtLength(double length)
+        public Point3d PointAtLength(double length) => PointAtLength(Cumulative(), length);
+
+        /// <summary>The point at the length along the polyline whose cumulative lengths are c.</summary>
+        Point3d PointAtLength(double[] c, double length)
         {
-            var c = Cumulative();
             double s = Math.Max(0, Math.Min(c[c.Length - 1], length));
             int i = Array.BinarySearch(c, s);
             if (i >= 0) return Shape[i];
@@ -46,7 +48,11 @@ namespace Rhino.Geometry
             return Shape[i - 1] + (Shape[i] - Shape[i - 1]) * f;
         }
 
-        public Point3d PointAt(double t) => PointAtLength(t * GetLength());
+        public Point3d PointAt(double t)
+        {
+            var c = Cumulative();
+            return PointAtLength(c, t * c[c.Length - 1]);
+        }
         public Point3d PointAtNormalizedLength(double length) => PointAt(length);
 
         public bool ClosestPoint(Point3d testPoint, out double t)
