@@ -483,11 +483,12 @@ namespace Swordfish
             BoundingBox bbox = BoundingBox.Empty;
 
             // The box comes from the geometry that matches Source; for source 4, or when that
-            // geometry is null, it stays Empty (invalid).
-            if (Source == 0 && HalfHull != null)
-                bbox = HalfHull.GetBoundingBox(true);
-            else if (Source == 1 && Hull != null)
+            // geometry is null, it stays Empty (invalid). Source 0 and 1 read Hull, the Brep that
+            // balance and stability move; a half hull given alone (the design grid's) reads HalfHull.
+            if ((Source == 0 || Source == 1) && Hull != null)
                 bbox = Hull.GetBoundingBox(true);
+            else if (Source == 0 && HalfHull != null)
+                bbox = HalfHull.GetBoundingBox(true);
             else if (Source == 2 && HullMesh != null)
                 bbox = HullMesh.GetBoundingBox(true);
             else if (Source == 3)

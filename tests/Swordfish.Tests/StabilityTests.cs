@@ -29,7 +29,15 @@ namespace Swordfish.Tests
 
         static SFHull NewHull() => (SFHull)HostSteps.Solve(new Ghc_NewHull(), new BoundingBox(-10000, -1000, -500, 0, 1000, 500).ToBrep()).Out(0);
 
-        static SFHull WithSections() => (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), NewHull(), 500.0).Out(0);
+        /// <summary>The same box from its half at -Y, without a face on Y = 0, closed by SF_CloseHull.</summary>
+        static SFHull ClosedHalf()
+        {
+            var p = new BoundingBox(-10000, -1000, -500, 0, 0, 500).GetCorners();
+            var faces = new[] { new[] { 0, 1, 2, 3 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 3, 0, 4, 7 } };
+            return (SFHull)HostSteps.Solve(new Ghc_CloseHull(), DesignGridTests.Faces(faces.Select(f => f.Select(i => p[i]).ToArray()).ToArray())).Out(1);
+        }
+
+        static SFHull WithSections(SFHull hull) => (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), hull, 500.0).Out(0);
 
         static SFLoadCase Load(double x, double kg) => (SFLoadCase)HostSteps.Solve(new Ghc_SetLoadCase(), new Point3d(x, 0, KG - 500), kg).Out(0);
 
@@ -44,7 +52,7 @@ namespace Swordfish.Tests
             // forward of the mid-length the bow goes down until CB is under CG: the trapezoid's centroid
             // moves by L^2 tan(theta) / (12 T), less (KB' - KG) tan(theta) since CB and CG are at other
             // heights, KB' = T/2 (1 + L^2 tan^2(theta) / (12 T^2)).
-            var c = HostSteps.Solve(new Ghc_Balance(), NewHull(), Load(-4800, 12300), null, null, null, null, 0, true);
+            var c = HostSteps.Solve(new Ghc_Balance(), ClosedHalf(), Load(-4800, 12300), null, null, null, null, 0, true);
             var h = (SFHull)c.Out(1);
             double tan = 0.0144;
             for (int k = 0; k < 5; k++)
@@ -106,7 +114,8 @@ namespace Swordfish.Tests
         [InlineData(2)]
         public void StabilityGivesTheRightingArmAtEachDegree(int mode)
         {
-            var c = Stability(WithSections(), Load(-5000, 8200), 0, 10, null, mode, true);
+            // Mode 0 heels the hull as SF_CloseHull makes it from its half, mode 2 the whole box's sections.
+            var c = Stability(WithSections(mode == 0 ? ClosedHalf() : NewHull()), Load(-5000, 8200), 0, 10, null, mode, true);
             var gz = c.Outputs[5].Values.Cast<double>().ToList();
             // One value for each of the 181 slots of the hull: the degrees run and NaN for the others.
             Assert.Equal(181, gz.Count);
@@ -155,7 +164,7 @@ namespace Swordfish.Tests
         [Fact]
         public void StabResultGivesTheDegreesInTheUnitsSet()
         {
-            var stab = Stability(WithSections(), Load(-5000, 8200), 0, 2, null, 2, true);
+            var stab = Stability(WithSections(NewHull()), Load(-5000, 8200), 0, 2, null, 2, true);
             var units = HostSteps.Solve(new Ghc_Units(), "cm", null, null, "rad", "ton*m", null).Out(0);
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
