@@ -123,11 +123,9 @@ namespace Swordfish
                 _SFHull.CG.Z = _SFHull.CB.Z + 1;
                 log.Add("Self CG generated");
             }
-            // The kg figures in this log are fixed to a density of 1025, whatever waterdensity was
-            // passed in.
-            log.Add("Target volume = " + Math.Round(targetVol, 2).ToString() + " mm3 = " + Math.Round(((targetVol / 1000000000) * 1025), 2) + " kg");
-            log.Add("Starting volume = " + Math.Round(_SFHull.Vol, 2).ToString() + " mm3 = " + Math.Round(((_SFHull.Vol / 1000000000) * 1025), 2) + " kg");
-            log.Add("Tolerance volume: " + Math.Round(tolVol_ * _SFHull.Vol, 2) + " mm3 = " + Math.Round((((tolVol_ * _SFHull.Vol) / 1000000000) * 1025), 2) + " kg");
+            log.Add("Target volume = " + Math.Round(targetVol, 2).ToString() + " mm3 = " + Math.Round(((targetVol / 1000000000) * waterdensity), 2) + " kg");
+            log.Add("Starting volume = " + Math.Round(_SFHull.Vol, 2).ToString() + " mm3 = " + Math.Round(((_SFHull.Vol / 1000000000) * waterdensity), 2) + " kg");
+            log.Add("Tolerance volume: " + Math.Round(tolVol_ * _SFHull.Vol, 2) + " mm3 = " + Math.Round((((tolVol_ * _SFHull.Vol) / 1000000000) * waterdensity), 2) + " kg");
             foreach (string longLog in log)
             {
                 shortReport.Add(longLog);

@@ -105,10 +105,8 @@ namespace Swordfish
             // Weight in kg divided by density in kg/m3 gives m3; multiplying by 1e9 gives mm3. For
             // example 1025 kg at 1025 kg/m3 gives 1e9 mm3.
             disp = myHull.Weight / waterdensity * 1e9;
-            // The report converts the volume back to kg with 1025 fixed, not waterdensity, so the
-            // kg figures match the weight only when the density passed in is 1025.
-            mySR.Add("Volume = " + Math.Round(disp, 2).ToString() + " mm3 = " + Math.Round(disp / 1e9 * 1025, 2).ToString() + " kg"); // For debug and footnote
-            mySR.Add("Tolerance volume: " + Math.Round(tV * disp, 2).ToString() + " mm3 = " + Math.Round(tV * disp / 1e9 * 1025, 2).ToString() + " kg"); // For debug and footnote
+            mySR.Add("Volume = " + Math.Round(disp, 2).ToString() + " mm3 = " + Math.Round(disp / 1e9 * waterdensity, 2).ToString() + " kg"); // For debug and footnote
+            mySR.Add("Tolerance volume: " + Math.Round(tV * disp, 2).ToString() + " mm3 = " + Math.Round(tV * disp / 1e9 * waterdensity, 2).ToString() + " kg"); // For debug and footnote
             /********************/
 
             if (mode == 1)

@@ -56,7 +56,7 @@ namespace Swordfish.Hydrostatic
             DA.GetData(2, ref Waterdensity);
 
             double totVol;
-            List<double> areaVol=new(), areaVolP=new();
+            List<double> areaVol=new(), areaVolP=new(), areaWP=new();
             double draught = double.MinValue;
             double _kg;
             List<double> tList = new(), tbLst = new(), wsaList = new();
@@ -85,6 +85,7 @@ namespace Swordfish.Hydrostatic
             lcf1.Add(hull.CF);
             tbLst.Add(hull.BM_t);
             areaVolP.Add(hull.PA);
+            areaWP.Add(hull.WPA);
 
             foreach (var item in col)
             {
@@ -95,6 +96,7 @@ namespace Swordfish.Hydrostatic
                 lcf1.Add(item.CF);
                 tbLst.Add(item.BM_t);
                 areaVolP.Add(item.PA);
+                areaWP.Add(item.WPA);
             }
             
             //Recalc hull displacement
@@ -129,24 +131,26 @@ namespace Swordfish.Hydrostatic
                 newCB.Z /= totVol;
             }
 
-            //Waterplane Area
             totPA = 0.0;
             foreach (var item in areaVolP) totPA += item;
 
+            //Waterplane Area
+            double totWPA = areaWP.Sum();
+
             // Despite its name, newCG is the waterplane-area-weighted centre of flotation, built
-            // from each body's CF and PA, and not a centre of gravity.
+            // from each body's CF and WPA, and not a centre of gravity.
             newCG = new Point3d(0, 0, 0);
-            if (lcf1.Count == areaVolP.Count)
+            if (lcf1.Count == areaWP.Count)
             {
                 for (int i = 0; i < lcf1.Count; i++)
                 {
-                    newCG.X += lcf1[i].X * areaVolP[i];
-                    newCG.Y += lcf1[i].Y * areaVolP[i];
-                    newCG.Z += lcf1[i].Z * areaVolP[i];
+                    newCG.X += lcf1[i].X * areaWP[i];
+                    newCG.Y += lcf1[i].Y * areaWP[i];
+                    newCG.Z += lcf1[i].Z * areaWP[i];
                 }
-                newCG.X /= totPA;
-                newCG.Y /= totPA;
-                newCG.Z /= totPA;
+                newCG.X /= totWPA;
+                newCG.Y /= totWPA;
+                newCG.Z /= totWPA;
             }
 
             //RMAT1Deg
@@ -169,13 +173,13 @@ namespace Swordfish.Hydrostatic
                 var pos = lcf1[i1];
 
                 // Plane.WorldZX moved to the combined centre of flotation. d is each body's
-                // sideways offset from it, giving the parallel-axis term PA·d².
+                // sideways offset from it, giving the parallel-axis term WPA·d².
                 Plane F = new Plane(Plane.WorldZX);
               
                 F.Translate(new Vector3d(newCG));
                 var d = F.DistanceTo(lcf1[i1]);
               
-                tb1 += tb2[i1] + (areaVolP[i1] * (d * d));
+                tb1 += tb2[i1] + (areaWP[i1] * (d * d));
             }
 
             // Combined BM (total inertia over total volume) plus VCB gives KM in mm, and /1000

@@ -99,12 +99,11 @@ namespace Swordfish.Util
             }
             else if (type == "weight")
             {
-                // Weight is taken as stored in tonnes. "kg" multiplies by 1000 instead of
-                // dividing.
+                // Weight is taken as stored in kg (Displ). "t" divides by 1000.
                 if (us.weight == "t")
-                    value /= 1;
+                    value /= 1000;
                 else if (us.weight == "kg")
-                    value *= 1000;
+                    value /= 1;
 
             }
             // Rounding happens after unit conversion, so the decimal count applies to the printed

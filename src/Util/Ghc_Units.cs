@@ -26,8 +26,8 @@ namespace Swordfish.Util
             pManager.AddTextParameter("Volume", "V", "Volume units. Set 'm3', 'cm3' or 'mm3'.", GH_ParamAccess.item, "m3");
             pManager.AddTextParameter("Angle", "a", "Angle units. Set 'deg' or 'rad'.", GH_ParamAccess.item, "deg");
             pManager.AddTextParameter("Momentum", "M", "Momentum units. Set 'kg*m' or 'ton*m'.", GH_ParamAccess.item, "kg*m");
-            // The weight default "t" matches ParseNumber's no-op branch. "kg" multiplies the value
-            // by 1000 there.
+            // Weights are stored in kg: the default "t" divides them by 1000 in ParseNumber, "kg"
+            // leaves them.
             pManager.AddTextParameter("Weight", "W", "Weight units. Set 'kg' or 't'.", GH_ParamAccess.item, "t");
         }
 

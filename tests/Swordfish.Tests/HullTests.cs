@@ -230,6 +230,28 @@ namespace Swordfish.Tests
             Assert.Equal("T = 1.5 m", report[2]);
         }
 
+        [Theory]
+        [InlineData(0)]
+        [InlineData(2)]
+        public void HydroCompoundTakesTheRightingMomentAboutTheCombinedCentreOfFlotation(int mode)
+        {
+            // The keel given its edges has a side area but no waterplane; a float 1000 x 200 through the
+            // waterline, 1300 off the centreline, moves the centre of flotation and adds its own inertia.
+            var keel = (SFApp)HostSteps.Solve(new Ghc_NewApp(), Keel(), "Keel", new object[] {
+                new Line(-5000, 0, -500, -5000, 0, -1500).ToNurbsCurve(), new Line(-6000, 0, -500, -6000, 0, -1500).ToNurbsCurve() }).Out(0);
+            Assert.Equal(1e6, keel.PA, 6);
+            var hull = NewHull(HullBox());
+            if (mode == 2) hull = (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), hull, 250.0).Out(0);
+            hull = (SFHull)Hydrostatic(hull, mode).Out(0);
+            var c = HostSteps.Solve(new Ghc_HydroCompound(), hull, new object[] { keel, NewApp(Box(-6000, 1200, -300, -5000, 1400, 300)) });
+            double vFloat = 1000 * 200 * 300, wFloat = 1000 * 200, vol = Vol + 1e8 + vFloat;
+            double cf = 1300 * wFloat / (WPA + wFloat);
+            double inertia = 10000 * 8e9 / 12 + WPA * cf * cf + 1000 * 8e6 / 12 + wFloat * (1300 - cf) * (1300 - cf);
+            double kb = (-250 * Vol - 1000 * 1e8 - 150 * vFloat) / vol;
+            double rm = ((inertia / vol + kb) / 1000 - hull.VCG) * System.Math.Sin(System.Math.PI / 180) * vol / 1e9 * 1025;
+            Assert.Equal("RMat1deg = " + System.Math.Round(rm, 3) + " kg*m", c.Outputs[1].Values.Cast<string>().Last());
+        }
+
         [Fact]
         public void HydroCompoundWantsTheHullsHydrostaticsFirst()
         {

@@ -42,17 +42,17 @@ namespace Swordfish.Tests
         static SFLoadCase Load(double x, double kg) => (SFLoadCase)HostSteps.Solve(new Ghc_SetLoadCase(), new Point3d(x, 0, KG - 500), kg).Out(0);
 
         /// <summary>SF_Stability with the defaults for density and tolerances.</summary>
-        static Stability Stability(SFHull hull, SFLoadCase load, int start, int target, string iMax, int mode, bool run) =>
-            HostSteps.Solve(new Stability(), hull, load, null, null, null, start, target, iMax, mode, run);
+        static Stability Stability(SFHull hull, SFLoadCase load, int start, int target, string iMax, int mode, bool run, object density = null) =>
+            HostSteps.Solve(new Stability(), hull, load, density, null, null, start, target, iMax, mode, run);
 
         [Fact]
         public void BalanceSinksAndTrimsTheHullUntilItFloatsWithTheLoad()
         {
-            // 12300 kg is 1.2e10 mm3: a mean draft of 600 where the hull starts at 500. With the CG 200
+            // 12000 kg in fresh water is 1.2e10 mm3: a mean draft of 600 where the hull starts at 500. With the CG 200
             // forward of the mid-length the bow goes down until CB is under CG: the trapezoid's centroid
             // moves by L^2 tan(theta) / (12 T), less (KB' - KG) tan(theta) since CB and CG are at other
             // heights, KB' = T/2 (1 + L^2 tan^2(theta) / (12 T^2)).
-            var c = HostSteps.Solve(new Ghc_Balance(), ClosedHalf(), Load(-4800, 12300), null, null, null, null, 0, true);
+            var c = HostSteps.Solve(new Ghc_Balance(), ClosedHalf(), Load(-4800, 12000), 1000.0, null, null, null, 0, true);
             var h = (SFHull)c.Out(1);
             double tan = 0.0144;
             for (int k = 0; k < 5; k++)
@@ -68,7 +68,7 @@ namespace Swordfish.Tests
             Assert.InRange(new Line(cb, Vector3d.ZAxis).DistanceTo(cg, false), 0, 1e-4 * 10000);
             Assert.Equal(((Plane)c.Out(2)).XAxis, h.FoR.XAxis);
             var report = c.Outputs[0].Values.Cast<string>().ToList();
-            Assert.Contains("Target volume = 12000000000 mm3 = 12300 kg", report);
+            Assert.Contains("Target volume = 12000000000 mm3 = 12000 kg", report);
             Assert.Contains("Result: Success", report);
         }
 
@@ -114,8 +114,9 @@ namespace Swordfish.Tests
         [InlineData(2)]
         public void StabilityGivesTheRightingArmAtEachDegree(int mode)
         {
-            // Mode 0 heels the hull as SF_CloseHull makes it from its half, mode 2 the whole box's sections.
-            var c = Stability(WithSections(mode == 0 ? ClosedHalf() : NewHull()), Load(-5000, 8200), 0, 10, null, mode, true);
+            // Mode 0 heels the hull as SF_CloseHull makes it from its half, mode 2 the whole box's sections;
+            // 8000 kg in fresh water is 8e9 mm3.
+            var c = Stability(WithSections(mode == 0 ? ClosedHalf() : NewHull()), Load(-5000, 8000), 0, 10, null, mode, true, 1000.0);
             var gz = c.Outputs[5].Values.Cast<double>().ToList();
             // One value for each of the 181 slots of the hull: the degrees run and NaN for the others.
             Assert.Equal(181, gz.Count);
@@ -136,6 +137,7 @@ namespace Swordfish.Tests
             Assert.Equal(-(T - KG) * Math.Cos(Math.PI / 18), cg.Z, 0.05);
 
             var report = c.Outputs[0].Values.Cast<string>().ToList();
+            Assert.Contains("Volume = 8000000000 mm3 = 8000 kg", report);
             Assert.Equal(Enumerable.Range(0, 11).Select(d => "Starting rotation degrees: " + d), report.Where(l => l.StartsWith("Starting rotation")));
             Assert.Equal(11, report.Count(l => l == "Result: Success"));
             Assert.StartsWith("Total iterations: ", report.Last());
@@ -170,7 +172,7 @@ namespace Swordfish.Tests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
-                var props = new object[] { "GZ", "Vol", "Heel", "RM", "Nope" };
+                var props = new object[] { "GZ", "Vol", "Heel", "RM", "Nope", "Displ" };
                 var c = HostSteps.Solve(new Ghc_PrintStabilityResult(), stab.Out(1), props, null, units, 2, true);
                 var hulls = c.Outputs[0].Values;
                 Assert.Equal(181, hulls.Count);
@@ -178,13 +180,14 @@ namespace Swordfish.Tests
                 Assert.Null(hulls[3]);
 
                 var tree = (DataTree<object>)c.Outputs[1].Tree;
-                Assert.Equal(5, tree.BranchCount);
+                Assert.Equal(6, tree.BranchCount);
                 Assert.All(tree.Branches, b => Assert.Equal(181, b.Count));
                 Assert.Equal(HandGZ(2), (double)tree.Branch(0)[2], 0.01);
                 Assert.True(double.IsNaN((double)tree.Branch(0)[3]));
                 Assert.Null(tree.Branch(4)[0]);
 
-                // GZ in cm, the volume in m3, the heel in radians, RM = GZ x displacement in tonne metres.
+                // GZ in cm, the volume in m3, the heel in radians, RM = GZ x displacement in tonne metres, the
+                // displacement (kept in kg) in tonnes.
                 var csv = c.Outputs[2].Values.Cast<string>().ToList();
                 Assert.Equal(";" + string.Concat(Enumerable.Range(0, 181).Select(d => d + ";")), csv[0]);
                 string empty = new string(';', 178);
@@ -193,6 +196,7 @@ namespace Swordfish.Tests
                 Assert.Equal("Heel;0;0,02;0,03" + empty, csv[3]);
                 Assert.Equal("RM;0;0,1;0,21" + empty, csv[4]);
                 Assert.Equal("Nope;;;" + empty, csv[5]);
+                Assert.Equal("Displ;8,2;8,2;8,2" + empty, csv[6]);
 
                 c = HostSteps.Solve(new Ghc_PrintStabilityResult(), stab.Out(1), null, null, null, 3, false);
                 csv = c.Outputs[2].Values.Cast<string>().ToList();
