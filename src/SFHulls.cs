@@ -110,20 +110,21 @@ namespace Swordfish
 
                 if (side == "Full")
                 {
-                    // A full Brep hull is cut directly at Z = 0, so no mirroring is needed.
+                    // A full Brep hull is cut directly at Z = 0, so no mirroring is needed; a closed
+                    // waterline takes no closing segments.
                     Curve[] DWLCurve = Brep.CreateContourCurves(hull, WL);
                     DWLCurve.ToList();
                     List<Curve> DWLExtended = new List<Curve>();
 
                     foreach (Curve DWLC in DWLCurve)
                     {
-                        if (Math.Abs(DWLC.PointAtStart.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
+                        if (!DWLC.IsClosed && Math.Abs(DWLC.PointAtStart.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                         {
                             Line l2 = new Line(DWLC.PointAtStart, new Point3d(DWLC.PointAtStart.X, 0, 0));
                             DWLExtended.Add(l2.ToNurbsCurve());
                         }
 
-                        if (Math.Abs(DWLC.PointAtEnd.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
+                        if (!DWLC.IsClosed && Math.Abs(DWLC.PointAtEnd.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                         {
                             Line l2 = new Line(DWLC.PointAtEnd, new Point3d(DWLC.PointAtEnd.X, 0, 0));
                             DWLExtended.Add(l2.ToNurbsCurve());
@@ -234,13 +235,13 @@ namespace Swordfish
 
                     foreach (Curve DWLC in DWLCurve)
                     {
-                        if (Math.Abs(DWLC.PointAtStart.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
+                        if (!DWLC.IsClosed && Math.Abs(DWLC.PointAtStart.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                         {
                             Line l2 = new Line(DWLC.PointAtStart, new Point3d(DWLC.PointAtStart.X, 0, 0));
                             DWLExtended.Add(l2.ToNurbsCurve());
                         }
 
-                        if (Math.Abs(DWLC.PointAtEnd.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
+                        if (!DWLC.IsClosed && Math.Abs(DWLC.PointAtEnd.Y) > RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                         {
                             Line l2 = new Line(DWLC.PointAtEnd, new Point3d(DWLC.PointAtEnd.X, 0, 0));
                             DWLExtended.Add(l2.ToNurbsCurve());

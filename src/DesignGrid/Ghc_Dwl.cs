@@ -43,8 +43,6 @@ namespace Swordfish.DesignGrid
             Message = lic.GetVersion();
             SFHull hull = new SFHull();
             DA.GetData(0, ref hull);
-            // Source is forced to 0 on the incoming hull object before the waterline is requested.
-            hull.Source = 0;
             // Any value other than 0, 1 or 2 falls back to "Right", the same as the default branch
             // below.
             int dsp = 1;

@@ -166,15 +166,14 @@ namespace Swordfish.Display
             IntersectionEvent ev = intersections[0];
 
 
-            // Flare angle: the angle between the section tangent and -Y, measured at the waterline
-            // point. The tangent is flipped upward only after the angle is taken, so the flip
-            // changes the drawn line but not the value.
+            // Flare angle: the angle between the section tangent, flipped upward, and -Y, measured
+            // at the waterline point.
             Vector3d checkdir = SEC.TangentAt(ev.ParameterB);
+            if (checkdir.Z < 0)
+                checkdir.Reverse();
             double hanglef = Vector3d.VectorAngle(checkdir, -Vector3d.YAxis);
             hanglef = hanglef * 180 / Math.PI;
             vline = new Line(ev.PointA, -Vector3d.YAxis * measure);
-            if (checkdir.Z < 0)
-                checkdir.Reverse();
             hline = new Line(ev.PointA, checkdir * measure);
             // The arc spans the angle from the section plane's X axis (-Y), at three quarters of
             // the line length.

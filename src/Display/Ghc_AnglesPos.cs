@@ -164,14 +164,13 @@ namespace Swordfish.Display
             IntersectionEvent ev = intersections[0];
 
 
-            // The flare angle against -Y is computed before the upward flip, so the flip affects
-            // only the drawn direction.
+            // The flare angle against -Y is taken on the tangent flipped upward, the one drawn.
             Vector3d checkdir = SEC.TangentAt(ev.ParameterB);
+            if (checkdir.Z < 0)
+                checkdir.Reverse();
             double hanglef = Vector3d.VectorAngle(checkdir, -Vector3d.YAxis);
             hanglef = hanglef * 180 / Math.PI;
             vline = new Line(ev.PointA, -Vector3d.YAxis * measure);
-            if (checkdir.Z < 0)
-                checkdir.Reverse();
             hline = new Line(ev.PointA, checkdir * measure);
             tarc = new Arc(plane, ev.PointA, measure * 0.75, hanglef * Math.PI / 180);
             mydisplay.AddLine(vline, Color.Red);

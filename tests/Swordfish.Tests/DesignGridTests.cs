@@ -4,6 +4,7 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
+using Swordfish.Design;
 using Swordfish.DesignGrid;
 using Xunit;
 
@@ -212,6 +213,26 @@ namespace Swordfish.Tests
             Assert.Equal(new[] { true, false }, full.Select(Starboard));
             Assert.Equal(dwl.GetLength(), full[1].GetLength(), 6);
             Assert.True(Port(Curves(HostSteps.Solve(new Ghc_Dwl(), hull, 2)).Single()));
+        }
+
+        [Fact]
+        public void DesignWaterlineOfAHullFromABrepOrAMesh()
+        {
+            var box = new BoundingBox(-6400, -1250, -600, 0, 1250, 900).ToBrep();
+            foreach (var hull in new[] { (SFHull)HostSteps.Solve(new Ghc_NewHull(), box).Out(0), (SFHull)HostSteps.Solve(new Ghc_NewHullMesh(), box).Out(0) })
+            {
+                int source = hull.Source;
+                var full = Curves(HostSteps.Solve(new Ghc_Dwl(), hull, 0)).Single();
+                Assert.True(full.IsClosed);
+                Assert.Equal(2 * (6400 + 2500), full.GetLength(), 6);
+                var starboard = Curves(HostSteps.Solve(new Ghc_Dwl(), hull, 1)).Single();
+                Assert.True(Starboard(starboard));
+                Assert.Equal(6400 + 2500, starboard.GetLength(), 6);
+                var port = Curves(HostSteps.Solve(new Ghc_Dwl(), hull, 2)).Single();
+                Assert.True(Port(port));
+                Assert.Equal(6400 + 2500, port.GetLength(), 6);
+                Assert.Equal(source, hull.Source);
+            }
         }
     }
 }

@@ -15,18 +15,19 @@ namespace Swordfish.Tests
     /// to (-4000, 0, -600) aft, up to the sheer at Z = 600 along (0, -600, 800). Its flare against -Y is
     /// atan(800 / 600) = 53.13 degrees, its waterline (0, -150, 0) to (-4000, -450, 0) is atan(300 / 4000)
     /// = 4.29 degrees off X and its keel atan(400 / 4000) = 5.71 degrees. A curve's direction is the cut's,
-    /// so an angle reads as itself or as its supplement.
+    /// so the waterline and keel angles read as themselves or as their supplements.
     /// </summary>
     public class DisplayTests
     {
-        /// <summary>The hull with its keel's aft end at (-4000, keelY, keelZ).</summary>
-        static Brep VHull(double keelY = 0, double keelZ = -600, double lift = 0)
+        /// <summary>The hull with its keel's aft end at (-4000, keelY, keelZ), its face's corners listed the other way round when reversed.</summary>
+        static Brep VHull(double keelY = 0, double keelZ = -600, double lift = 0, bool reversed = false)
         {
             var k0 = new Point3d(0, 0, -200 + lift);
             var k1 = new Point3d(-4000, keelY, keelZ + lift);
             var t = new Vector3d(0, -600, 800);
             Point3d Sheer(Point3d k) => k + t * ((600 + lift - k.Z) / 800);
-            return DesignGridTests.Faces(new[] { k0, k1, Sheer(k1), Sheer(k0) });
+            var face = new[] { k0, k1, Sheer(k1), Sheer(k0) };
+            return DesignGridTests.Faces(reversed ? Enumerable.Reverse(face).ToArray() : face);
         }
 
         static List<object> Shown(GH_Component c) =>
@@ -45,11 +46,15 @@ namespace Swordfish.Tests
         static void Angle(double expected, string shown) =>
             Assert.True(Math.Abs(double.Parse(shown) - expected) < 0.006 || Math.Abs(double.Parse(shown) - (180 - expected)) < 0.006, $"{shown} is not {expected}");
 
+        /// <summary>The flare is taken on the tangent turned upward, whichever way the section runs: the red arc ends on it.</summary>
         static void AssertHullAngles(GH_Component c)
         {
             var texts = Texts(c);
             Assert.Equal(3, texts.Length);
-            Angle(Math.Atan2(800, 600) * 180 / Math.PI, texts[0]);
+            Assert.Equal(Math.Round(Math.Atan2(800, 600) * 180 / Math.PI, 2), double.Parse(texts[0]));
+            var flare = Shown(c).OfType<Arc>().First();
+            var tangent = Shown(c).OfType<Line>().ElementAt(1);
+            Assert.True(tangent.DistanceTo(flare.Plane.PointAt(flare.Radius * Math.Cos(flare.Angle), flare.Radius * Math.Sin(flare.Angle)), false) < 1e-6);
             Angle(Math.Atan2(300, 4000) * 180 / Math.PI, texts[1]);
             Angle(Math.Atan2(400, 4000) * 180 / Math.PI, texts[2]);
             Assert.Empty(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
@@ -57,10 +62,12 @@ namespace Swordfish.Tests
             Assert.Equal(3, Shown(c).OfType<Arc>().Count());
         }
 
-        [Fact]
-        public void AnglesAtASectionCurve()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnglesAtASectionCurve(bool reversed)
         {
-            var c = HostSteps.Solve(new Ghc_AnglesCrv(), VHull(), new Line(new Point3d(-2000, 0, -400), new Point3d(-2000, -750, 600)).ToNurbsCurve());
+            var c = HostSteps.Solve(new Ghc_AnglesCrv(), VHull(reversed: reversed), new Line(new Point3d(-2000, 0, -400), new Point3d(-2000, -750, 600)).ToNurbsCurve());
             AssertHullAngles(c);
             // The waterline and the section are drawn too; the section crosses the waterline at y = -300.
             var drawn = Shown(c).OfType<Curve>().ToArray();
@@ -71,8 +78,8 @@ namespace Swordfish.Tests
         [Fact]
         public void AnglesAtAPosition()
         {
-            // 0.25 along the waterline's box from its forward end: x = -1000.
-            var c = HostSteps.Solve(new Ghc_AnglesPos(), VHull(), 0.25);
+            // 0.25 along the waterline's box from its forward end: x = -1000; the hull's section there runs downward.
+            var c = HostSteps.Solve(new Ghc_AnglesPos(), VHull(reversed: true), 0.25);
             AssertHullAngles(c);
             Assert.Empty(Shown(c).OfType<Curve>());
             Near(new[] { new Point3d(-1000, -225, 0) }, new[] { Shown(c).OfType<Line>().First().From });
