@@ -181,6 +181,14 @@ namespace Swordfish.Tests
             // area times 1000 (400^2 + 400 x 200 + 200^2) / 3 / 400^2.
             var top = AreaMassProperties.Compute((Curve)c.Outputs[1].Values[0]).Area;
             Assert.InRange(foil.GetVolume() / (top * 1000 * 280000 / 3 / 160000), 0.995, 1.005);
+
+            // The foil and its edges make an appendage under the water from its root at Z = 0: its side area is
+            // the trapezoid between the edges.
+            var app = (SFApp)HostSteps.Solve(new Ghc_NewApp(), foil, "Keel", edges.ToArray(), 1000.0).Out(0);
+            Assert.Equal(2, app.IsImmersed);
+            Assert.Equal(foil.GetVolume(), app.Vol, 6);
+            Assert.Equal(app.Vol / 1e6, app.Displ, 6);
+            Assert.Equal((400 + 200) / 2 * 1000, app.PA, 6);
         }
 
         [Fact]

@@ -301,7 +301,11 @@ namespace Rhino.Geometry
         public static Transform Rotation(double angle, Vector3d axis, Point3d center)
         {
             var a = axis; a.Unitize();
-            double c = Math.Cos(angle), s = Math.Sin(angle), t = 1 - c;
+            double c = Math.Cos(angle), s = Math.Sin(angle);
+            // A quarter or half turn is exact, as in Rhino: in doubles sin(pi) is 1.2e-16, not 0.
+            if (Math.Abs(c) < 1e-15) { c = 0; s = Math.Sign(s); }
+            if (Math.Abs(s) < 1e-15) { s = 0; c = Math.Sign(c); }
+            double t = 1 - c;
             var r = Identity;
             r.M00 = t * a.X * a.X + c; r.M01 = t * a.X * a.Y - s * a.Z; r.M02 = t * a.X * a.Z + s * a.Y;
             r.M10 = t * a.X * a.Y + s * a.Z; r.M11 = t * a.Y * a.Y + c; r.M12 = t * a.Y * a.Z - s * a.X;
