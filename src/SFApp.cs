@@ -55,12 +55,13 @@ namespace Swordfish
         }
 
         /// <summary>
-        /// Without properties only the geometry copy and the name are carried over; all hydrostatic
-        /// values start at zero or unset.
+        /// Without properties only the geometry copy, its immersion state and the name are carried
+        /// over; all hydrostatic values start at zero or unset.
         /// </summary>
         public SFApp DuplicateSFApp(bool withProperties)
         {
             SFApp newAppendage = new SFApp();
+            newAppendage.IsImmersed = IsImmersed;
 
             if (!withProperties)
             {
@@ -121,7 +122,7 @@ namespace Swordfish
                 // The draft is measured from the waterline at Z = 0, so a body whose lowest point
                 // is at Z = -350 gets T = 350.
                 T = -box.Min.Z;
-                Operaviva.Add(Appendage);
+                Operaviva = new List<Brep> { Appendage };
 
                 BM_t = 0;
                 WPA = 0;
@@ -196,7 +197,7 @@ namespace Swordfish
 
                     CurveIntersections cc = Intersection.CurvePlane(yzedge1, Plane.WorldXY, 0.2);
 
-                    if (cc.Count == 1 && cc.First().IsPoint)
+                    if (cc != null && cc.Count == 1 && cc.First().IsPoint)
                     {
                         // Only a single point crossing splits the edge; the piece after the split
                         // point is kept as the submerged part, and with zero or several crossings

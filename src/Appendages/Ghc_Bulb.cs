@@ -199,8 +199,8 @@ namespace Swordfish.Appendages
           else
           {
             // A non-solid loft has its planar openings capped using the active document's
-            // tolerance.
-            BulbBrep = BulbLoft[0].CapPlanarHoles(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            // tolerance; when none can be capped the open loft is kept and reported below.
+            BulbBrep = BulbLoft[0].CapPlanarHoles(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance) ?? BulbLoft[0];
           }
         }
         else
@@ -232,7 +232,7 @@ namespace Swordfish.Appendages
           }
           else
           {
-            BulbBrep = BulbLoft[0].CapPlanarHoles(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            BulbBrep = BulbLoft[0].CapPlanarHoles(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance) ?? BulbLoft[0];
           }
         }
         else
@@ -278,7 +278,7 @@ namespace Swordfish.Appendages
         }
 
         // Section start X values must be strictly monotonic, either rising or falling. The first
-        // pair sets the direction. If the first two X values are equal, neither loop runs.
+        // pair sets the direction; equal first X values fail the rising check.
         if (DistAx[0] > DistAx[1])
         {
           for (int i = 0; i < (DistAx.Count - 1); i++)
@@ -291,7 +291,7 @@ namespace Swordfish.Appendages
           }
         }
 
-        if (DistAx[0] < DistAx[1])
+        else
         {
           for (int i = 0; i < (DistAx.Count - 1); i++)
           {
@@ -306,7 +306,7 @@ namespace Swordfish.Appendages
 
         double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
-        double angleTol = RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees;
+        double angleTol = RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
         int ErrorCode;
 
         // The zero arguments are the continuity settings for the curve ends. A nonzero ErrorCode
@@ -315,7 +315,7 @@ namespace Swordfish.Appendages
 
         if (ErrorCode == 0)
         {
-          BulbBrep = BulbNurb.ToBrep().CapPlanarHoles(tol);
+          BulbBrep = BulbNurb.ToBrep().CapPlanarHoles(tol) ?? BulbNurb.ToBrep();
         }
         else
         {

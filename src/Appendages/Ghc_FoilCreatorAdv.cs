@@ -148,7 +148,7 @@ namespace Swordfish.Appendages
                 // leaves the list empty and indexing it throws.
                 var isLe = Intersection.CurvePlane(Le, cutPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                 var isTe = Intersection.CurvePlane(Te, cutPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                var pl1 = new Plane(isLe[0].PointA, secDir);
+                var pl1 = new Plane(isLe[0].PointA, new Vector3d(pTe - pLe), Vector3d.YAxis);
                 Out.Add(pl1);
 
                 // Chord is the straight distance between the two edge hits, e.g. hits at (0,0,100)

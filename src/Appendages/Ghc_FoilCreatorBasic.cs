@@ -154,7 +154,7 @@ namespace Swordfish.Appendages
                     var cutPlane = new Plane(LePositionPoint, LeaverPlane.ZAxis);
                     var iLe = Intersection.CurvePlane(Le, cutPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                     var iTe = Intersection.CurvePlane(Te, cutPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                    var pl1 = new Plane(iLe[0].PointA, LeaverPlane.ZAxis);
+                    var pl1 = new Plane(iLe[0].PointA, LeaverPlane.XAxis, LeaverPlane.YAxis);
                     Out.Add(pl1);
                     chord = iLe[0].PointA.DistanceTo(iTe[0].PointA);
                     pl = pl1;
@@ -163,7 +163,7 @@ namespace Swordfish.Appendages
                 {
                     // The bottom section lies at the leading-edge end, and its chord runs to where
                     // the extended trailing edge crosses that plane.
-                    var planeEnd = new Plane(Le.PointAtEnd, LeaverPlane.ZAxis);
+                    var planeEnd = new Plane(Le.PointAtEnd, LeaverPlane.XAxis, LeaverPlane.YAxis);
                     Out.Add(planeEnd);
                     var iTe = Intersection.CurvePlane(Te, planeEnd, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                     var point = iTe[0].PointA;

@@ -134,7 +134,7 @@ namespace Swordfish.Appendages
                 // trailing-edge hit sets the chord direction within it.
                 Le.PerpendicularFrameAt(leFactor, out secPlane);
                 double chord;
-                var normDir = Le.TangentAt(Pos[i]);
+                var normDir = Le.TangentAt(leFactor);
                 var cutPt = Intersection.CurvePlane(Te, secPlane, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)[0].PointA;
                 var normA = cutPt - secPlane.Origin;
                 // The second axis is perpendicular to the chord and the tangent, so the profile's

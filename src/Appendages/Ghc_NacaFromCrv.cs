@@ -105,7 +105,7 @@ namespace Swordfish.Appendages
             // Split on a closed curve with two distinct parameters should give two pieces; if both
             // nearest points fall at the same parameter the count differs and the else branch
             // reports an error.
-            Curve[] crvs = inputCrv.Split(properties);
+            Curve[] crvs = inputCrv.Split(properties) ?? new Curve[0];
             SFNaca naca = new SFNaca();
             foreach (var crv in crvs)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using Grasshopper.Kernel;
@@ -88,11 +89,15 @@ namespace Swordfish.Appendages
                     {
                         if (x == 99999)
                         {
-                            x = Convert.ToDouble(part);
+                            // A line that starts with text, such as the airfoil's name heading the
+                            // file, holds no coordinates.
+                            if (!double.TryParse(part, NumberStyles.Float, CultureInfo.InvariantCulture, out double first))
+                                break;
+                            x = first;
                         }
                         else if(y == 99999)
                         {
-                            y = Convert.ToDouble(part);
+                            y = Convert.ToDouble(part, CultureInfo.InvariantCulture);
                         }
                         else
                         {
@@ -102,9 +107,9 @@ namespace Swordfish.Appendages
                         }
                     }
                 }
-                // Every line adds a point, so a blank or header line adds (99999,99999,0) to the
-                // curve.
-                points.Add(new Point3d(x,y,0));
+                // Only a line with both coordinates adds a point; a blank or header line adds none.
+                if (y != 99999)
+                    points.Add(new Point3d(x,y,0));
             }
             // Degree 3 interpolation passes through every parsed point; the curve is closed only
             // when the first and last points coincide, as in a round-trip file from trailing edge
@@ -137,7 +142,7 @@ namespace Swordfish.Appendages
             properties.Add(tEnd);
             Curve pRight = null;
             Curve pLeft = null;
-            Curve[] crvs = curve.Split(properties);
+            Curve[] crvs = curve.Split(properties) ?? new Curve[0];
             SFNaca naca = new SFNaca();
             foreach (var crv in crvs)
             {

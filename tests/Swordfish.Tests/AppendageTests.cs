@@ -75,6 +75,21 @@ namespace Swordfish.Tests
         }
 
         [Fact]
+        public void NacaDatSkipsTheNameAndBlankLinesAndReadsDotsInAnyCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+            try
+            {
+                var lines = new[] { "NACA 0010" }.Concat(DatLines).Concat(new[] { "" }).Cast<object>().ToArray();
+                var naca = (SFNaca)HostSteps.Solve(new Ghc_NacaFromDat(), new object[] { lines }).Out(0);
+                Assert.True(Distance(naca.pRight, new Point3d(0.5, 0.05, 0)) < 1e-12);
+                Assert.True(Distance(naca.pLeft, new Point3d(0.1, -0.03, 0)) < 1e-12);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void NacaDatReportsACurveItCannotSplitInTwo()
         {
             // Open, from the middle of the upper side round to the middle of the upper side again: the chord
@@ -144,6 +159,13 @@ namespace Swordfish.Tests
         static Curve Le() => new Line(new Point3d(100, 0, -1000), new Point3d(0, 0, 0)).ToNurbsCurve();
         static Curve Te() => new Line(new Point3d(400, 0, 0), new Point3d(300, 0, -1000)).ToNurbsCurve();
 
+        /// <summary>An edge mirrored about x = 200, so that the leading edge lies aft of the trailing edge.</summary>
+        static Curve Aft(Curve edge)
+        {
+            edge.Transform(Transform.Mirror(new Plane(new Point3d(200, 0, 0), Vector3d.XAxis)));
+            return edge;
+        }
+
         /// <summary>Each profile runs from its leading edge point to its trailing edge point, opened by the gap there.</summary>
         static void AssertProfiles(GH_Component c, double gap, params Point3d[] leTe)
         {
@@ -189,6 +211,11 @@ namespace Swordfish.Tests
             Assert.Equal(foil.GetVolume(), app.Vol, 6);
             Assert.Equal(app.Vol / 1e6, app.Displ, 6);
             Assert.Equal((400 + 200) / 2 * 1000, app.PA, 6);
+
+            // With the leading edge aft, every section still runs from it to the trailing edge.
+            c = HostSteps.Solve(new Ghc_FoilCreatorBasic(), Naca0010(), Aft(Le()), Aft(Te()));
+            AssertProfiles(c, 1, new Point3d(400, 0, 0), new Point3d(0, 0, 0), new Point3d(350, 0, -500), new Point3d(50, 0, -500),
+                new Point3d(300, 0, -1000), new Point3d(100, 0, -1000));
         }
 
         [Fact]
@@ -215,6 +242,9 @@ namespace Swordfish.Tests
             AssertProfiles(c, 2.5, new Point3d(25, 0, -250), new Point3d(375, 0, -250), new Point3d(100, 0, -1000), new Point3d(300, 0, -1000));
             var box = ((Brep)c.Out(2)).GetBoundingBox(true);
             Assert.Equal(new[] { 25.0, -1000, 375, -250 }, new[] { box.Min.X, box.Min.Z, box.Max.X, box.Max.Z }.Select(x => System.Math.Round(x, 3)));
+
+            c = HostSteps.Solve(new Ghc_FoilCreatorAdv(), new object[] { n, n }, new object[] { 0.25, 1.0 }, null, Aft(Le()), Aft(Te()));
+            AssertProfiles(c, 2.5, new Point3d(375, 0, -250), new Point3d(25, 0, -250), new Point3d(300, 0, -1000), new Point3d(100, 0, -1000));
         }
 
         [Fact]

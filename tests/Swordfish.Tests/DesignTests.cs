@@ -238,6 +238,13 @@ namespace Swordfish.Tests
             // Sections smaller than the profiles do not meet them: no network surface.
             var small = new[] { 250.0, -250 }.Select(x => (object)Half(x, 100, Vector3d.ZAxis, Vector3d.YAxis)).ToArray();
             Assert.Equal(new[] { "2 - Error creating NurbsSurface", "Brep result is open." }, HostSteps.Solve(new Ghc_Bulb(), Top, Side, null, small, null).RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            // A top profile that ends lower than it starts and a side that ends off the ZX plane leave the loft
+            // open aft, with no planar hole to cap: the open loft is output.
+            var top = new PolylineCurve(new[] { new Point3d(500, 0, 0), new Point3d(0, 0, 300), new Point3d(-500, 0, -100) });
+            var side = new PolylineCurve(new[] { new Point3d(500, 0, 0), new Point3d(0, 300, 0), new Point3d(-480, 50, 0) });
+            var c = HostSteps.Solve(new Ghc_Bulb(), top, side, null, null, null);
+            Assert.Equal("Brep result is open.", Error(c));
+            Assert.False(((Brep)c.Out(1)).IsSolid);
         }
     }
 }

@@ -192,6 +192,9 @@ namespace Swordfish.Tests
             Assert.Equal(1500, app.T, 9);
             Assert.Equal(2 * (1e5 + 1e5 + 1e6), app.WSA, 0);
             Assert.Equal(new[] { "Name = Keel", "IsSubmerged = Fully immersed", "Vol = 0.1 m^3" }, c.Outputs[1].Values.Take(3));
+            var copy = app.DuplicateSFApp(true);
+            copy.ComputeHydroProp(1025);
+            Assert.Equal(app.Vol, copy.Vol, 0);
         }
 
         [Fact]
@@ -204,6 +207,9 @@ namespace Swordfish.Tests
             Assert.Equal(-10350, app.CoB.X, 6);
             Assert.Equal(-500, app.CoB.Z, 6);
             Assert.Equal(300 * 50, app.WPA, 6);
+            // Its aft edge drawn only from 100 below the water down: taken whole, the side area is a trapezoid.
+            var edges = new object[] { new Line(new Point3d(-10200, 0, -100), new Point3d(-10200, 0, -1000)).ToNurbsCurve(), new Line(new Point3d(-10500, 0, 200), new Point3d(-10500, 0, -1000)).ToNurbsCurve() };
+            Assert.Equal(300 * (900 + 1000) / 2, ((SFApp)HostSteps.Solve(new Ghc_NewApp(), Rudder(), null, edges).Out(0)).PA, 6);
 
             var c = HostSteps.Solve(new Ghc_NewApp(), Box(-6000, -50, 0, -5000, 50, 1000));
             Assert.Equal(0, ((SFApp)c.Out(0)).Vol);
