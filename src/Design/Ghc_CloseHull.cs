@@ -154,6 +154,11 @@ namespace Swordfish.Design
 
             // ... making the closed brep
             Brep[] C_brep = Brep.JoinBreps(all_breps, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            if (C_brep == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Something went wrong. The breps could not be joined.");
+                return;
+            }
             List<Brep> outC_brep = new List<Brep>();
             foreach (Brep newBrep in C_brep)
             {

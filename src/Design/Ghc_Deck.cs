@@ -176,8 +176,13 @@ namespace Swordfish.Design
 
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             // The network surface uses the centreline and sheer as one direction and the three
-            // transverse curves as the other; the error code from the call is not checked.
+            // transverse curves as the other; a failed one stops with its error code.
             NurbsSurface outd = NurbsSurface.CreateNetworkSurface(profiles, 1, 1, aPath, 1, 1, tol, tol, tol, out int err);
+            if (err != 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Problem creating network surface. Error code: " + err.ToString());
+                return;
+            }
             DA.SetData(0, outd);
         }
 

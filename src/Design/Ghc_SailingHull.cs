@@ -248,11 +248,11 @@ namespace Swordfish.Design
             List<Curve> cross = new List<Curve> { bowCurve, EndCurve };
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             NurbsSurface _networkSurface = NurbsSurface.CreateNetworkSurface(edges, 2, 2, cross, 2, 2, tol, tol, tol, out int _errorCode);
-            // Only a message is added; execution continues, so a failed network surface can still
-            // reach the rebuild below.
+            // A failed network surface stops here with its error code, before the rebuild below.
             if (_errorCode != 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Problem creating network surface. Error code: " + _errorCode.ToString());
+                return;
             }
 
             //rebuild surface points and order to simplyfing surface

@@ -42,7 +42,7 @@ namespace Swordfish.DesignGrid
             }
             Message = lic.GetVersion();
             SFHull hull = new SFHull();
-            DA.GetData(0, ref hull);
+            if (!DA.GetData(0, ref hull)) return;
             // Any value other than 0, 1 or 2 falls back to "Right", the same as the default branch
             // below.
             int dsp = 1;

@@ -42,12 +42,12 @@ namespace Swordfish.DesignGrid
                 return;
             }
             Brep HalfBrep = new Brep();
-            DA.GetData(0, ref HalfBrep);
+            if (!DA.GetData(0, ref HalfBrep)) return;
             // The input is read as a Brep and wrapped as an SFHull, so an SFHull object cannot be
             // passed here directly.
             SFHull hull = new SFHull(null, HalfBrep);
             Point3d pnt = new Point3d();
-            DA.GetData(1, ref pnt);
+            if (!DA.GetData(1, ref pnt)) return;
             List<Curve> crvs = new List<Curve>();
             List<Curve> btks = new List<Curve>();
             List<Curve> wls = new List<Curve>();

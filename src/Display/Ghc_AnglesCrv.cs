@@ -251,9 +251,8 @@ namespace Swordfish.Display
             KEEL.ClosestPoint(SEC.PointAtEnd, out var KEELPARAM);
             var bakvec = KEEL.TangentAt(KEELPARAM);
 
-            // Only a positive Y component triggers the warning. A negative drift of the same size
-            // passes silently.
-            if (bakvec.Y > 0.01)
+            // A Y component above 0.01 either way triggers the warning.
+            if (Math.Abs(bakvec.Y) > 0.01)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Attenzione chiglia non perfettamente lungo il piano XZ");
             }

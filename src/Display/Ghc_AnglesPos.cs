@@ -243,8 +243,8 @@ namespace Swordfish.Display
             KEEL.ClosestPoint(SEC.PointAtEnd, out var KEELPARAM);
             var bakvec = KEEL.TangentAt(KEELPARAM);
 
-            // The warning fires only when the keel tangent has a Y component above 0.01.
-            if (bakvec.Y > 0.01)
+            // The warning fires when the keel tangent has a Y component above 0.01 either way.
+            if (Math.Abs(bakvec.Y) > 0.01)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Attenzione chiglia non perfettamente lungo il piano XZ");
             }

@@ -27,6 +27,8 @@ namespace Swordfish.Hydrostatic
         {
             pManager.AddPointParameter("CG", "CG", "Center of Gravity", GH_ParamAccess.item);
             pManager.AddNumberParameter("Weight", "W", "Set the weight in kg", GH_ParamAccess.item);
+            pManager[0].Optional = true;
+            pManager[1].Optional = true;
         }
 
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)

@@ -110,10 +110,9 @@ namespace Swordfish.Util
             // unit. For example, 1234567 with length "m" and 3 decimals gives 1234.567 / 1000 =
             // 1.234567, which rounds to 1.235.
             value = Math.Round(value, decPlace);
-            // ToString uses the current culture. Under a culture whose decimal separator is
-            // already a comma, the Replace below finds no dot and changes nothing, and false does
-            // not restore the dot.
-            string snum = value.ToString();
+            // The invariant culture writes a dot, which the comma setting then replaces, whatever
+            // the machine's culture.
+            string snum = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             if (comma)
                 snum = snum.Replace('.', ',');
 

@@ -85,6 +85,17 @@ namespace Swordfish.Tests
         }
 
         [Fact]
+        public void SailingHullStopsWhenItsNetworkSurfaceFails()
+        {
+            // A draft five times the length leaves the bow and stern edges too far apart for the network.
+            var inputs = (object[])Yacht.Clone();
+            inputs[3] = 60000.0;
+            var c = HostSteps.Solve(new Ghc_SailingHull(), inputs);
+            Assert.Equal("Problem creating network surface. Error code: 2", Error(c));
+            Assert.Null(c.Out(0));
+        }
+
+        [Fact]
         public void BowRunsFromTheHullEdgeToTheRakedStem()
         {
             var bow = HostSteps.Solve(new Ghc_Bow(), HalfHull(), 25, 50, 10.0).Out(0);

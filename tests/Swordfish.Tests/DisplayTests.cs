@@ -93,10 +93,10 @@ namespace Swordfish.Tests
             Assert.Equal("The curve seems to be not planar. The result will be calculate on the mid point of the section", c.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
             Assert.Equal(3, Texts(c).Length);
 
-            // A keel drifting 100 to one side or the other: only a tangent leaning to +Y is told.
+            // A keel drifting 100 to one side or the other is told either way.
             var warned = new[] { -100.0, 100 }.Select(y => HostSteps.Solve(new Ghc_AnglesPos(), VHull(keelY: y), 0.5))
                 .Where(p => p.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Contains("Attenzione chiglia non perfettamente lungo il piano XZ"));
-            Assert.Single(warned);
+            Assert.Equal(2, warned.Count());
         }
 
         [Fact]

@@ -33,5 +33,20 @@ namespace Swordfish.Tests
             Assert.Equal(new Point3d(-4000, 0, 150), load.CG);
             Assert.Equal(8200.0, load.Weight);
         }
+
+        [Fact]
+        public void SetLoadLeavesTheCGOrTheWeightNotGivenUnset()
+        {
+            // Balance and stability put what is unset at the CB and at the hull's own displacement.
+            var c = HostSteps.Solve(new Ghc_SetLoadCase(), new Point3d(-4000, 0, 150), null);
+            var load = (SFLoadCase)c.Out(0);
+            Assert.Equal(new Point3d(-4000, 0, 150), load.CG);
+            Assert.True(double.IsNaN(load.Weight));
+            c = HostSteps.Solve(new Ghc_SetLoadCase(), null, 8200.0);
+            load = (SFLoadCase)c.Out(0);
+            Assert.Equal(Point3d.Unset, load.CG);
+            Assert.Equal(8200.0, load.Weight);
+            Assert.Empty(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+        }
     }
 }
