@@ -532,10 +532,12 @@ public partial class SFHull
             foreach ( var line in listline ) WSA -= line.Length * step;
         }
 
-        // When Vol is 0 (no waterline, or the Boolean difference failed) both radii become NaN or
-        // infinite.
-        BM_l = BM_l_moments / Vol;
-        BM_t = BM_t_moments / Vol;
+        // When Vol is 0 (no waterline, or the Boolean difference failed) both radii stay 0.
+        if ( Vol != 0 )
+        {
+            BM_l = BM_l_moments / Vol;
+            BM_t = BM_t_moments / Vol;
+        }
         var CBT = new Point3d( CB.X, CB.Y, CB.Z );
         var CFT = new Point3d( CF.X, CF.Y, CF.Z );
         CBT.Transform( transformToZero );
@@ -558,10 +560,11 @@ public partial class SFHull
         if ( PointCheck.Z < 0 )
             Trim = -Trim;
 
-        // GZ is the horizontal distance from CB to the vertical line through CG. The sign is set
+        // GZ is the horizontal distance across the hull (world Y) from CB to the vertical line
+        // through CG: CB is taken at CG's X, so a longitudinal offset adds nothing. The sign is set
         // by comparing CB.Y with CG.Y, so it follows the world Y direction.
         var MetacenterLine = new Line( CG, Vector3d.ZAxis );
-        var d = MetacenterLine.DistanceTo( CB, limitToFiniteSegment: false );
+        var d = MetacenterLine.DistanceTo( new Point3d( CG.X, CB.Y, CB.Z ), limitToFiniteSegment: false );
         if ( CB.Y <= CG.Y )
             GZ = d;
         else

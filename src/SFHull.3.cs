@@ -252,10 +252,10 @@ namespace Swordfish
                 List<Point3d> ptsSAC1 = new List<Point3d>();
 
                 int subdivs = 50;
-                // The station line runs from the unrotated minimum X to the maximum X of the
-                // tightest rotated box. These match BB2 only when angle 0 wins.
+                // The station line runs from the minimum to the maximum X of the unrotated
+                // waterline box.
                 Point3d p1 = new Point3d(BB2.Min.X, 0, 0);
-                Point3d p2 = new Point3d(SmallestXaxis.Max.X, 0, 0);
+                Point3d p2 = new Point3d(BB2.Max.X, 0, 0);
                 Line lineAlongLwl = new Line(p1, p2);
 
                 // Scaling by (L−d)/L about the midpoint shortens the line by d in total. For L =
@@ -575,8 +575,8 @@ namespace Swordfish
                     plane12 = new Plane(new Point3d((double)AmX, 0, 0), Vector3d.XAxis);
                 }
 
-                // Am is summed only from immersed breps. With none, Am stays 0, and Cp, Cp_aft and
-                // Cp_fwd divide by zero.
+                // Am is summed from immersed breps. With none, the SAC passes cut the whole hull at
+                // Z = 0, so Am is the largest area of the second pass.
                 foreach (var item in ImmersedBrep)
                 {
 
@@ -599,6 +599,11 @@ namespace Swordfish
                             RhinoApp.WriteLine("Problem computing final Am Area - area prop failed");
                         }
                     }
+                }
+
+                if (ImmersedBrep.Count == 0)
+                {
+                    Am = maxVal2;
                 }
             }
             else
@@ -696,8 +701,8 @@ namespace Swordfish
 
 
 
-            //Cp_aft and Cp_fwd
-            if (AmX != null && Am != null)
+            //Cp_aft and Cp_fwd, from the immersed breps only
+            if (AmX != null && Am != null && ImmersedBrep.Count > 0)
             {
                 // Each half prism uses Am times the distance from AmX to that end of the
                 // waterline. Example: VolumeAft 2.4, Am 1, distance 4 gives 0.6.
@@ -748,7 +753,8 @@ namespace Swordfish
 
             var cs_w = Math.Abs(csTemp);
             var cs_t = cs_bb.Min.Z;
-            if (Am != null)
+            // The midship section is cut from the immersed breps, so without them Cm stays null.
+            if (Am != null && cs_x.Count > 0)
             {
                 // The depth is |Min.Z| of the midship section, measured from Z = 0. Example: Am
                 // 1.2, width 3, Min.Z −0.5 gives Cm 0.8.

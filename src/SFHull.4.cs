@@ -325,8 +325,10 @@ namespace Swordfish
                     log.Add("End iteration #" + i.ToString());
                     i++;
                 }
-                else if (distance > tolDistFromAxis_ && i == iTotMax)
+                else if ((distance > tolDistFromAxis_ && i == iTotMax) || i > iTotMax)
                 {
+                    // i passes iTotMax only when the volume phase ran out of iterations, so the
+                    // volume was never matched and the hull is not balanced whatever the distance.
                     log.Add("-----------------  iTotMax REACHED -----------------");
                     log.Add("operation aborted");
                     shortReport.Add("iTotMax REACHED. Operation aborted");
@@ -363,8 +365,8 @@ namespace Swordfish
             log.AddRange(zShiftList);
             log.Add("L_rotationAngleList");
             log.AddRange(rotAngle);
-            log.Add("L_rotationAngleList");
-            log.AddRange(rotAngle);
+            log.Add("T_rotationAngleList");
+            log.AddRange(trimAngleL);
             log.Add("distanceList");
             log.AddRange(distanceList);
 

@@ -33,11 +33,15 @@ namespace Swordfish
             Pform.Closing += (s, e) => _escPressed = true;
             Pform.Show();
 
-            RhinoApp.EscapeKeyPressed += (s, e) =>
+            EventHandler escHandler = (s, e) =>
             {
                 _escPressed = true;
                 Pform.Close();
             };
+            RhinoApp.EscapeKeyPressed += escHandler;
+            // The handler lives as long as the window: once it is closed, by any route, Esc no
+            // longer reaches it.
+            Pform.Closed += (s, e) => RhinoApp.EscapeKeyPressed -= escHandler;
             SFHull tabHull = DuplicateSFHull(true);
             // Only the slots that end up balanced are filled again below; failed angles stay null.
             Array.Clear(tabHull.Stability, 0, 181); //Maximum angle for stability +-90
@@ -115,6 +119,8 @@ namespace Swordfish
                 shortReport.Add(mode1NotAvailable);
                 mySR.Add(mode1NotAvailable);
                 outHull = null;
+                Pform.Close();
+                myPrev.Clear();
                 if (dev_Mode)
                 {
                     outReport = mySR;
@@ -132,6 +138,8 @@ namespace Swordfish
                 shortReport.Add(mode2NotAvailable);
                 mySR.Add(mode2NotAvailable);
                 outHull = null;
+                Pform.Close();
+                myPrev.Clear();
                 if (dev_Mode)
                 {
                     outReport = mySR;
@@ -603,9 +611,11 @@ namespace Swordfish
                     {
                         mySR.Add("-----------------  iTotMax REACHED -----------------");
                         mySR.Add("operation aborted");
+                        // The hull is still untrimmed, so this angle is not stored.
+                        breakAngle = true;
                         break;
                     }
-                    else if (l_diff <= tLOA && !breakAngle)
+                    else if (l_diff <= tLOA && !breakAngle && i <= iTotMax)
                     {
                         mySR.Add("Distance ok, no rotation needed");
                         shortReport.Add("Result: Success");
@@ -736,8 +746,8 @@ namespace Swordfish
             {
                 outReport = shortReport;
             }
-            // This is reached only at a normal finish; the early-return paths do not close the
-            // window here.
+            // This is reached only at a normal finish; the mode checks close the window before
+            // they return, and the Esc returns follow a window already closed.
             Pform.Close();
             myPrev.Clear();
         }

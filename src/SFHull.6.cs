@@ -13,11 +13,11 @@ namespace Swordfish
     {
         public void CreateLinesplan(List<Color?> bakeColors, string name)
         {
-            var edges_color = bakeColors[4];
+            var edges_color = bakeColors[0];
             var sections_color = bakeColors[1];
             var stations_color = bakeColors[2];
             var waterlines_color = bakeColors[3];
-            var dwl_color = bakeColors[0];
+            var dwl_color = bakeColors[4];
             var silhouettes_color = bakeColors[5];
             var supporting_color = bakeColors[6];
 
@@ -111,11 +111,12 @@ namespace Swordfish
                     bakeLists[2].Add(Curve.ProjectToPlane(itBut, Plane.WorldXY)); // top
                     bakeListsTop[2].Add(Curve.ProjectToPlane(itBut, Plane.WorldZX)); // front
                     bakeListsSides[2].Add(Curve.ProjectToPlane(itBut, Plane.WorldYZ)); // side
-                    // Buttocks are mirrored in place across the FoR plane normal to its Y axis, so
-                    // the hull's own curves are changed and stay mirrored after this call; the
-                    // mirrored copy is projected only into the side view.
-                    itBut.Transform(Transform.Mirror(new Plane(FoR.Origin, FoR.YAxis)));
-                    bakeListsSides[2].Add(Curve.ProjectToPlane(itBut, Plane.WorldYZ));
+                    // A copy of each buttock is mirrored across the FoR plane normal to its Y axis,
+                    // so the hull's own curves stay as they are; the mirrored copy is projected only
+                    // into the side view.
+                    var mirBut = itBut.DuplicateCurve();
+                    mirBut.Transform(Transform.Mirror(new Plane(FoR.Origin, FoR.YAxis)));
+                    bakeListsSides[2].Add(Curve.ProjectToPlane(mirBut, Plane.WorldYZ));
                 }
             }
             if (waterlines_color.HasValue)
@@ -125,10 +126,10 @@ namespace Swordfish
                     bakeLists[3].Add(Curve.ProjectToPlane(itWL, Plane.WorldXY)); // top
                     bakeListsTop[3].Add(Curve.ProjectToPlane(itWL, Plane.WorldZX)); // front
                     bakeListsSides[3].Add(Curve.ProjectToPlane(itWL, Plane.WorldYZ)); // side
-                    // Same in-place mirror as for buttocks: Waterlines are left mirrored after the
-                    // call, and calling CreateLinesplan twice flips them back.
-                    itWL.Transform(Transform.Mirror(new Plane(FoR.Origin, FoR.YAxis)));
-                    bakeListsSides[3].Add(Curve.ProjectToPlane(itWL, Plane.WorldYZ));
+                    // Same mirrored copy as for buttocks: the hull's Waterlines stay as they are.
+                    var mirWL = itWL.DuplicateCurve();
+                    mirWL.Transform(Transform.Mirror(new Plane(FoR.Origin, FoR.YAxis)));
+                    bakeListsSides[3].Add(Curve.ProjectToPlane(mirWL, Plane.WorldYZ));
                 }
             }
             if (sections_color.HasValue)
@@ -465,6 +466,12 @@ namespace Swordfish
             // JoinBreps may return several pieces when gaps remain, and all of them are returned
             // as the result.
             var joined = Brep.JoinBreps(breptojoin, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            if (joined == null)
+            {
+                outType = "Error";
+                outMsg = "*** SWORDFISH Closing hull message: The pieces of your Brep could not be joined. Operation aborted.";
+                return;
+            }
             var brepsJ = new List<Brep>();
             foreach (var j in joined)
             {

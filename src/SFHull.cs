@@ -187,10 +187,13 @@ namespace Swordfish
             // divisions and 10 planes.
             if (type == 0) { div = System.Convert.ToInt32(rc.GetLength() / step); }
             else if (type == 1) { div = System.Convert.ToInt32(parameter - 1); }
-            // With ends included, this returns div + 1 parameters, one per section plane.
-            double[] ts = rc.DivideByCount(div, true);
-            // Spacing actually used after rounding. It replaces step once all planes are cut.
-            double newStep = rc.PointAt(ts[0]).DistanceTo(rc.PointAt(ts[1]));
+            // With ends included, this returns div + 1 parameters, one per section plane. When div
+            // rounds to zero (one plane asked, or a spacing longer than the hull) the single plane
+            // is at the middle.
+            double[] ts = div == 0 ? new double[] { 0.5 } : rc.DivideByCount(div, true);
+            // Spacing actually used after rounding. It replaces step once all planes are cut; a
+            // single plane stands for the whole X extent.
+            double newStep = ts.Length > 1 ? rc.PointAt(ts[0]).DistanceTo(rc.PointAt(ts[1])) : lnl.Length;
 
             RhinoApp.WriteLine("Starting sections for {0} intersection planes...", ts.Length.ToString());
             // Along +X, used as the normal of every section plane.

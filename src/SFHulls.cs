@@ -529,9 +529,9 @@ namespace Swordfish
                     }
                     else if (side == "Split at Midship")
                     {
-                        // The middle position (Count / 2) stays on the unmirrored side here and
-                        // also in "Split Inverse". So with 11 positions, index 5 is unmirrored in
-                        // both modes.
+                        // The middle position (Count / 2) stays on the unmirrored side here and is
+                        // mirrored in "Split Inverse". So with 11 positions, index 5 is unmirrored
+                        // here only.
                         if (position <= Positions.Count / 2)
                         {
                             foreach (Curve c in joinedCurves)
@@ -550,7 +550,7 @@ namespace Swordfish
                     }
                     else if (side == "Split Inverse")
                     {
-                        if (position >= Positions.Count / 2)
+                        if (position > Positions.Count / 2)
                         {
                             foreach (Curve c in joinedCurves)
                             {

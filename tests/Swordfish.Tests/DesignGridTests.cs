@@ -65,11 +65,11 @@ namespace Swordfish.Tests
             Assert.Equal(4, full.Count(Port));
             Assert.All(Curves(HostSteps.Solve(new Ghc_Sections(), HalfHull(), 0, 4, null, 2)), s => Assert.True(Port(s)));
             // Five planes (the bow's gives nothing): those past the middle one go to port when split,
-            // the ones before it when split inverse.
+            // the middle one and those before it when split inverse.
             var split = Curves(HostSteps.Solve(new Ghc_Sections(), HalfHull(), 0, 4, null, 3));
             Assert.Equal(new[] { true, true, false, false }, split.Select(Starboard));
             var inverse = Curves(HostSteps.Solve(new Ghc_Sections(), HalfHull(), 0, 4, null, 4));
-            Assert.Equal(new[] { false, true, true, true }, inverse.Select(Starboard));
+            Assert.Equal(new[] { false, false, true, true }, inverse.Select(Starboard));
         }
 
         [Fact]

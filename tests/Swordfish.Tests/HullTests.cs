@@ -125,6 +125,13 @@ namespace Swordfish.Tests
             Assert.Equal(-9750, sections[0].GetBoundingBox(true).Min.X, 6);
             Assert.All(sections, s => Assert.True(s.IsClosed));
             Assert.Equal(500, ((SFHull)c.Out(0)).step, 6);
+
+            // A distance longer than the hull leaves one plane, at the middle, standing for the whole length.
+            c = HostSteps.Solve(new Ghc_AddHydroSections(), NewHull(HullBox()), 15000.0);
+            var one = (SFHull)c.Out(0);
+            Assert.Equal(-5000, Assert.Single(one.HydroSections).GetBoundingBox(true).Min.X, 6);
+            Assert.Equal(10000, one.step, 6);
+            AssertBoxHydrostatics((SFHull)Hydrostatic(one, 2).Out(0));
         }
 
         [Fact]
@@ -138,6 +145,24 @@ namespace Swordfish.Tests
             Assert.True(meshHull.HullMesh.IsSolid);
             meshHull = (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), meshHull).Out(0);
             AssertBoxHydrostatics((SFHull)Hydrostatic(meshHull, 2).Out(0));
+        }
+
+        [Fact]
+        public void SacThroughHydroSectionsGivesTheMidshipAreaOfTheWholeHull()
+        {
+            // With no immersed Brep the SAC cuts the whole hull at Z = 0: the box's midship section is
+            // 2000 x 500, and Cp = 1e10 / (1e6 x 10000). What needs the immersed Brep is left out.
+            var hull = (SFHull)HostSteps.Solve(new Ghc_AddHydroSections(), NewHull(HullBox())).Out(0);
+            var c = HostSteps.Solve(new Ghc_Hydrostatic(), hull, 1025.0, null, 2, true);
+            var h = (SFHull)c.Out(0);
+            Assert.Equal(1e6, h.Am.Value, 0);
+            Assert.Equal(1, h.Cp.Value, 6);
+            Assert.Null(h.Cp_aft);
+            Assert.Null(h.Cp_fwd);
+            Assert.Null(h.Cm);
+            var report = c.Outputs[2].Values.Cast<string>().ToList();
+            Assert.Contains("Am = 1 m^2", report);
+            Assert.Contains("Cp = 1", report);
         }
 
         [Fact]

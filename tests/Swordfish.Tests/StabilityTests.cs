@@ -144,6 +144,41 @@ namespace Swordfish.Tests
         }
 
         [Fact]
+        public void StabilityTakesTheRightingArmAcrossTheHullOnly()
+        {
+            // The CG 1000 forward of the CB, within a distance tolerance of 0.2 x 10000: the box floats
+            // level, and its righting arm is the box's own, with nothing of the CG's offset along it.
+            var c = HostSteps.Solve(new Stability(), NewHull(), Load(-4000, 8000), 1000.0, null, 0.2, 0, 3, null, 0, true);
+            var gz = c.Outputs[5].Values.Cast<double>().ToList();
+            for (int d = 0; d <= 3; d++)
+                Assert.Equal(HandGZ(d), gz[d], 0.01);
+            var heeled = ((SFHull)c.Out(1)).Stability[3];
+            Assert.Equal(HandGZ(3) / 1000 * 8000, heeled.RM, 0.01);
+        }
+
+        [Fact]
+        public void BalanceAndStabilityGiveNoHullWhenTheIterationsRunOut()
+        {
+            // A V-shaped hull (its breadth equals its height above the keel): 4000 kg in fresh water floats
+            // it 632.5 above the keel, which the linear steps reach only after more than two, while the CG
+            // stays over the CB. One iteration allowed, the volume is never matched.
+            var v = new[] { new Point3d(-10000, 0, -500), new Point3d(0, 0, -500), new Point3d(-10000, -1000, 500), new Point3d(0, -1000, 500), new Point3d(-10000, 1000, 500), new Point3d(0, 1000, 500) };
+            var vHull = (SFHull)HostSteps.Solve(new Ghc_NewHull(), DesignGridTests.Faces(new[] { v[0], v[2], v[4] }, new[] { v[1], v[3], v[5] },
+                new[] { v[0], v[1], v[3], v[2] }, new[] { v[0], v[4], v[5], v[1] }, new[] { v[2], v[3], v[5], v[4] })).Out(0);
+            var c = HostSteps.Solve(new Ghc_Balance(), vHull, Load(-5000, 4000), 1000.0, null, null, "1", 0, true);
+            Assert.Null(c.Out(1));
+            var report = c.Outputs[0].Values.Cast<string>().ToList();
+            Assert.Contains("iTotMax REACHED. Operation aborted", report);
+            Assert.DoesNotContain("Result: Success", report);
+
+            // The box sinks to its volume in the one iteration allowed, and none is left to trim it: the
+            // upright angle is not balanced and keeps no hull.
+            var s = Stability(NewHull(), Load(-4000, 8000), 0, 1, "1", 0, true, 1000.0);
+            Assert.Null(((SFHull)s.Out(1)).Stability[0]);
+            Assert.True(double.IsNaN((double)s.Outputs[5].Values[0]));
+        }
+
+        [Fact]
         public void StabilityRefusesWhatTheRoutineCannotRun()
         {
             var hull = NewHull();
