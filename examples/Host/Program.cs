@@ -48,14 +48,14 @@ static class Program
             Console.WriteLine("  " + line);
 
         // A load case of 20 t with a low CG over the LCB floats the hull: balance, stability from 0 to 10
-        // degrees, and its report in the units set.
+        // degrees within 30 iterations, and its report in the units set.
         object units = byNick["SF_UnitsSettings"].Outputs[0].Values.FirstOrDefault();
         var load = Run("SF_SetLoad", new Point3d(-6278, 0, -700), 20000.0).Outputs[0].Values.FirstOrDefault();
         var balance = Run("SF_Balance", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, null, 2, true);
         var balanced = balance.Outputs[1].Values.FirstOrDefault();
         double Field(string name) => (double)balanced.GetType().GetField(name).GetValue(balanced);
         Console.WriteLine($"SF_Balance: {balance.Outputs[0].Values.Cast<string>().FirstOrDefault(l => l.StartsWith("Result"))}, displacement = {Field("Displ"):0.#} kg, trim = {Field("Trim"):0.###} deg");
-        var stability = Run("SF_Stability", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, 0, 10, null, 2, true);
+        var stability = Run("SF_Stability", sections.Outputs[0].Values.FirstOrDefault(), load, 1025.0, null, null, 0, 10, "30", 2, true);
         Console.WriteLine($"SF_Stability: GZ = {string.Join("; ", stability.Outputs[5].Values.Take(11).Select(v => $"{v:0.#}"))} mm");
         var print = Run("SF_StabResult", stability.Outputs[1].Values.FirstOrDefault(), new object[] { "GZ", "Heel", "RM" }, 1025.0, units, 3, false);
         foreach (string line in print.Outputs[2].Values.Skip(1))
