@@ -19,9 +19,7 @@ namespace Swordfish
 
 
             //INPUT PARAMETERS: copy and rename inputs for readability
-            SFLoadCase _LoadCase = LoadCase;
             Plane intPlane = Plane.WorldXY;
-            double _tolVol = tolVol;
             double tolDistFromAxis = tolLOA;
 
 
@@ -35,26 +33,19 @@ namespace Swordfish
             SFHull _SFHull = this.DuplicateSFHull( true);
             _SFHull.FoR = FoR;
             _SFHull.ComputeHydroProp(mode, waterdensity);
-            _SFHull.CG = _LoadCase.CG;
-            _SFHull.Weight = _LoadCase.Weight;
+            _SFHull.CG = LoadCase.CG;
+            _SFHull.Weight = LoadCase.Weight;
 
             bool balanceOk = false;
-
-            int iMaxTot = iMax;
 
             List<string> zShiftList = new List<string>();
             Line centerLine;
             Transform rotation;
-            List<string> rotAngle = new List<string>();
+            List<string> rotationAnglesL = new List<string>();
             Transform traslation;
             int i = 0;
-            int iTotMax = iMaxTot;
-            bool devMode_ = devMode; 
 
             BoundingBox bbox;
-
-            double tolVol_ = _tolVol;
-            double tolDistFromAxis_ = tolDistFromAxis; 
 
 
 
@@ -65,7 +56,7 @@ namespace Swordfish
                 log.Add(logString);
 
                 newHull = null;
-                if (devMode_) outReport = log;
+                if (devMode) outReport = log;
                 else outReport = shortReport;
                 return; 
             }
@@ -77,7 +68,7 @@ namespace Swordfish
                 log.Add(logString);
 
                 newHull = null;
-                if (devMode_) outReport = log;
+                if (devMode) outReport = log;
                 else outReport = shortReport;
                 return;
             }
@@ -89,14 +80,14 @@ namespace Swordfish
                 log.Add(logString);
 
                 newHull = null;
-                if (devMode_) outReport = log;
+                if (devMode) outReport = log;
                 else outReport = shortReport;
                 return;
             }
 
             log.Add("----------------- Scenario -----------------");
             RhinoApp.WriteLine("Starting Balance routine...");
-            log.Add("Max iterations allowed: " + iTotMax.ToString());
+            log.Add("Max iterations allowed: " + iMax.ToString());
 
             //BBox
             bbox = _SFHull.GetBoundingBox();
@@ -104,8 +95,8 @@ namespace Swordfish
             bbox.GetCorners();
 
             // tolLOA is a fraction of LOA. Example: 0.001 with LOA 12000 mm gives 12 mm.
-            tolDistFromAxis_ = tolDistFromAxis_ * _SFHull.LOA;
-            log.Add("Tolerance distance to start: " + Math.Round(tolDistFromAxis_, 2) + " mm");
+            tolDistFromAxis = tolDistFromAxis * _SFHull.LOA;
+            log.Add("Tolerance distance to start: " + Math.Round(tolDistFromAxis, 2) + " mm");
 
             //Informations
             if (_SFHull.CG.ToString() == "0,0,0") log.Add("CG: not specified");
@@ -125,7 +116,7 @@ namespace Swordfish
             }
             log.Add("Target volume = " + Math.Round(targetVol, 2).ToString() + " mm3 = " + Math.Round(((targetVol / 1000000000) * waterdensity), 2) + " kg");
             log.Add("Starting volume = " + Math.Round(_SFHull.Vol, 2).ToString() + " mm3 = " + Math.Round(((_SFHull.Vol / 1000000000) * waterdensity), 2) + " kg");
-            log.Add("Tolerance volume: " + Math.Round(tolVol_ * _SFHull.Vol, 2) + " mm3 = " + Math.Round((((tolVol_ * _SFHull.Vol) / 1000000000) * waterdensity), 2) + " kg");
+            log.Add("Tolerance volume: " + Math.Round(tolVol * _SFHull.Vol, 2) + " mm3 = " + Math.Round((((tolVol * _SFHull.Vol) / 1000000000) * waterdensity), 2) + " kg");
             foreach (string longLog in log)
             {
                 shortReport.Add(longLog);
@@ -142,16 +133,16 @@ namespace Swordfish
 
             double distance = 0;
             List<string> distanceList = new List<string>();
-            List<string> trimAngleL = new List<string>();
+            List<string> rotationAnglesT = new List<string>();
 
             log.Add("-----------------  START FULL CYCLE -----------------");
             shortReport.Add("-----------------  START BALANCING -----------------");
-            // One counter i is shared by the volume and rotation phases, so iTotMax caps the total
+            // One counter i is shared by the volume and rotation phases, so iMax caps the total
             // number of volume and rotation steps together, not each phase separately.
-            while (i <= iTotMax)
+            while (i <= iMax)
             {
                 ///////////////// 1st PART: BALANCE VOLUME /////////////////
-                while (i <= iTotMax)
+                while (i <= iMax)
                 {
 
                     // check if ESC pressed, if so terminate early
@@ -159,7 +150,7 @@ namespace Swordfish
                     {
                         RhinoApp.WriteLine("Operation aborted by ESC button.");
                         newHull = null;
-                        if (devMode_) outReport = log;
+                        if (devMode) outReport = log;
                         else outReport = shortReport;
                         return; // error handling for UI
                     }
@@ -171,7 +162,7 @@ namespace Swordfish
                     // The relative error is taken against the current volume, not the target.
                     // Example: Vol 1.05e9 mm3 and target 1.0e9 give 0.05/1.05, about 0.048, so
                     // this passes with tolVol 0.05.
-                    if (Math.Abs(_SFHull.Vol - targetVol) / _SFHull.Vol <= _tolVol)
+                    if (Math.Abs(_SFHull.Vol - targetVol) / _SFHull.Vol <= tolVol)
                     {
                         log.Add("Volume ok");
                         break;
@@ -293,15 +284,15 @@ namespace Swordfish
 
                 // After each rotation the outer loop goes through the volume phase again, because
                 // tilting changes the immersed volume.
-                if (distance > tolDistFromAxis_ && i < iTotMax)
+                if (distance > tolDistFromAxis && i < iMax)
                 {
                     log.Add("Distance out of tolerance");
                     log.Add("Starting iteration #" + i.ToString() + ". Type: ROTATION");
                     RhinoApp.Wait();
                     rotation = Transform.Rotation(rotationAngle_l, Vector3d.YAxis, pCB_l);
-                    rotAngle.Add("(" + i.ToString() + ") " + rotationAngle_l.ToString());
+                    rotationAnglesL.Add("(" + i.ToString() + ") " + rotationAngle_l.ToString());
                     Transform rotation_t = Transform.Rotation(rotationAngle_t, Vector3d.XAxis, pCB_t);
-                    trimAngleL.Add("(" + i.ToString() + ") " + rotationAngle_t.ToString());
+                    rotationAnglesT.Add("(" + i.ToString() + ") " + rotationAngle_t.ToString());
                     // Both rotations are combined into one transform. The L rotation is about Y
                     // through the longitudinal metacentre and the T rotation is about X through
                     // the transverse one.
@@ -325,9 +316,9 @@ namespace Swordfish
                     log.Add("End iteration #" + i.ToString());
                     i++;
                 }
-                else if ((distance > tolDistFromAxis_ && i == iTotMax) || i > iTotMax)
+                else if ((distance > tolDistFromAxis && i == iMax) || i > iMax)
                 {
-                    // i passes iTotMax only when the volume phase ran out of iterations, so the
+                    // i passes iMax only when the volume phase ran out of iterations, so the
                     // volume was never matched and the hull is not balanced whatever the distance.
                     log.Add("-----------------  iTotMax REACHED -----------------");
                     log.Add("operation aborted");
@@ -335,7 +326,7 @@ namespace Swordfish
                     RhinoApp.WriteLine("iMax reached. Operation aborted");
                     break;
                 }
-                else if (distance <= tolDistFromAxis_)
+                else if (distance <= tolDistFromAxis)
                 {
                     log.Add("Distance ok");
                     shortReport.Add("Result: Success");
@@ -349,13 +340,13 @@ namespace Swordfish
             // so i is lowered by one to report the count of steps taken. If success came with no
             // steps at all, i stays at zero.
             if (i == 0 && balanceOk) i = 0;
-            else if (i == iTotMax + 1 && balanceOk) i = iTotMax;
-            else if (i < iTotMax + 1 && balanceOk) i--;
+            else if (i == iMax + 1 && balanceOk) i = iMax;
+            else if (i < iMax + 1 && balanceOk) i--;
 
             log.Add("----------------- End of the script -----------------");
             shortReport.Add("----------------- End of the script -----------------");
-            log.Add("Total iterations: " + i.ToString() + " of " + iTotMax.ToString() + " max.");
-            shortReport.Add("Total iterations: " + i.ToString() + " of " + iTotMax.ToString() + " max.");
+            log.Add("Total iterations: " + i.ToString() + " of " + iMax.ToString() + " max.");
+            shortReport.Add("Total iterations: " + i.ToString() + " of " + iMax.ToString() + " max.");
 
             //Debug
             log.Add("************* shortReport *************");
@@ -364,9 +355,9 @@ namespace Swordfish
             log.Add("zShiftList");
             log.AddRange(zShiftList);
             log.Add("L_rotationAngleList");
-            log.AddRange(rotAngle);
+            log.AddRange(rotationAnglesL);
             log.Add("T_rotationAngleList");
-            log.AddRange(trimAngleL);
+            log.AddRange(rotationAnglesT);
             log.Add("distanceList");
             log.AddRange(distanceList);
 
@@ -393,7 +384,7 @@ namespace Swordfish
                 _SFHull.ComputeSecondaryHydroProp(false, waterdensity);
                 _SFHull.IsInBalance = true;
 
-                if (devMode_)  outReport = log;
+                if (devMode)  outReport = log;
                 else outReport = shortReport;
                 newHull = _SFHull;
                 return;
@@ -401,7 +392,7 @@ namespace Swordfish
             else
             {
                 RhinoApp.WriteLine("Somethig went wrong during the balancing routine. More info at help@support.example");
-                if (devMode_) outReport = log;
+                if (devMode) outReport = log;
                 else outReport = shortReport;
 
             }
