@@ -44,24 +44,19 @@ namespace Swordfish
             Pform.Closed += (s, e) => RhinoApp.EscapeKeyPressed -= escHandler;
             SFHull tabHull = DuplicateSFHull(true);
             // Only the slots that end up balanced are filled again below; failed angles stay null.
-            Array.Clear(tabHull.Stability, 0, 181); //Maximum angle for stability +-90
+            Array.Clear(tabHull.Stability, 0, tabHull.Stability.Length); //Maximum angle for stability +-90
             SFHull myHull = DuplicateSFHull(true);
             myHull.IsInBalance = this.IsInBalance; //Be sure the IsInBalance for initial vol has not been changed in the full balance routine.
 
             //Init some variables
-            SFLoadCase myLC = LoadCase;
             // FoR, CG and Weight are set before the hull is heeled or moved, so every later
             // transform carries them along with the geometry.
             myHull.FoR = FoR;
-            myHull.CG = myLC.CG;
-            myHull.Weight = myLC.Weight;
+            myHull.CG = LoadCase.CG;
+            myHull.Weight = LoadCase.Weight;
             List<string> mySR = new List<string>();
             List<string> shortReport = new List<string>();
 
-            int iMaxAngleTarget = target;
-            int iLAngleStart = start;
-            int iTotMax = iMax;
-            bool dev_Mode = devMode;
 
             myPrev.Enabled = true;
 
@@ -80,12 +75,11 @@ namespace Swordfish
             int i = 0;
 
             mySR.Add("----------------- Scenario -----------------");
-            mySR.Add("Max iterations allowed: " + iTotMax);
+            mySR.Add("Max iterations allowed: " + iMax);
 
-            Point3d test = Point3d.Origin;
+            Point3d pivot = Point3d.Origin;
             BoundingBox bbox = myHull.GetBoundingBox();
 
-            double tV = tolVol; //tolerance in percentage on volume
             double tLOA = tolLOA; //Tolerance in percentage on centers distance
             double l_diff;
             double l_distTot;
@@ -110,7 +104,7 @@ namespace Swordfish
             // example 1025 kg at 1025 kg/m3 gives 1e9 mm3.
             disp = myHull.Weight / waterdensity * 1e9;
             mySR.Add("Volume = " + Math.Round(disp, 2).ToString() + " mm3 = " + Math.Round(disp / 1e9 * waterdensity, 2).ToString() + " kg"); // For debug and footnote
-            mySR.Add("Tolerance volume: " + Math.Round(tV * disp, 2).ToString() + " mm3 = " + Math.Round(tV * disp / 1e9 * waterdensity, 2).ToString() + " kg"); // For debug and footnote
+            mySR.Add("Tolerance volume: " + Math.Round(tolVol * disp, 2).ToString() + " mm3 = " + Math.Round(tolVol * disp / 1e9 * waterdensity, 2).ToString() + " kg"); // For debug and footnote
             /********************/
 
             if (mode == 1)
@@ -121,7 +115,7 @@ namespace Swordfish
                 outHull = null;
                 Pform.Close();
                 myPrev.Clear();
-                if (dev_Mode)
+                if (devMode)
                 {
                     outReport = mySR;
                 }
@@ -140,7 +134,7 @@ namespace Swordfish
                 outHull = null;
                 Pform.Close();
                 myPrev.Clear();
-                if (dev_Mode)
+                if (devMode)
                 {
                     outReport = mySR;
                 }
@@ -154,9 +148,9 @@ namespace Swordfish
             // The first heel to the start angle is done once here, about the world X axis through
             // the FoR origin. Inside the loop the first pass then rotates by 0, and every later
             // pass adds one step to the hull carried over from the previous angle.
-            if (iLAngleStart != 0)
+            if (start != 0)
             {
-                Transform initialHeel = Transform.Rotation(Math.PI / 180.0 * Math.Abs(iLAngleStart), Vector3d.XAxis, myHull.FoR.Origin);
+                Transform initialHeel = Transform.Rotation(Math.PI / 180.0 * Math.Abs(start), Vector3d.XAxis, myHull.FoR.Origin);
 
                 if (myHull.Source == 0 || myHull.Source == 1)
                 {
@@ -201,7 +195,7 @@ namespace Swordfish
             int angleProgCounter = 0;
             // i counts iterations over the whole run, not per angle, so iMax limits the total work
             // across all angles together.
-            for (int j = iLAngleStart; j <= iMaxAngleTarget; j += step)
+            for (int j = start; j <= target; j += step)
             {
                 Pform.Increment(step);
 
@@ -215,7 +209,7 @@ namespace Swordfish
                     shortReport.Add(returnOp);
                     mySR.Add(returnOp);
                     outHull = null;
-                    if (dev_Mode)
+                    if (devMode)
                     {
                         outReport = mySR;
                     }
@@ -226,7 +220,7 @@ namespace Swordfish
                     return;
                 }
 
-                if (i < iTotMax)
+                if (i < iMax)
                 {
                     mySR.Add("*** Starting rotation degrees: " + j);
                     shortReport.Add("Starting rotation degrees: " + j);
@@ -255,7 +249,7 @@ namespace Swordfish
 
                 // The first angle is already heeled above, so it only gets balanced here; later
                 // angles add step degrees on top of the previous hull.
-                if (j == iLAngleStart)
+                if (j == start)
                 {
                     currentAngle = 0;
                 }
@@ -290,7 +284,7 @@ namespace Swordfish
                 bool breakAngle = false;
                 List<double> zArray = new List<double> { };
 
-                while (i <= iTotMax) // Volume computation followed by the Trim
+                while (i <= iMax) // Volume computation followed by the Trim
                 {
                     if (_escPressed)
                     {
@@ -300,7 +294,7 @@ namespace Swordfish
                         shortReport.Add(returnOp);
                         mySR.Add(returnOp);
                         outHull = null;
-                        if (dev_Mode)
+                        if (devMode)
                         {
                             outReport = mySR;
                         }
@@ -322,7 +316,7 @@ namespace Swordfish
                     // Inner loop adjusts draft only. The outer loop then checks trim and comes
                     // back here after each trim rotation, because trimming changes the immersed
                     // volume.
-                    while (i <= iTotMax) // * first while. This is the VOLUME computation.
+                    while (i <= iMax) // * first while. This is the VOLUME computation.
                     {
                         if (_escPressed)
                         {
@@ -332,7 +326,7 @@ namespace Swordfish
                             shortReport.Add(returnOp);
                             mySR.Add(returnOp);
                             outHull = null;
-                            if (dev_Mode)
+                            if (devMode)
                             {
                                 outReport = mySR;
                             }
@@ -345,7 +339,7 @@ namespace Swordfish
                         // The tolerance is relative to the current volume, not to disp. If Vol is
                         // 0 the division gives NaN or Infinity, the test fails, and the WPA or Vol
                         // zero branch below handles it.
-                        if (Math.Abs(tempHull.Vol - disp) / tempHull.Vol <= tV) // Volume match
+                        if (Math.Abs(tempHull.Vol - disp) / tempHull.Vol <= tolVol) // Volume match
                         {
                             mySR.Add("Volume ok");
                             break;
@@ -360,7 +354,7 @@ namespace Swordfish
                             shortReport.Add(returnOp);
                             mySR.Add(returnOp);
                             outHull = null;
-                            if (dev_Mode)
+                            if (devMode)
                             {
                                 outReport = mySR;
                             }
@@ -529,22 +523,22 @@ namespace Swordfish
                     }
 
                     Plane longitudinalPlane = new Plane(tempHull.CB, Vector3d.XAxis);
-                    test.X = tempHull.CB.X;
-                    test.Y = tempHull.CB.Y;
-                    // test is the pivot for the trim rotation: a point above CB at the
+                    pivot.X = tempHull.CB.X;
+                    pivot.Y = tempHull.CB.Y;
+                    // pivot is the centre of the trim rotation: a point above CB at the
                     // longitudinal metacentre height, or at 2 × LOA above CB when BM_l is zero.
                     if (tempHull.BM_l != 0)
                     {
-                        test.Z = tempHull.CB.Z + tempHull.BM_l;
+                        pivot.Z = tempHull.CB.Z + tempHull.BM_l;
                     }
                     else
                     {
-                        test.Z = tempHull.CB.Z + tempHull.LOA * 2;
+                        pivot.Z = tempHull.CB.Z + tempHull.LOA * 2;
                     }
                     l_diff = Math.Abs(longitudinalPlane.DistanceTo(tempHull.CG));
                     mySR.Add("Distance = " + Math.Round(l_diff, 2));
-                    Vector3d vCB = tempHull.CB - test;
-                    Vector3d vCG = tempHull.CG - test;
+                    Vector3d vCB = tempHull.CB - pivot;
+                    Vector3d vCG = tempHull.CG - pivot;
 
                     // Y is dropped so only the angle in the XZ plane, which is the trim, is
                     // measured.
@@ -553,7 +547,7 @@ namespace Swordfish
 
                     double L_trimAngle = Vector3d.VectorAngle(vCB, vCG);
                     // Folding the angle to at most 90 degrees keeps it as an acute correction
-                    // whichever side of test CG lies. The sign is then chosen from the fore-aft
+                    // whichever side of pivot CG lies. The sign is then chosen from the fore-aft
                     // order of CG and CB.
                     if (L_trimAngle > (Math.PI / 2))
                     {
@@ -571,13 +565,13 @@ namespace Swordfish
                         angle = -L_trimAngle;
                     }
 
-                    if (l_diff > tLOA && i < iTotMax)
+                    if (l_diff > tLOA && i < iMax)
                     {
                         mySR.Add("Distance out of tolerance");
 
                         mySR.Add("Starting iteration #" + i + ". Type: TRIM");
 
-                        Transform myTrim = Transform.Rotation(angle, Vector3d.YAxis, test);
+                        Transform myTrim = Transform.Rotation(angle, Vector3d.YAxis, pivot);
                         if (myHull.Source == 0 || myHull.Source == 1)
                         {
                             tempHull.Hull.Transform(myTrim);
@@ -607,7 +601,7 @@ namespace Swordfish
                         zArray.Clear();
                         continue;
                     }
-                    else if (l_diff > tLOA && i == iTotMax)
+                    else if (l_diff > tLOA && i == iMax)
                     {
                         mySR.Add("-----------------  iTotMax REACHED -----------------");
                         mySR.Add("operation aborted");
@@ -615,7 +609,7 @@ namespace Swordfish
                         breakAngle = true;
                         break;
                     }
-                    else if (l_diff <= tLOA && !breakAngle && i <= iTotMax)
+                    else if (l_diff <= tLOA && !breakAngle && i <= iMax)
                     {
                         mySR.Add("Distance ok, no rotation needed");
                         shortReport.Add("Result: Success");
@@ -631,7 +625,7 @@ namespace Swordfish
                 // Only an angle that converged within budget is stored and becomes the base for
                 // the next angle. Otherwise placeholders are stored, and the unbalanced tempHull
                 // is still carried forward as the base.
-                if (!(i > iTotMax) && !breakAngle)
+                if (!(i > iMax) && !breakAngle)
                 {
                     // Only X and Y are moved back to the world origin. Z keeps the balanced draft
                     // relative to the water plane at Z = 0.
@@ -664,15 +658,15 @@ namespace Swordfish
 
 
 
-                    test.X = tempHull.CB.X;
-                    test.Y = tempHull.CB.Y;
-                    test.Z = tempHull.CB.Z + tempHull.BM_l;
+                    pivot.X = tempHull.CB.X;
+                    pivot.Y = tempHull.CB.Y;
+                    pivot.Z = tempHull.CB.Z + tempHull.BM_l;
 
                     myStabilityOutput.Add(tempHull);
                     myForLoutput.Add(tempHull.FoR);
                     myCBLoutput.Add(tempHull.CB);
                     myCGLoutput.Add(tempHull.CG);
-                    myMLoutput.Add(test);
+                    myMLoutput.Add(pivot);
                     myGZLoutput.Add(tempHull.GZ);
 
                     myHull = tempHull;
@@ -711,12 +705,12 @@ namespace Swordfish
                 mySR.Add(anyErrorsInAngles);
             }
 
-            // i stops at iTotMax + 1 when the budget runs out, so it is clamped for the report;
+            // i stops at iMax + 1 when the budget runs out, so it is clamped for the report;
             // otherwise it is decremented so the reported total matches the last counted
             // iteration.
-            if (i >= iTotMax)
+            if (i >= iMax)
             {
-                i = iTotMax;
+                i = iMax;
                 string iTotMaxReach = "You have reached the max iterations available. You may have partial results as output.";
                 shortReport.Add(iTotMaxReach);
                 mySR.Add(iTotMaxReach);
@@ -728,9 +722,9 @@ namespace Swordfish
 
             outHull = tabHull;
             mySR.Add("----------------- End of the script -----------------");
-            mySR.Add("Total iterations: " + i + " of " + iTotMax + " max.");
+            mySR.Add("Total iterations: " + i + " of " + iMax + " max.");
             shortReport.Add("----------------- End of the script -----------------");
-            shortReport.Add("Total iterations: " + i + " of " + iTotMax + " max.");
+            shortReport.Add("Total iterations: " + i + " of " + iMax + " max.");
 
             mySR.Add("************* shortReport *************");
             foreach (string s in shortReport)
@@ -738,7 +732,7 @@ namespace Swordfish
                 mySR.Add(s);
             }
 
-            if (dev_Mode)
+            if (devMode)
             {
                 outReport = mySR;
             }
