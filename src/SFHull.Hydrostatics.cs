@@ -34,10 +34,9 @@ public partial class SFHull
         BM_l = 0;
         BM_t = 0;
 
-        var vec0 = new Vector3d( );
         // Maps the frame of reference to world XY; it is applied to the hull copy and later to CB
         // and CF so LCB, LCF, VCB and TCB come out in that mapped frame.
-        var transformToZero = new Transform( Transform.PlaneToPlane( FoR, Plane.WorldXY ) );
+        var transformToZero = Transform.PlaneToPlane( FoR, Plane.WorldXY );
         GeometryBase finalHull = null;
 
         // Source 0 and 1 read Hull (a Brep) and Source 2 reads HullMesh. If the chosen one is null
@@ -78,11 +77,11 @@ public partial class SFHull
         var bbox = bb.ToBrep( );
         bbox.Translate( -basepoint );
         var anchorPoint = new Point3d( bb.Center.X, bb.Center.Y, 0 );
-        var transform = new Transform( Transform.Scale( anchorPoint, 3 ) );
+        var transform = Transform.Scale( anchorPoint, 3 );
         bbox.Transform( transform );
 
         var success = false;
-        var success2 = false;
+        var immersedSuccess = false;
 
         if ( Source == 0 || Source == 1 )
         {
@@ -120,8 +119,7 @@ public partial class SFHull
                             {
                                 areas.Add( 0 );
                                 centroids3d.Add( Point3d.Unset );
-                                vec0 = Vector3d.Unset;
-                                centroids.Add( vec0 );
+                                centroids.Add( Vector3d.Unset );
                             }
                             else
                             {
@@ -204,8 +202,7 @@ public partial class SFHull
                         {
                             areas.Add( 0 );
                             centroids3d.Add( Point3d.Origin );
-                            vec0 = new Vector3d( 0.0, 0.0, 0.0 );
-                            centroids.Add( vec0 );
+                            centroids.Add( new Vector3d( 0.0, 0.0, 0.0 ) );
                         }
                         else
                         {
@@ -253,7 +250,7 @@ public partial class SFHull
         if ( success && type == 0 )
         {
             var trimmedhull = Brep.CreateBooleanDifference( Hull, bbox, Tol, false );
-            success2 = true;
+            immersedSuccess = true;
 
             if ( trimmedhull is null )
             {
@@ -268,12 +265,12 @@ public partial class SFHull
                         CB          = Point3d.Origin;
                         BM_l        = 0;
                         BM_t        = 0;
-                        success2 = false;
+                        immersedSuccess = false;
                     }
                 }
             }
 
-            if ( success2 )
+            if ( immersedSuccess )
             {
                 var centroids = new List<Point3d>( );
                 var volumes = new List<double>( );
@@ -330,8 +327,8 @@ public partial class SFHull
                 if ( c is not null )
                 {
                     var pars = new List<double>( );
-                    var x = Intersection.CurvePlane( c, Plane.WorldXY, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance );
-                    if ( x is null )
+                    var crossings = Intersection.CurvePlane( c, Plane.WorldXY, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance );
+                    if ( crossings is null )
                     {
                         // A section that does not cross Z = 0 is kept whole if its midpoint is at
                         // or below the waterplane.
@@ -340,7 +337,7 @@ public partial class SFHull
                     }
                     else
                     {
-                        foreach ( var e in x )
+                        foreach ( var e in crossings )
                             pars.Add( e.ParameterA );
                         var split = c.Split( pars );
                         if ( split.Length == 0 )
@@ -354,10 +351,10 @@ public partial class SFHull
                                 if ( item.PointAtLength( item.GetLength( ) / 2 ).Z <= 0 )
                                 {
                                     var li = new Line( item.PointAtStart, item.PointAtEnd );
-                                    var test = Curve.JoinCurves( new List<Curve> { item, li.ToNurbsCurve( ) } );
-                                    if ( test.Length == 1 )
+                                    var joinedPiece = Curve.JoinCurves( new List<Curve> { item, li.ToNurbsCurve( ) } );
+                                    if ( joinedPiece.Length == 1 )
                                     {
-                                        listc.Add( test[ 0 ] );
+                                        listc.Add( joinedPiece[ 0 ] );
                                         listline.Add( li );
                                     }
                                 }
@@ -454,11 +451,11 @@ public partial class SFHull
                     var listTry = new List<Curve> { section };
                     var lineTry = new Line( section.PointAtStart, section.PointAtEnd );
                     listTry.Add( lineTry.ToNurbsCurve( ) );
-                    var aa = Curve.JoinCurves( listTry );
-                    if ( aa.Length == 1 && aa[ 0 ].IsClosed )
+                    var joinedTry = Curve.JoinCurves( listTry );
+                    if ( joinedTry.Length == 1 && joinedTry[ 0 ].IsClosed )
                     {
                         SectionClosed = true;
-                        var amp = AreaMassProperties.Compute( aa[ 0 ] );
+                        var amp = AreaMassProperties.Compute( joinedTry[ 0 ] );
 
                         if ( amp is null )
                         {
