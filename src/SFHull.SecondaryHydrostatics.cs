@@ -25,7 +25,7 @@ namespace Swordfish
             {
                 // This rotates about the world Z axis through the origin, stepping 1 degree from
                 // −45 to 45 for 91 boxes.
-                var rotationTransform = new Transform(Transform.Rotation((k * Math.PI) / 180, Point3d.Origin));
+                var rotationTransform = Transform.Rotation((k * Math.PI) / 180, Point3d.Origin);
                 List<Curve> tmpC = new List<Curve>();
                 foreach (var item in this.DWL)
                 {
@@ -66,7 +66,7 @@ namespace Swordfish
             }
 
             //obtain the one with the less area
-            BoundingBox SmallestXaxis = BBoxes[r];
+            BoundingBox smallestBox = BBoxes[r];
 
             BoundingBox BB2 = new BoundingBox();
 
@@ -88,7 +88,7 @@ namespace Swordfish
             // LWL comes from the unrotated waterline box, but BWL comes from the Y extent of the
             // tightest rotated box. For a 10 × 3 waterline lying on X, angle 0 wins with a
             // footprint of 60 and BWL = 3.
-            BWL = Math.Abs(SmallestXaxis.Min.Y - SmallestXaxis.Max.Y);
+            BWL = Math.Abs(smallestBox.Min.Y - smallestBox.Max.Y);
 
             //compute LCB_perc
             LCB_perc = (LCB / LWL) * 100;
@@ -107,7 +107,7 @@ namespace Swordfish
 
             foreach (Brep brep in ImmersedBrep)
             {
-                BoundingBox plane = brep.GetBoundingBox(true);
+                BoundingBox brepBox = brep.GetBoundingBox(true);
 
                 //project all of them to the plane
                 Curve[] toProject = brep.DuplicateEdgeCurves();
@@ -167,9 +167,9 @@ namespace Swordfish
                 {
                     // Passing true returns only naked edges, i.e. the outer boundary of each
                     // merged face.
-                    Curve[] getBreps = brp.DuplicateEdgeCurves(true);
+                    Curve[] nakedEdges = brp.DuplicateEdgeCurves(true);
                     List<Curve> toProduceCLosedCrv = new List<Curve>();
-                    foreach (var item in getBreps)
+                    foreach (var item in nakedEdges)
                     {
                         toProduceCLosedCrv.Add(item);
                     }
@@ -416,25 +416,25 @@ namespace Swordfish
                 // This is a horizontal line at the peak height of the first SAC, lifted by 1. Its
                 // closest point on sac1 gives the X of the largest section.
                 Line rl1 = new Line(new Point3d(nBB1.Min.X, nBB1.Max.Y, 0), nBB1.Max);
-                Curve c7 = rl1.ToNurbsCurve();
-                c7.Translate(new Vector3d(0, 1, 0));
+                Curve peakCurve1 = rl1.ToNurbsCurve();
+                peakCurve1.Translate(new Vector3d(0, 1, 0));
 
                 Point3d ClosestPoint0, ClosestPoint1;
 
-                sac1.ClosestPoints(c7, out ClosestPoint0, out ClosestPoint1);
+                sac1.ClosestPoints(peakCurve1, out ClosestPoint0, out ClosestPoint1);
 
                 List<double> parAreasSAC2 = new List<double>();
                 List<double> xposArraySAC2 = new List<double>();
                 List<Point3d> ptsSAC2 = new List<Point3d>();
 
-                int subdivs34 = 20;
+                int subdivsSAC2 = 20;
                 // The second pass refines around that X over ±L/20 of the shortened line with 21
                 // samples. For L = 9.8 the window is 0.98 wide and the spacing is 0.049.
-                Line lineAlongLwl2 = new Line(new Point3d(ClosestPoint0.X - lineAlongLwl.Length / subdivs34, 0, 0), new Point3d(ClosestPoint0.X + lineAlongLwl.Length / subdivs34, 0, 0));
-                double distanceSAC2 = lineAlongLwl2.Length / subdivs34;
+                Line lineAlongLwl2 = new Line(new Point3d(ClosestPoint0.X - lineAlongLwl.Length / subdivsSAC2, 0, 0), new Point3d(ClosestPoint0.X + lineAlongLwl.Length / subdivsSAC2, 0, 0));
+                double distanceSAC2 = lineAlongLwl2.Length / subdivsSAC2;
                 Curve supCurve2 = lineAlongLwl2.ToNurbsCurve();
 
-                double[] t_SAC2 = supCurve2.DivideByCount(subdivs34, true);
+                double[] t_SAC2 = supCurve2.DivideByCount(subdivsSAC2, true);
                 for (int i = 0; i < t_SAC2.Length; i++)
                 {
 
@@ -457,7 +457,7 @@ namespace Swordfish
                                 }
                                 else
                                 {
-                                    RhinoApp.WriteLine($"Problem computing area for SAC - {i} of {subdivs34}");
+                                    RhinoApp.WriteLine($"Problem computing area for SAC - {i} of {subdivsSAC2}");
                                 }
                             }
                         }
@@ -530,7 +530,7 @@ namespace Swordfish
                             }
                             else
                             {
-                                RhinoApp.WriteLine($"Problem computing area for SAC - {i} of {subdivs34}");
+                                RhinoApp.WriteLine($"Problem computing area for SAC - {i} of {subdivsSAC2}");
                             }
                         }
                     }
@@ -550,12 +550,12 @@ namespace Swordfish
                 BoundingBox nBB2 = sac2.GetBoundingBox(true);
 
                 Line rl2 = new Line(new Point3d(nBB2.Min.X, nBB2.Max.Y, 0), nBB2.Max);
-                Curve c72 = rl2.ToNurbsCurve();
-                c72.Translate(new Vector3d(0, 1, 0));
+                Curve peakCurve2 = rl2.ToNurbsCurve();
+                peakCurve2.Translate(new Vector3d(0, 1, 0));
 
                 Point3d ClosestPoint02, ClosestPoint12;
 
-                sac2.ClosestPoints(c72, out ClosestPoint02, out ClosestPoint12);
+                sac2.ClosestPoints(peakCurve2, out ClosestPoint02, out ClosestPoint12);
 
                 Point3d pointAm = new Point3d(ClosestPoint02.X, 0, 0);
 
@@ -625,11 +625,11 @@ namespace Swordfish
 
             //Compute the VolumeAft and VolumeFwd
             //split the immersed breps at AmX for the calculations of Cp_aft and Cp_fwd
-            Point3d ptAtLCB = Point3d.Unset;
+            Point3d ptAtAmX = Point3d.Unset;
             if (AmX != null)
-                ptAtLCB = new Point3d((double)AmX, 0, 0);
+                ptAtAmX = new Point3d((double)AmX, 0, 0);
 
-            Line long_line_aft_fwd = new Line(ptAtLCB, Vector3d.YAxis, LWL * 2);
+            Line long_line_aft_fwd = new Line(ptAtAmX, Vector3d.YAxis, LWL * 2);
             Vector3d moveVector = new Vector3d(0, -LWL, 0);
             long_line_aft_fwd.Transform(Transform.Translation(moveVector));
 
@@ -718,9 +718,9 @@ namespace Swordfish
             // Example: Vol 6, LWL 10, BWL 3, T 0.5 gives Cb 0.4.
             Cb = Vol / (LWL * BWL * T);
 
-            // The plane is spanned by Y and Z, so its normal is X. When runSAC is false, ptAtLCB
+            // The plane is spanned by Y and Z, so its normal is X. When runSAC is false, ptAtAmX
             // stays Point3d.Unset.
-            Plane plane_at_AmX = new Plane(ptAtLCB, Vector3d.YAxis, Vector3d.ZAxis);
+            Plane plane_at_AmX = new Plane(ptAtAmX, Vector3d.YAxis, Vector3d.ZAxis);
 
             List<Curve> cs_x = new List<Curve>();
             BoundingBox cs_bb = new BoundingBox();
@@ -749,9 +749,7 @@ namespace Swordfish
                 }
             }
 
-            var csTemp = cs_bb.Min.Y - cs_bb.Max.Y;
-
-            var cs_w = Math.Abs(csTemp);
+            var cs_w = Math.Abs(cs_bb.Min.Y - cs_bb.Max.Y);
             var cs_t = cs_bb.Min.Z;
             // The midship section is cut from the immersed breps, so without them Cm stays null.
             if (Am != null && cs_x.Count > 0)
