@@ -15,7 +15,7 @@ namespace Swordfish
         {
             var edges_color = bakeColors[0];
             var sections_color = bakeColors[1];
-            var stations_color = bakeColors[2];
+            var buttocks_color = bakeColors[2];
             var waterlines_color = bakeColors[3];
             var dwl_color = bakeColors[4];
             var silhouettes_color = bakeColors[5];
@@ -102,9 +102,9 @@ namespace Swordfish
                 }
             }
 
-            // ------- stations group + sections group
+            // ------- buttocks group + sections group
 
-            if (stations_color.HasValue)
+            if (buttocks_color.HasValue)
             {
                 foreach (var itBut in Buttocks)
                 {
@@ -321,8 +321,8 @@ namespace Swordfish
                 nLayers_Color[0] = (Color)edges_color;
             if (sections_color != null)
                 nLayers_Color[1] = (Color)sections_color;
-            if (stations_color != null)
-                nLayers_Color[2] = (Color)stations_color;
+            if (buttocks_color != null)
+                nLayers_Color[2] = (Color)buttocks_color;
             if (waterlines_color != null)
                 nLayers_Color[3] = (Color)waterlines_color;
             if (dwl_color != null)
