@@ -67,7 +67,7 @@ namespace Swordfish
                         // Mirroring in WorldZX flips Y to -Y, giving the opposite-side copy.
                         // Working on a duplicate keeps the original for the first half of the
                         // pair.
-                        m.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                        m.Transform(Transform.Mirror(Plane.WorldZX));
 
                         Result.Add(c);
                         Result.Add(m);
@@ -88,7 +88,7 @@ namespace Swordfish
                     {
                         // Here the joined curve is mirrored in place because only the mirrored
                         // side is returned.
-                        c.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                        c.Transform(Transform.Mirror(Plane.WorldZX));
                         Result.Add(c);
                     }
 
@@ -486,11 +486,9 @@ namespace Swordfish
                     }
                 }
 
-                Point3d start = pnt; 
-                Vector3d vector = direction;
                 // The line spans the box diagonal, so it always crosses the full extent of the
                 // hull from its start point.
-                Line line = new Line(start, vector * bBox.Diagonal.Length);
+                Line line = new Line(pnt, direction * bBox.Diagonal.Length);
 
                 if ((Source == 0) && (HalfHull != null))
                 {
@@ -506,7 +504,7 @@ namespace Swordfish
                         foreach (Curve c in joinedCurves)
                         {
                             Curve m = c.DuplicateCurve();
-                            m.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                            m.Transform(Transform.Mirror(Plane.WorldZX));
 
                             Result.Add(c);
                             Result.Add(m);
@@ -523,7 +521,7 @@ namespace Swordfish
                     {
                         foreach (Curve c in joinedCurves)
                         {
-                            c.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                            c.Transform(Transform.Mirror(Plane.WorldZX));
                             Result.Add(c);
                         }
                     }
@@ -543,7 +541,7 @@ namespace Swordfish
                         {
                             foreach (Curve c in joinedCurves)
                             {
-                                c.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                                c.Transform(Transform.Mirror(Plane.WorldZX));
                                 Result.Add(c);
                             }
                         }
@@ -561,7 +559,7 @@ namespace Swordfish
                         {
                             foreach (Curve c in joinedCurves)
                             {
-                                c.Transform(new Rhino.Geometry.Transform(Transform.Mirror(Plane.WorldZX)));
+                                c.Transform(Transform.Mirror(Plane.WorldZX));
                                 Result.Add(c);
                             }
                         }
