@@ -164,8 +164,6 @@ namespace Swordfish
             this.HydroSections.Clear();
             int warning = 0;
             BoundingBox bb = GetBoundingBox();
-            // Captured once before the loop. Hull is checked only inside the Brep branch.
-            Brep brepIn = this.Hull;
             // Runs along world X at the box minimum, so its length is the hull's X extent.
             Line lnl = new Line(new Point3d(bb.Min.X, bb.Min.Y, bb.Min.Z), new Point3d(bb.Max.X, bb.Min.Y, bb.Min.Z));
             if (type == 0)
@@ -203,13 +201,13 @@ namespace Swordfish
             {
 
                 Plane pln = new Plane(new Point3d(rc.PointAt(ts[i])), dir);
-                Curve[] dummyCurves;
+                Curve[] sectionCurves;
 
                 if (Source == 0 || Source == 1)
                 {
                     if (Hull != null)
                     {
-                        dummyCurves = Brep.CreateContourCurves(brepIn, pln);
+                        sectionCurves = Brep.CreateContourCurves(Hull, pln);
                     }
 
                     else
@@ -222,7 +220,7 @@ namespace Swordfish
                 }
                 else if (Source == 2)
                 {
-                    dummyCurves = Mesh.CreateContourCurves(HullMesh, pln, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    sectionCurves = Mesh.CreateContourCurves(HullMesh, pln, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                 }
                 else
                 {
@@ -231,7 +229,7 @@ namespace Swordfish
                 }
 
 
-                foreach (Curve cv in dummyCurves)
+                foreach (Curve cv in sectionCurves)
                 {
                     // Open curves are still kept. warning counts curves, not planes, so one plane
                     // can add several.
@@ -302,13 +300,13 @@ namespace Swordfish
                 // check.
                 foreach (var c in this.Compartments)
                 {
-                    List<Curve> dummySect = new List<Curve>();
-                    foreach (var s in c.Sections) { dummySect.Add(s.DuplicateCurve()); }
+                    List<Curve> sectionCopies = new List<Curve>();
+                    foreach (var s in c.Sections) { sectionCopies.Add(s.DuplicateCurve()); }
                     comparts.Add(new Compartment()
                     {
                         BrepGeo = c.BrepGeo.DuplicateBrep(),
                         isDamaged = c.isDamaged,
-                        Sections = dummySect
+                        Sections = sectionCopies
                     });
 
                 }
@@ -413,7 +411,7 @@ namespace Swordfish
         {
             totArea = 0.0;
             center = new Point3d(0, 0, 0);
-            var dummydist = 0.0;
+            var stripWidth = 0.0;
             // Curves shorter than 1 return zero area with center at the origin.
             if (sec.GetLength() >= 1)
             {
@@ -428,7 +426,7 @@ namespace Swordfish
                 if (ln.Length > 10)
                 {
                     // Shortens the line by dist in total, half at each end, so the sample planes
-                    // fall mid-strip. Example: length 500, dist 50 gives 450, divs 9, dummydist 50
+                    // fall mid-strip. Example: length 500, dist 50 gives 450, divs 9, stripWidth 50
                     // and 10 sample planes.
                     ln.Transform(Transform.Scale(ln.PointAt(0.5), (ln.Length - dist) / ln.Length));
 
@@ -436,7 +434,7 @@ namespace Swordfish
                     var divs = Convert.ToInt32(ln.Length / dist);
                     // A dist larger than the line still gives two strips.
                     if (divs == 0) { divs = 2; }
-                    dummydist = ln.Length / divs;
+                    stripWidth = ln.Length / divs;
                     ln.ToNurbsCurve().DivideByCount(divs, true, out iPts);
                     foreach (var pt in iPts)
                     {
@@ -446,25 +444,25 @@ namespace Swordfish
                         CurveIntersections intersections = Intersection.CurvePlane(sec, pl, 0.1);
                         if (intersections != null)
                         {
-                            List<Point3d> iPts2 = new List<Point3d>();
+                            List<Point3d> crossings = new List<Point3d>();
                             foreach (IntersectionEvent ev in intersections)
                             {
-                                iPts2.Add(ev.PointA);
+                                crossings.Add(ev.PointA);
                             }
                             // Sorting and merging near-duplicate hits lets consecutive points pair
                             // up as entry and exit across the section.
-                            var iPts3 = Point3d.SortAndCullPointList(iPts2, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                            var sortedCrossings = Point3d.SortAndCullPointList(crossings, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                             // An odd hit count, for example from a tangent touch, cannot be
                             // paired, so that strip adds nothing.
-                            if (iPts3.Length % 2 == 0)
+                            if (sortedCrossings.Length % 2 == 0)
                             {
-                                for (int i = 0; i < iPts3.Length; i++)
+                                for (int i = 0; i < sortedCrossings.Length; i++)
                                 {
                                     if (i % 2 == 0)
                                     {
-                                        var pt0 = iPts3[i];
-                                        var pt1 = iPts3[i + 1];
-                                        var increment = pt0.DistanceTo(pt1) * dummydist;
+                                        var pt0 = sortedCrossings[i];
+                                        var pt1 = sortedCrossings[i + 1];
+                                        var increment = pt0.DistanceTo(pt1) * stripWidth;
                                         totArea = totArea + increment;
                                         Line ln2 = new Line(pt1, pt0);
                                         var cen = ln2.PointAt(0.5);
