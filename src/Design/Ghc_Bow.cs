@@ -18,7 +18,7 @@ namespace Swordfish.Design
         /// Holds one control point, its distance to a guide curve and its parameter on that curve,
         /// used for sorting.
         /// </summary>
-        public class Class1
+        public class GuidePoint
         {
             public Point3d pt = Point3d.Unset;
             public double dist;
@@ -58,28 +58,28 @@ namespace Swordfish.Design
             Message = lic.GetVersion();
 
             // Data input
-            Surface testsrf = null;
-            DA.GetData(0,ref testsrf);
-            int stempo = 50; //Tangency part 1 value
-            DA.GetData(1,ref stempo);
-            int stempo2 = 50; //Tangency part 2 value
-            DA.GetData(2,ref stempo2);
+            Surface hullSrf = null;
+            DA.GetData(0,ref hullSrf);
+            int tXZ = 50; //Tangency part 1 value
+            DA.GetData(1,ref tXZ);
+            int tHH = 50; //Tangency part 2 value
+            DA.GetData(2,ref tHH);
             double angle = 0;
             DA.GetData(3,ref angle);
             // Both tangency coefficients are percentages; values outside 0 to 100 would put bow
             // points outside the 10% to 90% band used below.
-            if (stempo<0||stempo>100)
+            if (tXZ<0||tXZ>100)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "tXZ and tHH myust be from 0 to 100");
                 return;
             }
-            if (stempo2 <0||stempo2>100)
+            if (tHH <0||tHH>100)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "tXZ and tHH myust be from 0 to 100");
                 return;
             }
 
-            var bbox = testsrf.GetBoundingBox(true);
+            var bbox = hullSrf.GetBoundingBox(true);
             double boxheight = bbox.Max.Z - bbox.Min.Z;
             // The stem line runs along Z through the origin from three box heights below to far
             // above, then is tilted about Y by the angle in degrees.
@@ -87,10 +87,10 @@ namespace Swordfish.Design
             //In order to avoid most problems with weird shaped bows, the height of the topline must be
             //high enough to intersect faces with positive slope.
             topline.Transform(Transform.Rotation(angle * Math.PI / 180, Vector3d.YAxis, Rhino.Geometry.Point3d.Origin));
-            testsrf.ClosestPoint(bbox.Center, out double u, out double v);
-            Curve isoV = testsrf.IsoCurve(0, v);
-            Curve isoU = testsrf.IsoCurve(1, u);
-            NurbsSurface hh = testsrf.ToNurbsSurface();
+            hullSrf.ClosestPoint(bbox.Center, out double u, out double v);
+            Curve isoV = hullSrf.IsoCurve(0, v);
+            Curve isoU = hullSrf.IsoCurve(1, u);
+            NurbsSurface hh = hullSrf.ToNurbsSurface();
             int HHHeader;
             // HHHeader is the control point count along the longer iso direction, i.e. the number
             // of rows in the bow surface.
@@ -122,7 +122,7 @@ namespace Swordfish.Design
                 temp.X -= 0;
                 a_points.Add(temp);
             }
-            var edges = testsrf.ToBrep().Edges;
+            var edges = hullSrf.ToBrep().Edges;
             Curve SideCurve = null;
             Point3d pt_SideCurve = Point3d.Unset;
             // The edge with the largest midpoint X is taken as the forward side edge.
@@ -136,9 +136,9 @@ namespace Swordfish.Design
                 }
                 else
                 {
-                    Point3d testo = c.PointAtLength(c.GetLength() / 2);
-                    if (testo.X > pt_SideCurve.X)
-                    { SideCurve = c; pt_SideCurve = testo; }
+                    Point3d midPt = c.PointAtLength(c.GetLength() / 2);
+                    if (midPt.X > pt_SideCurve.X)
+                    { SideCurve = c; pt_SideCurve = midPt; }
                 }
             }
             // Both guide curves are oriented to run from high Z to low Z so parameter order
@@ -150,10 +150,10 @@ namespace Swordfish.Design
                 SideCurve.Reverse();
             }
 
-            List<Class1> a_sort = new List<Class1>();
+            List<GuidePoint> a_sort = new List<GuidePoint>();
             foreach (var item in a_points)
             {
-                Class1 b = new Class1();
+                GuidePoint b = new GuidePoint();
                 b.pt = item;
                 SideCurve.ClosestPoint(item, out var t);
                 b.dist = item.DistanceTo(SideCurve.PointAt(t));
@@ -162,8 +162,8 @@ namespace Swordfish.Design
             // The HHHeader control points nearest the side edge form the first row, the next
             // HHHeader form the second; the surface needs at least 2 × HHHeader control points.
             a_sort = a_sort.OrderBy(el => el.dist).ToList();
-            List<Class1> c_sort = new List<Class1>();
-            List<Class1> d_sort = new List<Class1>();
+            List<GuidePoint> c_sort = new List<GuidePoint>();
+            List<GuidePoint> d_sort = new List<GuidePoint>();
             for (int i = 0; i < HHHeader; i++)
             {
                 c_sort.Add(a_sort[i]);
@@ -178,17 +178,17 @@ namespace Swordfish.Design
             }
             c_sort = c_sort.OrderBy(x => x.t).ToList();
             //Topside string on XZ plane
-            double t_max = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            double tol = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             // The fourth point of the second row sets the X position of the section used to order
             // that row, so that row needs at least four points.
-            Point3d v_max = new Point3d(d_sort[3].pt);
-            Plane plane3 = new Plane(v_max, Vector3d.XAxis);
-            bool i_worked = Intersection.BrepPlane(testsrf.ToBrep(), plane3, t_max, out Curve[] A, out Point3d[] B);
+            Point3d sectionPt = new Point3d(d_sort[3].pt);
+            Plane plane3 = new Plane(sectionPt, Vector3d.XAxis);
+            bool i_worked = Intersection.BrepPlane(hullSrf.ToBrep(), plane3, tol, out Curve[] sectionCrvs, out Point3d[] sectionPts);
             Curve topline2 = null;
             // Exactly one section curve is required; none or several stop the component.
-            if (i_worked && A.Length == 1)
+            if (i_worked && sectionCrvs.Length == 1)
             {
-                topline2 = A[0];
+                topline2 = sectionCrvs[0];
             }
             else
             {
@@ -220,20 +220,20 @@ namespace Swordfish.Design
                 Vector3d planevector1 = new Vector3d(Vector3d.ZAxis);
                 planevector1.Transform(Transform.Rotation(Math.PI / 2, vector, c_sort[i].pt));
                 planevector.Add(planevector1);
-                Plane testopl = new Plane(c_sort[i].pt, vector, planevector1);
-                Planes.Add(testopl);
+                Plane pl = new Plane(c_sort[i].pt, vector, planevector1);
+                Planes.Add(pl);
             }
             //This loop intersects the planes with the line which also represents the height.
-            List<Point3d> threelines = new List<Point3d>();
+            List<Point3d> stemPoints = new List<Point3d>();
             foreach (var item in Planes)
             {
-                bool check = Intersection.LinePlane(topline, item, out double ifflyup);
+                bool check = Intersection.LinePlane(topline, item, out double t);
                 if (!check)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "There is a problem with the plane-line intersection");
                     return;
                 }
-                threelines.Add(topline.PointAt(ifflyup));
+                stemPoints.Add(topline.PointAt(t));
             }
             //This loop creates the last two column of the bow surface.
             double p1_dist;
@@ -241,12 +241,12 @@ namespace Swordfish.Design
             List<Point3d> greenSecond = new List<Point3d>();
             for (int i = 0; i < c_sort.Count; i++)
             {
-                double tempdist = c_sort[i].pt.DistanceTo(threelines[i]);
+                double tempdist = c_sort[i].pt.DistanceTo(stemPoints[i]);
                 // The tangency value maps 0..100 onto 10%..90% of the distance, e.g. a 10 m span
                 // with 50 gives 1 + 0.5 × 8 = 5 m.
                 double tempo1 = tempdist * .1;//These three lines are used to normalize
                 double tempo2 = tempdist * .9;//the t value of the tangency that is from 0 to 100
-                double t_blueroot2 = (stempo2 * (tempo2 - tempo1)) / 100 + tempo1;
+                double t_blueroot2 = (tHH * (tempo2 - tempo1)) / 100 + tempo1;
                 var ptcutblue2 = new Point3d(c_sort[i].pt);
                 Vector3d ptmovevector2 = transform_vector[i];
                 ptmovevector2.Unitize();
@@ -257,11 +257,11 @@ namespace Swordfish.Design
                 ptmovevector2.Unitize();
                 var ptcutgreen2 = new Point3d(c_sort[i].pt);
                 ptcutgreen2.Transform(Transform.Translation(ptmovevector2 * (tempo2)));
-                p1_dist = threelines[i].DistanceTo(ptcutgreen2);
+                p1_dist = stemPoints[i].DistanceTo(ptcutgreen2);
                 tempo1 = p1_dist * .1;
                 tempo2 = p1_dist * .9;
-                double t_blueroot1 = (stempo * (tempo2 - tempo1)) / 100 + tempo1;
-                ptcutblue2 = new Point3d(threelines[i]);
+                double t_blueroot1 = (tXZ * (tempo2 - tempo1)) / 100 + tempo1;
+                ptcutblue2 = new Point3d(stemPoints[i]);
                 // The second inner point moves from the stem point in -Y by the tXZ share of the
                 // remaining gap.
                 ptmovevector2 = Vector3d.YAxis * -1;
@@ -270,23 +270,23 @@ namespace Swordfish.Design
                 greenSecond.Add(ptcutblue2);
             }
             //After creating the points, this loop creates the surface.
-            List<Point3d> viennadiciottopti = new List<Point3d>();
+            List<Point3d> bowPoints = new List<Point3d>();
             // Each row holds four points from hull side to stem, so the grid is HHHeader by 4 with
             // degree 3 both ways.
             for (int i = 0; i < HHHeader; i++)
             {
-                viennadiciottopti.Add(c_sort[i].pt);
-                viennadiciottopti.Add(blueSercond[i]);
-                viennadiciottopti.Add(greenSecond[i]);
-                viennadiciottopti.Add(threelines[i]);
+                bowPoints.Add(c_sort[i].pt);
+                bowPoints.Add(blueSercond[i]);
+                bowPoints.Add(greenSecond[i]);
+                bowPoints.Add(stemPoints[i]);
             }
             //This loop ensures that the last four points of the surface are on the end point of the hull side.
-            for (int i = viennadiciottopti.Count - 4; i < viennadiciottopti.Count; i++)
+            for (int i = bowPoints.Count - 4; i < bowPoints.Count; i++)
             {
-                    viennadiciottopti[i] = SideCurve.PointAtEnd;
+                    bowPoints[i] = SideCurve.PointAtEnd;
             }
-            var nada = NurbsSurface.CreateFromPoints(viennadiciottopti, HHHeader, viennadiciottopti.Count / HHHeader, 3, 3);
-            DA.SetData(0, nada);
+            var bow = NurbsSurface.CreateFromPoints(bowPoints, HHHeader, bowPoints.Count / HHHeader, 3, 3);
+            DA.SetData(0, bow);
 
         }
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Bow_24;
