@@ -130,38 +130,38 @@ namespace Swordfish.Design
             Point3d vM_mid = new Point3d(midDeckPoint.X, 0, midDeckPoint.Z + hM);
             Point3d vS_stern = new Point3d(sternPoint.X, 0, sternPoint.Z + hS);
 
-            Curve preArc = null;
-            Curve postArc = null;
-            Curve sterApp = null;
+            Curve bowCurve = null;
+            Curve midCurve = null;
+            Curve sternCurve = null;
 
             // A nonzero height gives a three-point arc from centreline to sheer, tangent along -Y
             // at the centreline; a zero height would collapse the arc, so a straight line is used
             // instead.
             if (bowPoint.Z != vB_bow.Z)
             {
-                var bowArc = new Arc(vB_bow, Vector3d.YAxis * -1, bowPoint); preArc = bowArc.ToNurbsCurve();
+                var bowArc = new Arc(vB_bow, Vector3d.YAxis * -1, bowPoint); bowCurve = bowArc.ToNurbsCurve();
             }
             else
             {
-                var bowArc = new Line(vB_bow, bowPoint); preArc = bowArc.ToNurbsCurve();
+                var bowArc = new Line(vB_bow, bowPoint); bowCurve = bowArc.ToNurbsCurve();
             }
 
             if (midDeckPoint.Z != vM_mid.Z)
             {
-                var midArc = new Arc(vM_mid, Vector3d.YAxis * -1, midDeckPoint); postArc = midArc.ToNurbsCurve();
+                var midArc = new Arc(vM_mid, Vector3d.YAxis * -1, midDeckPoint); midCurve = midArc.ToNurbsCurve();
             }
             else
             {
-                var midArc = new Line(vM_mid, midDeckPoint); postArc = midArc.ToNurbsCurve();
+                var midArc = new Line(vM_mid, midDeckPoint); midCurve = midArc.ToNurbsCurve();
             }
 
             if (sternPoint.Z != vS_stern.Z)
             {
-                var sternArc = new Arc(vS_stern, Vector3d.YAxis * -1, sternPoint); sterApp = sternArc.ToNurbsCurve();
+                var sternArc = new Arc(vS_stern, Vector3d.YAxis * -1, sternPoint); sternCurve = sternArc.ToNurbsCurve();
             }
             else
             {
-                var sternArc = new Line(vS_stern, sternPoint); sterApp = sternArc.ToNurbsCurve();
+                var sternArc = new Line(vS_stern, sternPoint); sternCurve = sternArc.ToNurbsCurve();
             }
 
             // The centreline curve interpolates the three raised points, so it passes through all
@@ -172,7 +172,7 @@ namespace Swordfish.Design
             profiles.Add(medCurve);
             profiles.Add(ref_curve);
 
-            List<Curve> aPath = new List<Curve> { preArc, postArc, sterApp };
+            List<Curve> aPath = new List<Curve> { bowCurve, midCurve, sternCurve };
 
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             // The network surface uses the centreline and sheer as one direction and the three
