@@ -256,7 +256,7 @@ namespace Swordfish.Design
             }
 
             //rebuild surface points and order to simplyfing surface
-            _networkSurface = (NurbsSurface)_networkSurface.Rebuild(3, 3, 7, 7);
+            _networkSurface = _networkSurface.Rebuild(3, 3, 7, 7);
 
             //Bend straight Edges (90°)
             List<Point3d> ptSrf = new List<Point3d>();
