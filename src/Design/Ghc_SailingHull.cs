@@ -115,7 +115,7 @@ namespace Swordfish.Design
             #pragma warning disable
 
             //To Create from scratch the control points lists
-            double tolerance = 100;
+            double bowShiftDivisor = 100;
             // Base section shapes in the YZ plane; every later step rescales them relative to
             // their first point, so that point must keep non-zero Y and Z or the scale factors
             // divide by zero.
@@ -135,20 +135,20 @@ namespace Swordfish.Design
             upperCP.Add(new Point3d(0, 0, 0));
 
             //Stretch lower control points
-            Point3d modelLowerCorner = new Point3d(lowerCP[0]);
+            Point3d modelCorner = new Point3d(lowerCP[0]);
             for (int i = 0; i < lowerCP.Count; i++)
             {//scale dimentions to much design parameters
                 // Y is scaled so the first point lands at BOA/25 and Z so it lands at the
                 // freeboard F; e.g. BOA 13700 puts that point at Y = -548.
-                lowerCP[i] = new Point3d(lowerCP[i].X, lowerCP[i].Y * (BOA / 25 / Math.Abs(modelLowerCorner.Y)), lowerCP[i].Z * F / modelLowerCorner.Z);
+                lowerCP[i] = new Point3d(lowerCP[i].X, lowerCP[i].Y * (BOA / 25 / Math.Abs(modelCorner.Y)), lowerCP[i].Z * F / modelCorner.Z);
             }
-            modelLowerCorner = new Point3d(lowerCP[0]);
+            modelCorner = new Point3d(lowerCP[0]);
             for (int i = 0; i < lowerCP.Count; i++)
             {//scale it on bow knuckle height
                 Point3d pt = new Point3d(lowerCP[i]);
                 // Scales Z about the first point's height so the bottom end moves by -BKH; a BKH
                 // equal to the first point's Z would collapse the curve to a flat line.
-                pt.Transform(Transform.Scale(new Plane(modelLowerCorner, Vector3d.ZAxis), 1, 1, (-BKH + modelLowerCorner.Z) / modelLowerCorner.Z));
+                pt.Transform(Transform.Scale(new Plane(modelCorner, Vector3d.ZAxis), 1, 1, (-BKH + modelCorner.Z) / modelCorner.Z));
                 lowerCP[i] = pt;
             }
             Plane bowPlane = new Plane(Plane.WorldYZ);
@@ -166,31 +166,31 @@ namespace Swordfish.Design
             for (int i = 0; i < lowerCP.Count; i++)
             {//move it on bow knuckle appropriate position
                 Point3d pt = new Point3d(lowerCP[i]);
-                // With tolerance = 100 this moves the bow profile back by LOA/100, e.g. 388 for
+                // With bowShiftDivisor = 100 this moves the bow profile back by LOA/100, e.g. 388 for
                 // LOA 38800.
-                pt.Transform(Transform.Translation(new Vector3d(LOA * -1 / tolerance, 0, 0)));
+                pt.Transform(Transform.Translation(new Vector3d(LOA * -1 / bowShiftDivisor, 0, 0)));
                 lowerCP[i] = pt;
             }
 
             //Stretch upper control points
-            modelLowerCorner = new Point3d(upperCP[0]);
+            modelCorner = new Point3d(upperCP[0]);
             for (int i = 0; i < upperCP.Count; i++)
             {//scale dimentions to much design parameters
                 Point3d pt = new Point3d(upperCP[i]);
                 // The first upper point ends at half of BOA times SWp in Y and at F in Z, so SWp
                 // sets the stern half-width directly.
-                pt.Transform(Transform.Scale(Plane.WorldXY, 1, BOA / 2 / -modelLowerCorner.Y * SWp, F / modelLowerCorner.Z));
+                pt.Transform(Transform.Scale(Plane.WorldXY, 1, BOA / 2 / -modelCorner.Y * SWp, F / modelCorner.Z));
                 upperCP[i] = pt;
             }
-            modelLowerCorner = new Point3d(upperCP[0]);
-            Plane sternPlane = new Plane(modelLowerCorner, Vector3d.ZAxis);
-            modelLowerCorner.Y = 0;
+            modelCorner = new Point3d(upperCP[0]);
+            Plane sternPlane = new Plane(modelCorner, Vector3d.ZAxis);
+            modelCorner.Y = 0;
             for (int i = 0; i < upperCP.Count; i++)
             {//Scale it on freeboard
                 Point3d pt = new Point3d(upperCP[i]);
                 // Ratio of the stern corner's height to its distance from depth -SH; it shrinks Z
                 // about the stern corner so the keel end drops toward SH.
-                pt.Transform(Transform.Scale(sternPlane, 1, 1, (modelLowerCorner.DistanceTo(Point3d.Origin)) / modelLowerCorner.DistanceTo(new Point3d(0, 0, -SH))));
+                pt.Transform(Transform.Scale(sternPlane, 1, 1, (modelCorner.DistanceTo(Point3d.Origin)) / modelCorner.DistanceTo(new Point3d(0, 0, -SH))));
                 upperCP[i] = pt;
             }
 
@@ -205,18 +205,18 @@ namespace Swordfish.Design
             BoundingBox upperBB = UpperCurve.GetBoundingBox(true);
             // After the move, the curve is rescaled so its Y extent equals half of BOA and the
             // widest point matches the beam.
-            double upperScaleCenter = BOA / 2 / upperBB.Diagonal.Y;
-            UpperCurve.Transform(Transform.Scale(Plane.WorldXY, 1, upperScaleCenter, 1));
+            double upperScaleY = BOA / 2 / upperBB.Diagonal.Y;
+            UpperCurve.Transform(Transform.Scale(Plane.WorldXY, 1, upperScaleY, 1));
 
             //Stretch upper control points based on knuckle height
-            modelLowerCorner = new Point3d(upperCP[0]);
-            modelLowerCorner.Y = 0;
-            sternPlane = new Plane(modelLowerCorner, Vector3d.ZAxis);
+            modelCorner = new Point3d(upperCP[0]);
+            modelCorner.Y = 0;
+            sternPlane = new Plane(modelCorner, Vector3d.ZAxis);
             Point3d sternPoint = new Point3d(upperCP[upperCP.Count - 1]);
             sternPoint.Y = 0;
             // The ratio of the distance from the stern corner down to -D to the distance to the
             // keel end stretches the curve in Z so the hull reaches draft D.
-            double scaleSternKnuckle = (modelLowerCorner.DistanceTo(new Point3d(modelLowerCorner.X, modelLowerCorner.Y, -D))) / modelLowerCorner.DistanceTo(sternPoint);
+            double scaleSternKnuckle = (modelCorner.DistanceTo(new Point3d(modelCorner.X, modelCorner.Y, -D))) / modelCorner.DistanceTo(sternPoint);
             UpperCurve.Transform(Transform.Scale(sternPlane, 1, 1, scaleSternKnuckle));
 
             //Generate the curve for the stern edge
