@@ -120,10 +120,10 @@ namespace Swordfish.Design
                 NurbsCurve crv = line.ToNurbsCurve();
                 Vector3d extVector = Vector3d.ZAxis;
                 cutter = Surface.CreateExtrusion(crv, extVector * (bbox.Max.Z - bbox.Min.Z));
-                AreaMassProperties points = AreaMassProperties.Compute(cutter);
+                AreaMassProperties amp = AreaMassProperties.Compute(cutter);
                 // Scaled by 3 about the centroid so the flat cutter stays larger than the hull
                 // after rotation.
-                cutter.Transform(Transform.Scale(points.Centroid, 3));
+                cutter.Transform(Transform.Scale(amp.Centroid, 3));
                 cutter.Transform(angleBleed);
             }
 
