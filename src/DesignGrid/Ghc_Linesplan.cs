@@ -234,7 +234,7 @@ namespace Swordfish.DesignGrid
                     crv.Transform(flipToFront);
                 }
             }
-            BoundingBox sternBB = new BoundingBox();
+            BoundingBox sideBB = new BoundingBox();
             // The last branch (support lines) is left out, so the axis line does not widen the
             // sheet. The box starts from the first curve of branch 0, which therefore needs at
             // least one hull edge.
@@ -244,19 +244,19 @@ namespace Swordfish.DesignGrid
                 {
                     if (j == 0 && i == 0)
                     {
-                        sternBB = sp.Branch(i)[j].GetBoundingBox(true);
+                        sideBB = sp.Branch(i)[j].GetBoundingBox(true);
                     }
                     else
                     {
-                        sternBB.Union(sp.Branch(i)[j].GetBoundingBox(true));
+                        sideBB.Union(sp.Branch(i)[j].GetBoundingBox(true));
                     }
                 }
             }
             // The sheet is the view's extent plus a border on each side.
-            Rectangle3d rc = new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d((sternBB.Max.X - sternBB.Min.X) + border * 2, (sternBB.Max.Y - sternBB.Min.Y) + border * 2, 0));
+            Rectangle3d rc = new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d((sideBB.Max.X - sideBB.Min.X) + border * 2, (sideBB.Max.Y - sideBB.Min.Y) + border * 2, 0));
             sh.Add(rc.ToNurbsCurve());
             // The view is shifted so its minimum corner sits one border in from the sheet origin.
-            Transform orderRc = Transform.Translation(new Vector3d(sternBB.Min) * -1 + order);
+            Transform orderRc = Transform.Translation(new Vector3d(sideBB.Min) * -1 + order);
             for (int i = 0; i < sp.BranchCount; i++)
             {
                 foreach (Curve crv in sp.Branch(i))
@@ -275,27 +275,27 @@ namespace Swordfish.DesignGrid
                     crv.Transform(flipToFront);
                 }
             }
-            BoundingBox sideBB = new BoundingBox();
+            BoundingBox sternBB = new BoundingBox();
             for (int i = 0; i < op.BranchCount - 1; i++)
             {
                 for (int j = 0; j < op.Branch(i).Count; j++)
                 {
                     if (j == 0 && i == 0)
                     {
-                        sideBB = op.Branch(i)[j].GetBoundingBox(true);
+                        sternBB = op.Branch(i)[j].GetBoundingBox(true);
                     }
                     else
                     {
-                        sideBB.Union(op.Branch(i)[j].GetBoundingBox(true));
+                        sternBB.Union(op.Branch(i)[j].GetBoundingBox(true));
                     }
                 }
             }
-            Rectangle3d rc1 = new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d((sideBB.Max.X - sideBB.Min.X) + border * 2, (sideBB.Max.Y - sideBB.Min.Y) + border * 2, 0));
+            Rectangle3d rc1 = new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d((sternBB.Max.X - sternBB.Min.X) + border * 2, (sternBB.Max.Y - sternBB.Min.Y) + border * 2, 0));
             // The stern sheet is placed to the right of the side sheet, offset by the hull length
             // plus two borders.
             rc1.Transform(Transform.Translation(new Vector3d((hullBB.Max.X - hullBB.Min.X) + border * 2, 0, 0)));
             sh.Add(rc1.ToNurbsCurve());
-            Transform orderRc1 = Transform.Translation(new Vector3d(sideBB.Min) * -1 + order + new Vector3d((hullBB.Max.X - hullBB.Min.X) + border * 2, 0, 0));
+            Transform orderRc1 = Transform.Translation(new Vector3d(sternBB.Min) * -1 + order + new Vector3d((hullBB.Max.X - hullBB.Min.X) + border * 2, 0, 0));
             for (int i = 0; i < op.BranchCount; i++)
             {
                 foreach (Curve crv in op.Branch(i))
@@ -306,11 +306,11 @@ namespace Swordfish.DesignGrid
             Rectangle3d rc2 = new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d((hullBB.Max.X - hullBB.Min.X) + border * 2, (hullBB.Max.Y - hullBB.Min.Y) + border * 2, 0));
             // The top sheet is stacked above the side sheet, offset by the side view's height plus
             // two borders.
-            rc2.Transform(Transform.Translation(new Vector3d(0, sternBB.Max.Y - sternBB.Min.Y + border * 2, 0)));
+            rc2.Transform(Transform.Translation(new Vector3d(0, sideBB.Max.Y - sideBB.Min.Y + border * 2, 0)));
             sh.Add(rc2.ToNurbsCurve());
             // This is placed three borders up, one more than the sheet offset, so the top view
             // sits one border inside its rectangle.
-            Transform orderRc2 = Transform.Translation(new Vector3d(hullBB.Min.X, hullBB.Min.Y, 0) * -1 + new Vector3d(border, sternBB.Max.Y - sternBB.Min.Y + border * 3, 0));
+            Transform orderRc2 = Transform.Translation(new Vector3d(hullBB.Min.X, hullBB.Min.Y, 0) * -1 + new Vector3d(border, sideBB.Max.Y - sideBB.Min.Y + border * 3, 0));
             for (int i = 0; i < fp.BranchCount; i++)
             {
                 foreach (Curve crv in fp.Branch(i))
