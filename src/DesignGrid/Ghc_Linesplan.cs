@@ -330,15 +330,14 @@ namespace Swordfish.DesignGrid
             {
                 return;
             }
-            string fileName = hull.Name;
             Layer parent = new Layer();
             parent.Default();
             parent.Color = System.Drawing.Color.Black;
             // A timestamp in the parent layer name gives each bake its own new layer tree.
-            parent.Name = fileName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+            parent.Name = hull.Name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
             RhinoDoc.ActiveDoc.Layers.Add(parent);
-            int lineId = RhinoDoc.ActiveDoc.Layers.FindByFullPath(parent.Name, -1);
-            Guid childId = RhinoDoc.ActiveDoc.Layers[lineId].Id;
+            int parentIndex = RhinoDoc.ActiveDoc.Layers.FindByFullPath(parent.Name, -1);
+            Guid parentId = RhinoDoc.ActiveDoc.Layers[parentIndex].Id;
             // Names and colours are matched to the tree branches by index, so all three arrays
             // must keep the same seven-entry order.
             string[] names = { "Edges", "Sections", "Buttocks", "Waterlines", "DWL", "Silhouettes", "Support lines" };
@@ -355,7 +354,7 @@ namespace Swordfish.DesignGrid
                 child.Default();
                 child.Color = colors[i];
                 child.Name = names[i];
-                child.ParentLayerId = childId;
+                child.ParentLayerId = parentId;
                 RhinoDoc.ActiveDoc.Layers.Add(child);
             }
             // editing later cuz group need to be in the right order for faster displaying
