@@ -95,17 +95,17 @@ namespace Swordfish.DesignGrid
       DA.GetData(4, ref disp);
 
       // Validate input
-      string RightSelect = "Right";
+      string display = "Right";
       // Any Display value outside 0 to 4 falls back to "Right", the same as the default of 1, so
       // unknown values never raise an error.
       switch (disp)
       {
-        case 0: RightSelect = "Full"; break;
-        case 1: RightSelect = "Starboard"; break;
-        case 2: RightSelect = "Port"; break;
-        case 3: RightSelect = "Split at Midship"; break;
-        case 4: RightSelect = "Split Inverse"; break;
-        default: RightSelect = "Starboard"; break;
+        case 0: display = "Full"; break;
+        case 1: display = "Starboard"; break;
+        case 2: display = "Port"; break;
+        case 3: display = "Split at Midship"; break;
+        case 4: display = "Split Inverse"; break;
+        default: display = "Starboard"; break;
       }
 
       // Number and Distance are both checked whatever Type is. The unused one must therefore still
@@ -121,11 +121,11 @@ namespace Swordfish.DesignGrid
       if (Type == 0)
       {
         // "S" asks for sections. The waterline component passes "W" to the same method.
-        Sections = Hull.GetSBW("S", 0, num, RightSelect);
+        Sections = Hull.GetSBW("S", 0, num, display);
       }
       else if (Type == 1)
       {
-        Sections = Hull.GetSBW("S", 1, dist, RightSelect);
+        Sections = Hull.GetSBW("S", 1, dist, display);
       }
       else
       {

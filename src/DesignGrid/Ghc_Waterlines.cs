@@ -91,14 +91,14 @@ namespace Swordfish.DesignGrid
       DA.GetData(4, ref disp);
 
       // Validate input
-      string RightSelect = "Right";
+      string display = "Right";
       // Display values 3 and 4, or any other value, fall back to "Right".
       switch (disp)
       {
-        case 0: RightSelect = "Full"; break;
-        case 1: RightSelect = "Starboard"; break;
-        case 2: RightSelect = "Port"; break;
-        default: RightSelect = "Starboard"; break;
+        case 0: display = "Full"; break;
+        case 1: display = "Starboard"; break;
+        case 2: display = "Port"; break;
+        default: display = "Starboard"; break;
       }
 
       // Both Number and Distance must be positive even though Type uses only one of them. The
@@ -112,11 +112,11 @@ namespace Swordfish.DesignGrid
       if (Type == 0)
       {
         // "W" selects waterlines in GetSBW. The second argument follows Type.
-        Waterlines = Hull.GetSBW("W", 0, num, RightSelect);
+        Waterlines = Hull.GetSBW("W", 0, num, display);
       }
       else if (Type == 1)
       {
-        Waterlines = Hull.GetSBW("W", 1, dist, RightSelect);
+        Waterlines = Hull.GetSBW("W", 1, dist, display);
       }
       else
       {
