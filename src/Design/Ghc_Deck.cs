@@ -143,7 +143,7 @@ namespace Swordfish.Design
             }
             else
             {
-                var bowArc = new Line(vB_bow, bowPoint); bowCurve = bowArc.ToNurbsCurve();
+                var bowLine = new Line(vB_bow, bowPoint); bowCurve = bowLine.ToNurbsCurve();
             }
 
             if (midDeckPoint.Z != vM_mid.Z)
@@ -152,7 +152,7 @@ namespace Swordfish.Design
             }
             else
             {
-                var midArc = new Line(vM_mid, midDeckPoint); midCurve = midArc.ToNurbsCurve();
+                var midLine = new Line(vM_mid, midDeckPoint); midCurve = midLine.ToNurbsCurve();
             }
 
             if (sternPoint.Z != vS_stern.Z)
@@ -161,7 +161,7 @@ namespace Swordfish.Design
             }
             else
             {
-                var sternArc = new Line(vS_stern, sternPoint); sternCurve = sternArc.ToNurbsCurve();
+                var sternLine = new Line(vS_stern, sternPoint); sternCurve = sternLine.ToNurbsCurve();
             }
 
             // The centreline curve interpolates the three raised points, so it passes through all
