@@ -103,10 +103,10 @@ namespace Swordfish.Display
             Line y1 = new Line(MAINLINE.From, Vector3d.YAxis, MAINLINE.Length / 5);
             Line z2 = new Line(MAINLINE.To, Vector3d.ZAxis, MAINLINE.Length/5);
             Line y2 = new Line(MAINLINE.To, Vector3d.YAxis, MAINLINE.Length / 5);
-            Plane bheightm = new Plane(MAINLINE.PointAtLength(MAINLINE.Length / 2), Vector3d.XAxis);
+            Plane msPlane = new Plane(MAINLINE.PointAtLength(MAINLINE.Length / 2), Vector3d.XAxis);
             BrepEdgeList edges = hh.Edges;
             Curve baseline = null;
-            Point3d topleft = Point3d.Unset;
+            Point3d baselineMid = Point3d.Unset;
             // The edge whose midpoint is lowest is taken as the keel line.
             foreach (var rawcurve in edges)
             {
@@ -114,22 +114,22 @@ namespace Swordfish.Display
                 if (baseline is null)
                 {
                     baseline = c1;
-                    topleft = c1.PointAtLength(c1.GetLength() / 2);
+                    baselineMid = c1.PointAtLength(c1.GetLength() / 2);
                 }
                 else
                 {
                     Point3d testpt = c1.PointAtLength(c1.GetLength() / 2);
-                    if (testpt.Z < topleft.Z)
-                    { baseline = c1; topleft = testpt; }
+                    if (testpt.Z < baselineMid.Z)
+                    { baseline = c1; baselineMid = testpt; }
                 }
             }
-            var x = Intersection.CurvePlane(baseline, bheightm, tol);
+            var keelCrossings = Intersection.CurvePlane(baseline, msPlane, tol);
             Point3d MS = new Point3d();
             // If the keel line does not cross the midship plane exactly once, the midpoint of the
             // waterline is used instead.
-            if (x.Count == 1)
+            if (keelCrossings.Count == 1)
             {
-                MS = x[0].PointA;
+                MS = keelCrossings[0].PointA;
             }
             else
             {
@@ -138,44 +138,44 @@ namespace Swordfish.Display
             // Subtracting MS.Z makes the midship line end at the same height as the AP and FP
             // lines.
             Line mm = new Line(MS, Vector3d.ZAxis, (MAINLINE.Length / 5) - MS.Z);
-            Line yyyy = new Line(MAINLINE.PointAtLength(MAINLINE.Length / 2), Vector3d.YAxis, MAINLINE.Length / 5);
+            Line ym = new Line(MAINLINE.PointAtLength(MAINLINE.Length / 2), Vector3d.YAxis, MAINLINE.Length / 5);
 
-            Plane topd = new Plane();
-            Text3d z1test = new Text3d("0", Plane.WorldXY, 100);
+            Plane labelPlane = new Plane();
+            Text3d label = new Text3d("0", Plane.WorldXY, 100);
             // Text height scales with the X extent of the waterline, e.g. 75 m gives 1 m text;
             // labels are shifted by the same amount so they clear the line ends.
             double sizeratio = (bbox.Diagonal.X / 75);
 
             mydisplay.AddLine(z1, c);
-            topd = new Plane(z1.To, Vector3d.XAxis, Vector3d.ZAxis);
-            topd.Translate(Vector3d.ZAxis * sizeratio);
-            z1test = new Text3d("AP", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
+            labelPlane = new Plane(z1.To, Vector3d.XAxis, Vector3d.ZAxis);
+            labelPlane.Translate(Vector3d.ZAxis * sizeratio);
+            label = new Text3d("AP", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
             mydisplay.AddLine(y1, c);
-            topd = new Plane(y1.To, Vector3d.XAxis, Vector3d.YAxis);
-            topd.Translate(Vector3d.YAxis * sizeratio);
-            z1test = new Text3d("AP", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
+            labelPlane = new Plane(y1.To, Vector3d.XAxis, Vector3d.YAxis);
+            labelPlane.Translate(Vector3d.YAxis * sizeratio);
+            label = new Text3d("AP", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
             mydisplay.AddLine(z2, c);
-            topd = new Plane(z2.To, Vector3d.XAxis, Vector3d.ZAxis);
-            topd.Translate(Vector3d.ZAxis * sizeratio);
-            z1test = new Text3d("FP", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
+            labelPlane = new Plane(z2.To, Vector3d.XAxis, Vector3d.ZAxis);
+            labelPlane.Translate(Vector3d.ZAxis * sizeratio);
+            label = new Text3d("FP", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
             mydisplay.AddLine(y2, c);
-            topd = new Plane(y2.To, Vector3d.XAxis, Vector3d.YAxis);
-            topd.Translate(Vector3d.YAxis * sizeratio);
-            z1test = new Text3d("FP", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
+            labelPlane = new Plane(y2.To, Vector3d.XAxis, Vector3d.YAxis);
+            labelPlane.Translate(Vector3d.YAxis * sizeratio);
+            label = new Text3d("FP", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
             mydisplay.AddLine(mm, c);
-            topd = new Plane(mm.To, Vector3d.XAxis, Vector3d.ZAxis);
-            topd.Translate(Vector3d.ZAxis * sizeratio);
-            z1test = new Text3d("MS", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
-            mydisplay.AddLine(yyyy, c);
-            topd = new Plane(yyyy.To, Vector3d.XAxis, Vector3d.YAxis);
-            topd.Translate(Vector3d.YAxis * sizeratio);
-            z1test = new Text3d("MS", topd, sizeratio);
-            mydisplay.AddText(z1test, c);
+            labelPlane = new Plane(mm.To, Vector3d.XAxis, Vector3d.ZAxis);
+            labelPlane.Translate(Vector3d.ZAxis * sizeratio);
+            label = new Text3d("MS", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
+            mydisplay.AddLine(ym, c);
+            labelPlane = new Plane(ym.To, Vector3d.XAxis, Vector3d.YAxis);
+            labelPlane.Translate(Vector3d.YAxis * sizeratio);
+            label = new Text3d("MS", labelPlane, sizeratio);
+            mydisplay.AddText(label, c);
         }
         protected override System.Drawing.Bitmap Icon => Properties.Resources.ApMsFp_24;
         public override Guid ComponentGuid => new Guid("35DA7007-306F-4484-8BA1-7D7328924AB5");
