@@ -91,16 +91,16 @@ namespace Swordfish.Display
                         // Buoyancy is shown pointing up and gravity pointing down, each seven text
                         // sizes long, e.g. size 600 gives a 4200 unit vector.
                         Plane plane = new Plane(hull.CB, new Vector3d(1, -1, 0));
-                        Text3d test = new Text3d(" B", plane, size);
-                        mydisplay.AddText(test, System.Drawing.Color.Blue);
+                        Text3d label = new Text3d(" B", plane, size);
+                        mydisplay.AddText(label, System.Drawing.Color.Blue);
                         mydisplay.AddVector(hull.CB, Vector3d.ZAxis * size * 7, System.Drawing.Color.Blue);
                         mydisplay.AddPoint(hull.CB, System.Drawing.Color.Blue);
                     }
                     if ((hull.CG.ToString() != "0,0,0") & (hull.CG != Point3d.Unset) & show_G)
                     {
                         Plane plane2 = new Plane(hull.CG, new Vector3d(1, -1, 0));
-                        Text3d test2 = new Text3d(" G", plane2, size);
-                        mydisplay.AddText(test2, System.Drawing.Color.Green);
+                        Text3d label2 = new Text3d(" G", plane2, size);
+                        mydisplay.AddText(label2, System.Drawing.Color.Green);
                         mydisplay.AddVector(hull.CG, -Vector3d.ZAxis * size * 7, System.Drawing.Color.Green);
                         mydisplay.AddPoint(hull.CG, System.Drawing.Color.Green);
                     }
@@ -109,8 +109,8 @@ namespace Swordfish.Display
                         // The lateral-area label lies in the XZ plane and the flotation label in
                         // the XY plane, matching the planes their curves lie in.
                         Plane plane3 = new Plane(hull.CPA, Vector3d.XAxis, Vector3d.ZAxis);
-                        Text3d test3 = new Text3d("\nCPA", plane3, size);
-                        mydisplay.AddText(test3, System.Drawing.Color.Red);
+                        Text3d label3 = new Text3d("\nCPA", plane3, size);
+                        mydisplay.AddText(label3, System.Drawing.Color.Red);
                         mydisplay.AddPoint(hull.CPA, System.Drawing.Color.Red);
                         foreach (var tempcurve in hull.PAcurves)
                         {
@@ -120,8 +120,8 @@ namespace Swordfish.Display
                     if ((hull.CF.ToString() != "0,0,0") & (hull.CF != Point3d.Unset) & show_CF)
                     {
                         Plane plane3 = new Plane(hull.CF, Vector3d.XAxis, Vector3d.YAxis);
-                        Text3d test3 = new Text3d(" CF", plane3, size);
-                        mydisplay.AddText(test3, System.Drawing.Color.Yellow);
+                        Text3d label3 = new Text3d(" CF", plane3, size);
+                        mydisplay.AddText(label3, System.Drawing.Color.Yellow);
                         mydisplay.AddPoint(hull.CF, System.Drawing.Color.Yellow);
                         foreach(var tempcurve in hull.DWL)
                         {
