@@ -60,7 +60,7 @@ namespace Swordfish.Hydrostatic
             double draught = double.MinValue;
             double _kg;
             List<double> tList = new(), tbLst = new(), wsaList = new();
-            Point3d newCG = new Point3d();
+            Point3d newCF = new Point3d();
             Point3d newCB = new Point3d();
             List<Point3d> lcb1= new();
             List<Point3d> lcf1= new();
@@ -137,20 +137,20 @@ namespace Swordfish.Hydrostatic
             //Waterplane Area
             double totWPA = areaWP.Sum();
 
-            // Despite its name, newCG is the waterplane-area-weighted centre of flotation, built
-            // from each body's CF and WPA, and not a centre of gravity.
-            newCG = new Point3d(0, 0, 0);
+            // newCF is the waterplane-area-weighted centre of flotation, built from each body's CF
+            // and WPA.
+            newCF = new Point3d(0, 0, 0);
             if (lcf1.Count == areaWP.Count)
             {
                 for (int i = 0; i < lcf1.Count; i++)
                 {
-                    newCG.X += lcf1[i].X * areaWP[i];
-                    newCG.Y += lcf1[i].Y * areaWP[i];
-                    newCG.Z += lcf1[i].Z * areaWP[i];
+                    newCF.X += lcf1[i].X * areaWP[i];
+                    newCF.Y += lcf1[i].Y * areaWP[i];
+                    newCF.Z += lcf1[i].Z * areaWP[i];
                 }
-                newCG.X /= totWPA;
-                newCG.Y /= totWPA;
-                newCG.Z /= totWPA;
+                newCF.X /= totWPA;
+                newCF.Y /= totWPA;
+                newCF.Z /= totWPA;
             }
 
             //RMAT1Deg
@@ -176,7 +176,7 @@ namespace Swordfish.Hydrostatic
                 // sideways offset from it, giving the parallel-axis term WPA·d².
                 Plane F = new Plane(Plane.WorldZX);
               
-                F.Translate(new Vector3d(newCG));
+                F.Translate(new Vector3d(newCF));
                 var d = F.DistanceTo(lcf1[i1]);
               
                 tb1 += tb2[i1] + (areaWP[i1] * (d * d));
