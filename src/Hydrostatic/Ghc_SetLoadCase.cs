@@ -53,13 +53,13 @@ namespace Swordfish.Hydrostatic
             // Point3d.Unset and NaN act as "not set" markers. The stability component checks for
             // exactly these values to decide when to fall back to its own defaults.
             Point3d pt_CG = Point3d.Unset; // CG input
-            bool CG = DA.GetData(0, ref pt_CG);
+            bool hasCG = DA.GetData(0, ref pt_CG);
             double W = double.NaN; // W input
             bool hasW = DA.GetData(1, ref W);
 
             // Each field is assigned only when its input supplied data, so a missing input leaves
             // the load case's own initial value in place.
-            if (CG) f.CG = pt_CG;
+            if (hasCG) f.CG = pt_CG;
             if (hasW) f.Weight = W;
 
 
