@@ -271,7 +271,7 @@ namespace Swordfish.Util
                             break;
                         case "Cb":
                             dataTree.Add(h.Cb, pth);
-                            string v14 = ParseNumber((double)h.Cb, ndec, us, "ratio", comma);
+                            string v14 = ParseNumber(h.Cb, ndec, us, "ratio", comma);
                             csvList[j + 1] += ";" + v14;
                             break;
                         case "Cm":
