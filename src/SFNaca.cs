@@ -39,9 +39,9 @@ namespace Swordfish
             var bbox = dupLeft.GetBoundingBox(true);
             // The reference line sits one length below the lowest point of the left side, so the
             // closest point found on that side is the one nearest the bottom.
-            var verticalCurve = new Line(new Point3d(bbox.Min.X, bbox.Min.Y - length, 0), new Point3d(bbox.Max.X, bbox.Min.Y - length, 0));
+            var referenceLine = new Line(new Point3d(bbox.Min.X, bbox.Min.Y - length, 0), new Point3d(bbox.Max.X, bbox.Min.Y - length, 0));
             var p_on_crv = Point3d.Unset; var p_on_line = Point3d.Unset;
-            dupLeft.ClosestPoints(verticalCurve.ToNurbsCurve(), out p_on_crv, out p_on_line);
+            dupLeft.ClosestPoints(referenceLine.ToNurbsCurve(), out p_on_crv, out p_on_line);
 
             dupLeft.ClosestPoint(p_on_crv, out double t);
             var parts = dupLeft.Split(t);
@@ -49,14 +49,14 @@ namespace Swordfish
             var bbox2 = parts[1].GetBoundingBox(true);
             // This is the span minus half the gap. For example, a span of 0.1 with a gap of 0.02
             // gives 0.09, so the scale factor is 0.9. A zero span divides by zero.
-            double halfGap = ((bbox2.Max.Y - bbox2.Min.Y) - gap / 2);
-            double scaleFactor = halfGap / (bbox2.Max.Y - bbox2.Min.Y);
+            double reducedSpan = ((bbox2.Max.Y - bbox2.Min.Y) - gap / 2);
+            double scaleFactor = reducedSpan / (bbox2.Max.Y - bbox2.Min.Y);
 
             // The scale is only in Y and is anchored at the split point, so the curve stays
             // continuous where it joins the unscaled part.
             parts[1].Transform(Transform.Scale(new Plane(parts[1].PointAtStart, Vector3d.ZAxis), 1, scaleFactor, 1));
 
-            var getA = parts[1].ToNurbsCurve();
+            var scaledPart = parts[1].ToNurbsCurve();
 
             var split = 0.7;
 
@@ -72,7 +72,7 @@ namespace Swordfish
                 }
             }
 
-            foreach (var cp in getA.Points)
+            foreach (var cp in scaledPart.Points)
             {
                 if (cp.X > length * split)
                 {
@@ -87,19 +87,19 @@ namespace Swordfish
             var bboxR = dupRight.GetBoundingBox(true);
             // This mirrors the left side, with the reference line above the curve instead of below
             // it.
-            var verticalCurveR = new Line(new Point3d(bboxR.Min.X, bboxR.Min.Y + length, 0), new Point3d(bboxR.Max.X, bboxR.Min.Y + length, 0));
+            var referenceLineR = new Line(new Point3d(bboxR.Min.X, bboxR.Min.Y + length, 0), new Point3d(bboxR.Max.X, bboxR.Min.Y + length, 0));
             var p_on_crvR = Point3d.Unset; var p_on_lineR = Point3d.Unset;
-            dupRight.ClosestPoints(verticalCurveR.ToNurbsCurve(), out p_on_crvR, out p_on_lineR);
+            dupRight.ClosestPoints(referenceLineR.ToNurbsCurve(), out p_on_crvR, out p_on_lineR);
 
             dupRight.ClosestPoint(p_on_crvR, out double tR);
             var partsR = dupRight.Split(tR);
 
             var bbox2R = partsR[1].GetBoundingBox(true);
-            double halfGapR = ((bbox2R.Max.Y - bbox2R.Min.Y) - gap / 2);
-            double scaleFactorR = halfGapR / (bbox2R.Max.Y - bbox2R.Min.Y);
+            double reducedSpanR = ((bbox2R.Max.Y - bbox2R.Min.Y) - gap / 2);
+            double scaleFactorR = reducedSpanR / (bbox2R.Max.Y - bbox2R.Min.Y);
             partsR[1].Transform(Transform.Scale(new Plane(partsR[1].PointAtStart, Vector3d.ZAxis), 1, scaleFactorR, 1));
 
-            var getR = partsR[1].ToNurbsCurve();
+            var scaledPartR = partsR[1].ToNurbsCurve();
 
             var splitR = 0.7;
 
@@ -113,7 +113,7 @@ namespace Swordfish
                 }
             }
 
-            foreach (var cp in getR.Points)
+            foreach (var cp in scaledPartR.Points)
             {
                 if (cp.X > length * splitR)
                 {
