@@ -192,36 +192,36 @@ namespace Swordfish
                 {
                     List<Curve> list = new List<Curve>();
 
-                    Curve yzedge1 = Curve.ProjectToPlane(Edges[0], Plane.WorldZX);
-                    Curve yzedge2 = Curve.ProjectToPlane(Edges[1], Plane.WorldZX);
+                    Curve zxEdge1 = Curve.ProjectToPlane(Edges[0], Plane.WorldZX);
+                    Curve zxEdge2 = Curve.ProjectToPlane(Edges[1], Plane.WorldZX);
 
-                    CurveIntersections cc = Intersection.CurvePlane(yzedge1, Plane.WorldXY, 0.2);
+                    CurveIntersections cc = Intersection.CurvePlane(zxEdge1, Plane.WorldXY, 0.2);
 
                     if (cc != null && cc.Count == 1 && cc.First().IsPoint)
                     {
                         // Only a single point crossing splits the edge; the piece after the split
                         // point is kept as the submerged part, and with zero or several crossings
                         // the whole edge is used.
-                        double xvalue = cc.First().ParameterA;
-                        Curve[] splitedcc = yzedge1.Split(xvalue);
+                        double t = cc.First().ParameterA;
+                        Curve[] splitedcc = zxEdge1.Split(t);
                         list.Add(splitedcc[1]);
                     }
                     else
                     {
-                        list.Add(yzedge1);
+                        list.Add(zxEdge1);
                     }
 
-                    cc = Intersection.CurvePlane(yzedge2, Plane.WorldXY, 0.2);
+                    cc = Intersection.CurvePlane(zxEdge2, Plane.WorldXY, 0.2);
 
                     if (cc != null && cc.Count == 1 && cc.First().IsPoint)
                     {
-                        double xvalue = cc.First().ParameterA;
-                        Curve[] splitedcc = yzedge2.Split(xvalue);
+                        double t = cc.First().ParameterA;
+                        Curve[] splitedcc = zxEdge2.Split(t);
                         list.Add(splitedcc[1]);
                     }
                     else
                     {
-                        list.Add(yzedge2);
+                        list.Add(zxEdge2);
                     }
 
                     // connect two edges of the hoop
