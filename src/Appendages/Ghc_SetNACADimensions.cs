@@ -57,17 +57,17 @@ namespace Swordfish.Appendages
             DA.GetData(1, ref Length);
             DA.GetData(2, ref Gap);
 
-            Curve pLeft_final = null;
+            Curve pProfile_final = null;
             Curve pRight_final = null;
-            Curve pBottom_final = null;
+            Curve pLeft_final = null;
 
-            // GetDimensionedCurve returns three curves; only pLeft_final is passed to the single
-            // output, and the right and bottom curves are not used.
-            naca.GetDimensionedCurve(Length, Gap, out pLeft_final, out pRight_final, out pBottom_final);
+            // GetDimensionedCurve returns three curves; only pProfile_final is passed to the single
+            // output, and the right and left curves are not used.
+            naca.GetDimensionedCurve(Length, Gap, out pProfile_final, out pRight_final, out pLeft_final);
 
         
 
-            DA.SetData(0, pLeft_final);
+            DA.SetData(0, pProfile_final);
         }
 
         /// <summary>
