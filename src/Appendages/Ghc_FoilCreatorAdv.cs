@@ -128,13 +128,13 @@ namespace Swordfish.Appendages
             var TeAxis = new Line(Te.PointAtStart, Te.PointAtEnd);
             var Out = new List<Plane>();
             var PlanarDimensioned = new List<Curve>();
-            var profiles = new List<Curve>();
-            var gaps = new List<Curve>();
+            var rightSides = new List<Curve>();
+            var leftSides = new List<Curve>();
             for (var i = 0; i < Naca.Count; i++)
             {
                 Curve dimProfile = null;
-                Curve profile = null;
-                Curve gap = null;
+                Curve rightSide = null;
+                Curve leftSide = null;
                 Plane pl = Plane.Unset;
                 // Positions are taken along the straight chords between curve ends, not along the
                 // curves, so 0.5 is the midpoint of each end-to-end line.
@@ -156,18 +156,18 @@ namespace Swordfish.Appendages
                 var chord = isLe[0].PointA.DistanceTo(isTe[0].PointA);
                 pl = pl1;
 
-                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out profile, out gap);
+                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out rightSide, out leftSide);
                 // Profiles are built on world XY and then moved onto the section plane, whose
                 // origin is the leading-edge hit.
                 dimProfile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
                 PlanarDimensioned.Add(dimProfile);
-                profiles.Add(profile);
-                gaps.Add(gap);
+                rightSides.Add(rightSide);
+                leftSides.Add(leftSide);
             }
 
             // The sweep follows the list order, so sections must run top to bottom in the same
             // direction the edges were reversed to.
-            var loft = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            var sweep = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
             // The first and last sections are capped and joined with the sweep to close the solid;
             // an empty section list fails here.
             var capTop = Brep.CreatePlanarBreps(PlanarDimensioned[0], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
@@ -184,7 +184,7 @@ namespace Swordfish.Appendages
                 BrepJoin.Add(b);
             foreach (var b in capBottom)
                 BrepJoin.Add(b);
-            foreach (var b in loft)
+            foreach (var b in sweep)
                 BrepJoin.Add(b);
 
             var BrepFinal = Brep.JoinBreps(BrepJoin, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);

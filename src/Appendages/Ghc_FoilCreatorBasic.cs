@@ -133,8 +133,8 @@ namespace Swordfish.Appendages
                     Vector3d.YAxis, LeaverPlane.Origin);
             var Out = new List<Plane>();
             var PlanarDimensioned = new List<Curve>();
-            var profiles = new List<Curve>();
-            var gaps = new List<Curve>();
+            var rightSides = new List<Curve>();
+            var leftSides = new List<Curve>();
 
             var BottomPoint = new Point3d();
             for (var i = 0; i < 3; i++)
@@ -175,19 +175,19 @@ namespace Swordfish.Appendages
                 }
 
                 Curve dimProfile = null;
-                Curve profile = null;
-                Curve gap = null;
+                Curve rightSide = null;
+                Curve leftSide = null;
 
-                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out profile, out gap);
+                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out rightSide, out leftSide);
                 dimProfile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
-                profile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
-                gap.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
+                rightSide.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
+                leftSide.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
 
 
                 PlanarDimensioned.Add(dimProfile);
             }
 
-            var loft = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            var sweep = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
             var capTop = Brep.CreatePlanarBreps(PlanarDimensioned[0], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
             var capBottom = Brep.CreatePlanarBreps(PlanarDimensioned[2],
                 RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
@@ -224,7 +224,7 @@ namespace Swordfish.Appendages
                 BrepJoin.Add(b);
             foreach (var b in capBottom)
                 BrepJoin.Add(b);
-            foreach (var b in loft)
+            foreach (var b in sweep)
                 BrepJoin.Add(b);
 
             var BrepFinal = Brep.JoinBreps(BrepJoin, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);

@@ -113,8 +113,8 @@ namespace Swordfish.Appendages
 
             var Out = new List<Plane>();
             var PlanarDimensioned = new List<Curve>();
-            var profiles = new List<Curve>();
-            var gaps = new List<Curve>();
+            var rightSides = new List<Curve>();
+            var leftSides = new List<Curve>();
             var firstPt = new Point3d();
             var lastPt = new Point3d();
             var leLength = Le.GetLength();
@@ -123,8 +123,8 @@ namespace Swordfish.Appendages
             for (var i = 0; i < Naca.Count; i++)
             {
                 Curve dimProfile = null;
-                Curve profile = null;
-                Curve gap = null;
+                Curve rightSide = null;
+                Curve leftSide = null;
                 double leFactor;
                 // Positions are fractions of the leading-edge arc length, e.g. 0.25 on a 200 long
                 // curve is 50 along it; the closest point turns that into a curve parameter.
@@ -147,13 +147,13 @@ namespace Swordfish.Appendages
                 Out.Add(pl1);
                 chord = secPlane.Origin.DistanceTo(cutPt);
 
-                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out profile, out gap);
+                Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out rightSide, out leftSide);
                 dimProfile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
-                profile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
-                gap.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
+                rightSide.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
+                leftSide.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
                 PlanarDimensioned.Add(dimProfile);
-                profiles.Add(profile);
-                gaps.Add(gap);
+                rightSides.Add(rightSide);
+                leftSides.Add(leftSide);
                 // The first and last trailing-edge hits bound the part of the extended trailing
                 // edge actually used.
                 if (i == 0)
@@ -163,7 +163,7 @@ namespace Swordfish.Appendages
             }
 
 
-            var loft = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            var sweep = Brep.CreateFromSweep(Le, Te, PlanarDimensioned, false, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
             var capTop = Brep.CreatePlanarBreps(PlanarDimensioned[0], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
             var capBottom = Brep.CreatePlanarBreps(PlanarDimensioned[Naca.Count - 1],
                 RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
@@ -188,7 +188,7 @@ namespace Swordfish.Appendages
             Edges.Add(gapCrvs[1]);
 
             var BrepJoin = new List<Brep>();
-            foreach (var b in loft)
+            foreach (var b in sweep)
                 BrepJoin.Add(b);
             foreach (var b in capTop)
                 BrepJoin.Add(b);
