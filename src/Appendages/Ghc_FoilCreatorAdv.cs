@@ -135,7 +135,6 @@ namespace Swordfish.Appendages
                 Curve dimProfile = null;
                 Curve rightSide = null;
                 Curve leftSide = null;
-                Plane pl = Plane.Unset;
                 // Positions are taken along the straight chords between curve ends, not along the
                 // curves, so 0.5 is the midpoint of each end-to-end line.
                 var pLe = LeAxis.PointAt(Pos[i]);
@@ -154,12 +153,11 @@ namespace Swordfish.Appendages
                 // Chord is the straight distance between the two edge hits, e.g. hits at (0,0,100)
                 // and (300,0,100) give a chord of 300.
                 var chord = isLe[0].PointA.DistanceTo(isTe[0].PointA);
-                pl = pl1;
 
                 Naca[i].GetDimensionedCurve(chord, Gap, out dimProfile, out rightSide, out leftSide);
                 // Profiles are built on world XY and then moved onto the section plane, whose
                 // origin is the leading-edge hit.
-                dimProfile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl));
+                dimProfile.Transform(Transform.PlaneToPlane(Plane.WorldXY, pl1));
                 PlanarDimensioned.Add(dimProfile);
                 rightSides.Add(rightSide);
                 leftSides.Add(leftSide);
