@@ -336,7 +336,7 @@ namespace Swordfish.Appendages
         // The volume is treated as mm³. Dividing by 1,000,000 gives dm³, which matches the kg/dm³
         // density. For example, 2,000,000 mm³ × 11.34 gives 22.68 kg. Abs covers a negative volume
         // from inward-facing normals.
-        bulbWeight = Math.Abs(BulbBrep.GetVolume() / 1000000 * (double) Dens);
+        bulbWeight = Math.Abs(BulbBrep.GetVolume() / 1000000 * Dens);
       }
       else
       {
