@@ -97,15 +97,15 @@ namespace Swordfish.Appendages
             }
 
             // Looking for curve splitters
-            List<double> properties = new List<double>();
-            properties.Add(tStart);
-            properties.Add(tEnd);
+            List<double> splitParams = new List<double>();
+            splitParams.Add(tStart);
+            splitParams.Add(tEnd);
             Curve pRight = null;
             Curve pLeft = null;
             // Split on a closed curve with two distinct parameters should give two pieces; if both
             // nearest points fall at the same parameter the count differs and the else branch
             // reports an error.
-            Curve[] crvs = inputCrv.Split(properties) ?? new Curve[0];
+            Curve[] crvs = inputCrv.Split(splitParams) ?? new Curve[0];
             SFNaca naca = new SFNaca();
             foreach (var crv in crvs)
             {

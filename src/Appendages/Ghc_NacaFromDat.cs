@@ -137,12 +137,12 @@ namespace Swordfish.Appendages
             }
 
             // Looking for curve splitters
-            List<double> properties = new List<double>();
-            properties.Add(tStart);
-            properties.Add(tEnd);
+            List<double> splitParams = new List<double>();
+            splitParams.Add(tStart);
+            splitParams.Add(tEnd);
             Curve pRight = null;
             Curve pLeft = null;
-            Curve[] crvs = curve.Split(properties) ?? new Curve[0];
+            Curve[] crvs = curve.Split(splitParams) ?? new Curve[0];
             SFNaca naca = new SFNaca();
             foreach (var crv in crvs)
             {
