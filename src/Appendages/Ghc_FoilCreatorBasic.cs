@@ -198,8 +198,8 @@ namespace Swordfish.Appendages
 
             // Splitting at the bottom point drops the extension, leaving piece 0 as the trailing
             // edge actually spanned by the foil.
-            teCopy.ClosestPoint(BottomPoint, out var x);
-            var gapCrvs = teCopy.Split(x);
+            teCopy.ClosestPoint(BottomPoint, out var tBottom);
+            var gapCrvs = teCopy.Split(tBottom);
 
             var gapCurve = gapCrvs[0].DuplicateCurve();
             // The trimmed edge is shifted by half the gap each side of Y=0, e.g. gap 1.0 gives

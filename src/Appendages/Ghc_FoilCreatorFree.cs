@@ -173,10 +173,10 @@ namespace Swordfish.Appendages
             var gapEdges = new List<Curve>();
             var teParams = new List<double>();
             var teCopy = Te.DuplicateCurve();
-            teCopy.ClosestPoint(firstPt, out var x);
-            teParams.Add(x);
-            teCopy.ClosestPoint(lastPt, out var y);
-            teParams.Add(y);
+            teCopy.ClosestPoint(firstPt, out var tFirst);
+            teParams.Add(tFirst);
+            teCopy.ClosestPoint(lastPt, out var tLast);
+            teParams.Add(tLast);
             // Splitting at both bounds leaves piece 1 as the middle span, assuming the first hit
             // lies before the last along the curve.
             var gapCrvs = teCopy.Split(teParams);
