@@ -186,7 +186,7 @@ namespace Swordfish.Appendages
                 BrepJoin.Add(b);
 
             var BrepFinal = Brep.JoinBreps(BrepJoin, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-            var licence = new SFApp();
+            var app = new SFApp();
 
             // A null join result means no Brep is output; an open join is still output with only a
             // warning.

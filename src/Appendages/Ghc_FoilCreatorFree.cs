@@ -196,7 +196,7 @@ namespace Swordfish.Appendages
                 BrepJoin.Add(b);
 
             var BrepFinal = Brep.JoinBreps(BrepJoin, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-            var licence = new SFApp();
+            var app = new SFApp();
 
             if (BrepFinal == null)
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Brep result is not valid");
