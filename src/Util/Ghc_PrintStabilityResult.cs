@@ -204,229 +204,185 @@ namespace Swordfish.Util
                     {
                         case "Vol":
                             dataTree.Add(h.Vol, pth);
-                            string v1 = ParseNumber(h.Vol, ndec, us, "volume", comma);
-                            csvList[j + 1] += ";" + v1;
+                            csvList[j + 1] += ";" + ParseNumber(h.Vol, ndec, us, "volume", comma);
                             break;
                         case "Displ":
                             dataTree.Add(h.Displ, pth);
-                            string v2 = ParseNumber(h.Displ, ndec, us, "weight", comma);
-                            csvList[j + 1] += ";" + v2;
+                            csvList[j + 1] += ";" + ParseNumber(h.Displ, ndec, us, "weight", comma);
                             break;
                         case "LOA":
                             dataTree.Add(h.LOA, pth);
-                            string v3 = ParseNumber(h.LOA, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v3;
+                            csvList[j + 1] += ";" + ParseNumber(h.LOA, ndec, us, "length", comma);
                             break;
                         case "BOA":
                             dataTree.Add(h.BOA, pth);
-                            string v4 = ParseNumber(h.BOA, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v4;
+                            csvList[j + 1] += ";" + ParseNumber(h.BOA, ndec, us, "length", comma);
                             break;
                         case "LOAonBOA":
                             dataTree.Add(h.LOAonBOA, pth);
-                            string v5 = ParseNumber(h.LOAonBOA, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v5;
+                            csvList[j + 1] += ";" + ParseNumber(h.LOAonBOA, ndec, us, "ratio", comma);
                             break;
                         case "LWL":
                             dataTree.Add(h.LWL, pth);
-                            string v6 = ParseNumber(h.LWL, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v6;
+                            csvList[j + 1] += ";" + ParseNumber(h.LWL, ndec, us, "length", comma);
                             break;
                         case "BWL":
                             dataTree.Add(h.BWL, pth);
-                            string v7 = ParseNumber(h.BWL, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v7;
+                            csvList[j + 1] += ";" + ParseNumber(h.BWL, ndec, us, "length", comma);
                             break;
                         case "T":
                             dataTree.Add(h.T, pth);
-                            string v8 = ParseNumber(h.T, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v8;
+                            csvList[j + 1] += ";" + ParseNumber(h.T, ndec, us, "length", comma);
                             break;
                         case "WSA":
                             dataTree.Add(h.WSA, pth);
-                            string v9 = ParseNumber(h.WSA, ndec, us, "area", comma);
-                            csvList[j + 1] += ";" + v9;
+                            csvList[j + 1] += ";" + ParseNumber(h.WSA, ndec, us, "area", comma);
                             break;
                         case "WPA":
                             dataTree.Add(h.WPA, pth);
-                            string v10 = ParseNumber(h.WPA, ndec, us, "area", comma);
-                            csvList[j + 1] += ";" + v10;
+                            csvList[j + 1] += ";" + ParseNumber(h.WPA, ndec, us, "area", comma);
                             break;
                         case "Cp":
                             dataTree.Add(h.Cp, pth);
                             // These coefficients are cast explicitly to double for ParseNumber,
                             // while the tree receives the original value.
-                            string v11 = ParseNumber((double)h.Cp, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v11;
+                            csvList[j + 1] += ";" + ParseNumber((double)h.Cp, ndec, us, "ratio", comma);
                             break;
                         case "Cp_aft":
                             dataTree.Add(h.Cp_aft, pth);
-                            string v12 = ParseNumber((double)h.Cp_aft, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v12;
+                            csvList[j + 1] += ";" + ParseNumber((double)h.Cp_aft, ndec, us, "ratio", comma);
                             break;
                         case "Cp_fwd":
                             dataTree.Add(h.Cp_fwd, pth);
-                            string v13 = ParseNumber((double)h.Cp_fwd, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v13;
+                            csvList[j + 1] += ";" + ParseNumber((double)h.Cp_fwd, ndec, us, "ratio", comma);
                             break;
                         case "Cb":
                             dataTree.Add(h.Cb, pth);
-                            string v14 = ParseNumber(h.Cb, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v14;
+                            csvList[j + 1] += ";" + ParseNumber(h.Cb, ndec, us, "ratio", comma);
                             break;
                         case "Cm":
                             dataTree.Add(h.Cm, pth);
-                            string v15 = ParseNumber((double)h.Cm, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v15;
+                            csvList[j + 1] += ";" + ParseNumber((double)h.Cm, ndec, us, "ratio", comma);
                             break;
                         case "Cwp":
                             dataTree.Add(h.Cwp, pth);
-                            string v16 = ParseNumber(h.Cwp, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v16;
+                            csvList[j + 1] += ";" + ParseNumber(h.Cwp, ndec, us, "ratio", comma);
                             break;
                         case "LCB":
                             dataTree.Add(h.LCB, pth);
-                            string v17 = ParseNumber(h.LCB, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v17;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCB, ndec, us, "length", comma);
                             break;
                         case "LCF":
                             dataTree.Add(h.LCF, pth);
-                            string v18 = ParseNumber(h.LCF, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v18;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCF, ndec, us, "length", comma);
                             break;
                         case "LCB_perc":
                             dataTree.Add(h.LCB_perc, pth);
-                            string v19 = ParseNumber(h.LCB_perc, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v19;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCB_perc, ndec, us, "ratio", comma);
                             break;
                         case "LCF_perc":
                             dataTree.Add(h.LCF_perc, pth);
-                            string v20 = ParseNumber(h.LCF_perc, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v20;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCF_perc, ndec, us, "ratio", comma);
                             break;
                         case "LCB_LCF_perc":
                             dataTree.Add(h.LCB_LCF_perc, pth);
-                            string v21 = ParseNumber(h.LCB_LCF_perc, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v21;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCB_LCF_perc, ndec, us, "ratio", comma);
                             break;
                         case "TCB":
                             dataTree.Add(h.TCB, pth);
-                            string v22 = ParseNumber(h.TCB, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v22;
+                            csvList[j + 1] += ";" + ParseNumber(h.TCB, ndec, us, "length", comma);
                             break;
                         case "VCB":
                             dataTree.Add(h.VCB, pth);
-                            string v23 = ParseNumber(h.VCB, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v23;
+                            csvList[j + 1] += ";" + ParseNumber(h.VCB, ndec, us, "length", comma);
                             break;
                         case "BM_t":
                             dataTree.Add(h.BM_t, pth);
-                            string v24 = ParseNumber(h.BM_t, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v24;
+                            csvList[j + 1] += ";" + ParseNumber(h.BM_t, ndec, us, "length", comma);
                             break;
                         case "BM_l":
                             dataTree.Add(h.BM_l, pth);
-                            string v25 = ParseNumber(h.BM_l, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v25;
+                            csvList[j + 1] += ";" + ParseNumber(h.BM_l, ndec, us, "length", comma);
                             break;
                         case "PA":
                             dataTree.Add(h.PA, pth);
-                            string v26 = ParseNumber(h.PA, ndec, us, "area", comma);
-                            csvList[j + 1] += ";" + v26;
+                            csvList[j + 1] += ";" + ParseNumber(h.PA, ndec, us, "area", comma);
                             break;
                         case "LCP":
                             dataTree.Add(h.LCP, pth);
-                            string v27 = ParseNumber(h.LCP, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v27;
+                            csvList[j + 1] += ";" + ParseNumber(h.LCP, ndec, us, "length", comma);
                             break;
                         case "VCP":
                             dataTree.Add(h.VCP, pth);
-                            string v28 = ParseNumber(h.VCP, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v28;
+                            csvList[j + 1] += ";" + ParseNumber(h.VCP, ndec, us, "length", comma);
                             break;
                         case "TPc":
                             dataTree.Add(h.TPc, pth);
                             // No conversion branch in ParseNumber matches "t/cm", so this value is
                             // only rounded.
-                            string v29 = ParseNumber(h.TPc, ndec, us, "t/cm", comma);
-                            csvList[j + 1] += ";" + v29;
+                            csvList[j + 1] += ";" + ParseNumber(h.TPc, ndec, us, "t/cm", comma);
                             break;
                         case "LWLonV13":
                             dataTree.Add(h.LWLonV13, pth);
-                            string v30 = ParseNumber(h.LWLonV13, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v30;
+                            csvList[j + 1] += ";" + ParseNumber(h.LWLonV13, ndec, us, "ratio", comma);
                             break;
                         case "LWLonBWL":
                             dataTree.Add(h.LWLonBWL, pth);
-                            string v31 = ParseNumber(h.LWLonBWL, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v31;
+                            csvList[j + 1] += ";" + ParseNumber(h.LWLonBWL, ndec, us, "ratio", comma);
                             break;
                         case "LWLonT":
                             dataTree.Add(h.LWLonT, pth);
-                            string v32 = ParseNumber(h.LWLonT, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v32;
+                            csvList[j + 1] += ";" + ParseNumber(h.LWLonT, ndec, us, "ratio", comma);
                             break;
                         case "BWLonT":
                             dataTree.Add(h.BWLonT, pth);
-                            string v33 = ParseNumber(h.BWLonT, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v33;
+                            csvList[j + 1] += ";" + ParseNumber(h.BWLonT, ndec, us, "ratio", comma);
                             break;
                         case "BWLonBOA":
                             dataTree.Add(h.BWLonBOA, pth);
-                            string v34 = ParseNumber(h.BWLonBOA, ndec, us, "ratio", comma);
-                            csvList[j + 1] += ";" + v34;
+                            csvList[j + 1] += ";" + ParseNumber(h.BWLonBOA, ndec, us, "ratio", comma);
                             break;
                         case "Trim":
                             dataTree.Add(h.Trim, pth);
-                            string v35 = ParseNumber(h.Trim, ndec, us, "angle", comma);
-                            csvList[j + 1] += ";" + v35;
+                            csvList[j + 1] += ";" + ParseNumber(h.Trim, ndec, us, "angle", comma);
                             break;
                         case "Heel":
                             dataTree.Add(h.Heel, pth);
-                            string v36 = ParseNumber(h.Heel, ndec, us, "angle", comma);
-                            csvList[j + 1] += ";" + v36;
+                            csvList[j + 1] += ";" + ParseNumber(h.Heel, ndec, us, "angle", comma);
                             break;
                         case "ZShift":
                             dataTree.Add(h.ZShift, pth);
-                            string v37 = ParseNumber(h.ZShift, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v37;
+                            csvList[j + 1] += ";" + ParseNumber(h.ZShift, ndec, us, "length", comma);
                             break;
                         case "RM":
                             dataTree.Add(h.RM, pth);
-                            string v38 = ParseNumber(h.RM, ndec, us, "momentum", comma);
-                            csvList[j + 1] += ";" + v38;
+                            csvList[j + 1] += ";" + ParseNumber(h.RM, ndec, us, "momentum", comma);
                             break;
                         case "RMat1deg":
                             dataTree.Add(h.RMat1deg, pth);
-                            string v39 = ParseNumber(h.RMat1deg, ndec, us, "momentum", comma);
-                            csvList[j + 1] += ";" + v39;
+                            csvList[j + 1] += ";" + ParseNumber(h.RMat1deg, ndec, us, "momentum", comma);
                             break;
                         case "GZ":
                             dataTree.Add(h.GZ, pth);
-                            string v40 = ParseNumber(h.GZ, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v40;
+                            csvList[j + 1] += ";" + ParseNumber(h.GZ, ndec, us, "length", comma);
                             break;
                         case "FF":
                             dataTree.Add(h.FF, pth);
-                            string v41 = ParseNumber(h.FF, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v41;
+                            csvList[j + 1] += ";" + ParseNumber(h.FF, ndec, us, "length", comma);
                             break;
                         case "FA":
                             dataTree.Add(h.FA, pth);
-                            string v42 = ParseNumber(h.FA, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v42;
+                            csvList[j + 1] += ";" + ParseNumber(h.FA, ndec, us, "length", comma);
                             break;
                         case "FM":
                             dataTree.Add(h.FM, pth);
-                            string v43 = ParseNumber(h.FM, ndec, us, "length", comma);
-                            csvList[j + 1] += ";" + v43;
+                            csvList[j + 1] += ";" + ParseNumber(h.FM, ndec, us, "length", comma);
                             break;
                         // The boolean value bypasses ParseNumber, so its output is not rounded and
                         // does not use the comma setting.
                         case "IsInBalance":
                             dataTree.Add(h.IsInBalance, pth);
-                            string v44 = h.IsInBalance.ToString();
-                            csvList[j + 1] += ";" + v44;
+                            csvList[j + 1] += ";" + h.IsInBalance.ToString();
                             break;
                         // An unrecognised property name yields a null tree item and an empty CSV
                         // cell, which keeps the columns aligned.
