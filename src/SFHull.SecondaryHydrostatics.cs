@@ -568,11 +568,11 @@ namespace Swordfish
 
                 Am = 0;
 
-                Plane plane12 = new Plane();
+                Plane amPlane = new Plane();
 
                 if (AmX != null)
                 {
-                    plane12 = new Plane(new Point3d((double)AmX, 0, 0), Vector3d.XAxis);
+                    amPlane = new Plane(new Point3d((double)AmX, 0, 0), Vector3d.XAxis);
                 }
 
                 // Am is summed from immersed breps. With none, the SAC passes cut the whole hull at
@@ -581,13 +581,13 @@ namespace Swordfish
                 {
 
 
-                    var c01 = Brep.CreateContourCurves(item, plane12);
-                    if (c01.Length == 0 || c01 == null)
+                    var amContours = Brep.CreateContourCurves(item, amPlane);
+                    if (amContours.Length == 0 || amContours == null)
                     {
                         RhinoApp.WriteLine("Problem computing final Am Area - Intersection failed");
                     }
 
-                    foreach (var item2 in c01)
+                    foreach (var item2 in amContours)
                     {
                         var aP1 = AreaMassProperties.Compute(item2);
                         if (aP1 != null)
